@@ -1,0 +1,12 @@
+/// <summary>
+/// Events that can trigger a buff; None is the default.
+/// </summary>
+public enum BuffProc
+{
+  None,
+  TakeDamage,
+  SpellCast,
+  Death,
+  EnemyTakeDamage,
+  UseItem
+}

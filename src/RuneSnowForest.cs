@@ -1,0 +1,11 @@
+using UnityEngine;
+/// <summary>
+/// Marker component tying this rune type to an inventory item.
+/// </summary>
+[RequireComponent (typeof (InventoryItem))]
+public class RuneSnowForest : MonoBehaviour {
+	
+	// Use this for initialization
+	void Start () {
+	}
+}
