@@ -1195,6 +1195,13 @@ public class GameSave : MonoBehaviour
 		}
 	}
 	
+	public void GetItemUsedTime(InventoryItem Item, out DateTime UsedTime)
+	{
+		UsedTime = new DateTime();
+		if(Item && Instance.ItemsUsedTime.TryGetValue(Item.UID, out UsedTime))
+			UsedTime = UsedTime.ToLocalTime();
+	}
+	
 	public void LoadLevel(string LevelName)
 	{
 		Instance.PendingLevel = LevelName;

@@ -999,7 +999,7 @@ public class HudUI : MonoBehaviour
 	}
 	
 	
-	public void ShowItemDesc(InventoryItem Item, System.Action DoneCallback)
+	public void ShowItemDesc(InventoryItem Item, System.Action DoneCallback = null)
 	{
 		// The item is marked seen before the null check, so Item must not be null here.
 		GameSave.Instance.SetItemSeen(Item, true);

@@ -107,7 +107,7 @@ public class InfoCardUI : MonoBehaviour
 			}
 
 			Renderer[] Renderers = DescObj.GetComponentsInChildren<Renderer>();
-			if ( EnemyType != EnemyAI.EnemyType.Basic && !GameSave.Instance.HasSeenEnemyInfo(EnemyType) )
+			if ( EnemyType != EnemyAI.EnemyType.None && !GameSave.Instance.HasSeenEnemyInfo(EnemyType) )
 			{
 				foreach ( Renderer Child in Renderers )
 				{
@@ -211,7 +211,7 @@ public class InfoCardUI : MonoBehaviour
 	{
 		HasSeen = true;
 
-		if ( EnemyType != EnemyAI.EnemyType.Basic )
+		if ( EnemyType != EnemyAI.EnemyType.None )
 		{
 			HasSeen = GameSave.Instance.HasSeenEnemyInfo(EnemyType);
 		}

@@ -61,7 +61,7 @@ public class TimedDestroy : MonoBehaviour
 	/// Reuses an existing TimedDestroy if there is one. A newly added component reads the values
 	/// set here when its Start runs.
 	/// </summary>
-	public static void DestroyAfter(GameObject GameObj, float InDelay, bool InWaitForParticles)
+	public static void DestroyAfter(GameObject GameObj, float InDelay, bool InWaitForParticles = false)
 	{
 		if (GameObj)
 		{

@@ -1,0 +1,148 @@
+// The main menu scene and the HUD with its menus (map, market, spell book, options, credits), which the levels share.
+using UnityEngine;
+
+static partial class Scenes
+{
+	static void MainMenu()
+	{
+		GameObject UiRoot = UiCamera("UI Root");
+		HudUI Hud = HudMenus(UiRoot);
+		MainMenuUI Menu = Ui<MainMenuUI>(UiRoot, "MainMenu");
+		GameObject MenuObj = Menu.gameObject;
+		Menu.MenuMap = Hud.MenuMap;
+		Button(MenuObj, "ButtonPlay").AddComponent<OpenHudUI>().MenuType = HudUI.MenuType.Map;
+		Button(MenuObj, "ButtonStore").AddComponent<OpenHudUI>().MenuType = HudUI.MenuType.Inventory;
+		Button(MenuObj, "ButtonSpellBook").AddComponent<OpenHudUI>().MenuType = HudUI.MenuType.Spells;
+		Button(MenuObj, "ButtonOptions").AddComponent<OpenHudUI>().MenuType = HudUI.MenuType.Pause;
+		Button(MenuObj, "ButtonCredits").AddComponent<OpenHudUI>().MenuType = HudUI.MenuType.Credits;
+		Menu.AchvButton = Button(MenuObj, "AchvButton");
+		Menu.FBLoginButton = Button(MenuObj, "FBLoginButton");
+		Menu.RateButton = Button(MenuObj, "RateButton");
+		Menu.ReviewButton = Button(MenuObj, "ReviewButton");
+		Menu.BuildButton = Button(MenuObj, "BuildButton");
+
+		Menu.TermsDialog = Child(MenuObj, "TermsDialog", false);
+		Menu.AcceptButton = Button(Menu.TermsDialog, "AcceptButton");
+		Menu.DeclineButton = Button(Menu.TermsDialog, "DeclineButton");
+		Menu.AgreeCheckbox = Button(Menu.TermsDialog, "AgreeCheckbox").AddComponent<UICheckbox>();
+		Menu.TermsLabel = Button(Menu.TermsDialog, "TermsLabel").AddComponent<UILabel>();
+
+		Menu.RegisterButton = Button(MenuObj, "RegisterButton");
+		Menu.PanelRegister = Child(MenuObj, "PanelRegister", false).AddComponent<UIPanel>();
+		Menu.RegisterButton.AddComponent<ToggleActive>().Target = Menu.PanelRegister.gameObject;
+		Menu.RegisterEmail = Button(Menu.PanelRegister.gameObject, "RegisterEmail").AddComponent<UIInput>();
+		Menu.RegisterPassword = Button(Menu.PanelRegister.gameObject, "RegisterPassword").AddComponent<UIInput>();
+		Menu.RegisterConfirm = Button(Menu.PanelRegister.gameObject, "RegisterConfirm").AddComponent<UIInput>();
+		Menu.RegisterErrorLabel = Child(Menu.PanelRegister.gameObject, "RegisterErrorLabel").AddComponent<UILabel>();
+		Menu.RegisterSubmitButton = Button(Menu.PanelRegister.gameObject, "RegisterSubmitButton");
+		Menu.PanelRegisterFailed = Child(MenuObj, "PanelRegisterFailed", false).AddComponent<UIPanel>();
+		Button(Menu.PanelRegisterFailed.gameObject, "ButtonCloseFailed").AddComponent<ToggleActive>().Target = Menu.PanelRegisterFailed.gameObject;
+
+		Menu.RedeemPanel = Child(MenuObj, "RedeemPanel", false).AddComponent<UIPanel>();
+		Button(MenuObj, "RedeemButton").AddComponent<ToggleActive>().Target = Menu.RedeemPanel.gameObject;
+		Menu.RedeemCode = Button(Menu.RedeemPanel.gameObject, "RedeemCode").AddComponent<UIInput>();
+		Menu.RedeemErrorLabel = Child(Menu.RedeemPanel.gameObject, "RedeemErrorLabel").AddComponent<UILabel>();
+		Menu.RedeemSubmitButton = Button(Menu.RedeemPanel.gameObject, "RedeemSubmitButton");
+		Menu.RedeemWaitPanel = Child(MenuObj, "RedeemWaitPanel", false).AddComponent<UIPanel>();
+		Menu.PanelReview = Child(MenuObj, "PanelReview", false).AddComponent<UIPanel>();
+
+		Ui<InControlUpdateMan>(Root("InControl"), "UpdateMan");
+	}
+
+	// The HUD: bars, HUD buttons and the menus it opens (inactive until opened).
+	static HudUI HudMenus(GameObject UiRoot)
+	{
+		HudUI Hud = Ui<HudUI>(UiRoot, "Hud");
+		GameObject HudObj = Hud.gameObject;
+		Hud.HudCam = UiRoot.GetComponentInChildren<Camera>();
+		Hud.ButtonHudPause = Button(HudObj, "ButtonHudPause");
+		Hud.ButtonHudPause.AddComponent<PauseButton>();
+		Hud.ButtonHudSpells = Button(HudObj, "ButtonHudSpells");
+		Hud.ButtonHudSpells.AddComponent<OpenHudUI>().MenuType = HudUI.MenuType.Spells;
+		Hud.ButtonHudStore = Button(HudObj, "ButtonHudStore");
+		Hud.ButtonHudStore.AddComponent<OpenHudUI>().MenuType = HudUI.MenuType.Inventory;
+		Hud.MainMenuDisableList.Add(Hud.ButtonHudPause);
+		Hud.MainMenuDisableList.Add(Hud.ButtonHudSpells);
+		Hud.MainMenuDisableList.Add(Hud.ButtonHudStore);
+
+		Hud.MenuMap = Map(HudObj);
+		Hud.MenuPause = Options(HudObj);
+		Hud.MenuCredits = Credits(HudObj);
+		Hud.MenuInv = Child(HudObj, "MenuInv", false);
+		Hud.MenuSpells = Child(HudObj, "MenuSpells", false);
+		Hud.MenuPopupcards = Child(HudObj, "MenuPopupcards", false);
+		Hud.MenuControls = Child(HudObj, "MenuControls", false);
+		Hud.GameOverObj = Ui<GameOverUI>(HudObj, "GameOver", false).gameObject;
+		Hud.ResurrectObj = Ui<ResurrectUI>(HudObj, "Resurrect", false).gameObject;
+		Hud.ShippingObj = Child(HudObj, "Shipping", false);
+		Hud.InfoUI = Ui<NewInfoUI>(HudObj, "NewInfo");
+		foreach (GameObject Menu in new[] { Hud.MenuMap, Hud.MenuPause, Hud.MenuCredits, Hud.MenuInv, Hud.MenuSpells })
+		{
+			Button(Menu, "ButtonClose").AddComponent<PauseButton>();
+		}
+		return Hud;
+	}
+
+	// The map menu: one flag a level on each of the two maps, the rune counter and the map switches.
+	static GameObject Map(GameObject HudObj)
+	{
+		MapUI Map = Ui<MapUI>(HudObj, "MenuMap", false);
+		GameObject MapObj = Map.gameObject;
+		Map.SnowMapObj = Child(MapObj, "SnowForest");
+		Map.DarkMapObj = Child(MapObj, "DarkForest", false);
+		Map.ToSnowObj = Button(MapObj, "ToSnowForest");
+		Map.ToDarkObj = Button(MapObj, "ToDarkForest");
+		Map.ToDarkDisableObj = Button(MapObj, "ToDarkForestLocked");
+		foreach (GameObject MapRoot in new[] { Map.SnowMapObj, Map.DarkMapObj })
+		{
+			for (int LevelID = 1; LevelID <= 10; LevelID++)
+			{
+				MapIconUI Icon = Ui<MapIconUI>(MapRoot, string.Format("Level{0:D2}", LevelID));
+				Icon.gameObject.AddComponent<BoxCollider>();
+				Icon.MapName = MapRoot.name;
+				Icon.LevelID = LevelID;
+				Icon.TeleportButton = Button(Icon.gameObject, "TeleportButton", false);
+				Icon.RequiredMsgBox = Child(Icon.gameObject, "RequiredMsgBox", false);
+			}
+		}
+		Map.RuneObj = Ui<RuneUI>(MapObj, "Runes");
+		Map.RuneObj.MapName = "SnowForest";
+		Map.RuneObj.gameObject.AddComponent<BoxCollider>();
+		for (int Idx = 0; Idx < 8; Idx++)
+		{
+			Child(Map.RuneObj.gameObject, "Rune" + Idx).AddComponent<UISprite>();
+		}
+		Ui<MapStatsUI>(MapObj, "MapStats");
+		Button(MapObj, "ButtonTeleport").AddComponent<MapTeleportHelper>();
+		return MapObj;
+	}
+
+	// Options: the volume sliders and a checkbox, as the main menu shows them.
+	static GameObject Options(GameObject HudObj)
+	{
+		OptionsUI Options = Ui<OptionsUI>(HudObj, "MenuPause", false);
+		Options.gameObject.AddComponent<PauseWhileEnabled>();
+		Options.MenuObj = Child(Options.gameObject, "MenuOptions");
+		Options.GameObj = Child(Options.gameObject, "GameOptions");
+		foreach (string Category in new[] { "Music", "SFX", "Dialog" })
+		{
+			AudioSliderUI Slider = Ui<AudioSliderUI>(Options.MenuObj, "Slider" + Category);
+			Slider.AudioCategory = Category;
+			Slider.ScrollBar = Child(Slider.gameObject, "ScrollBar").AddComponent<UIScrollBar>();
+			Slider.ButtonDec = Button(Slider.gameObject, "ButtonDec");
+			Slider.ButtonInc = Button(Slider.gameObject, "ButtonInc");
+		}
+		GameObject Check = Button(Options.MenuObj, "CheckboxVibrate");
+		Check.AddComponent<UICheckbox>().startsChecked = true;
+		ToBlank.Add(Check.AddComponent<CheckboxSpriteColor>());
+		return Options.gameObject;
+	}
+
+	static GameObject Credits(GameObject HudObj)
+	{
+		CreditsUI Credits = Ui<CreditsUI>(HudObj, "MenuCredits", false);
+		Credits.gameObject.AddComponent<UIPanel>();
+		Credits.Background = Button(Credits.gameObject, "Background");
+		return Credits.gameObject;
+	}
+}
