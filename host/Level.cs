@@ -19,20 +19,23 @@ static partial class Scenes
 
 		GameObject UiRoot = UiCamera("UI Root");
 		HudUI Hud = HudMenus(UiRoot);
-		Ui<SpellManager>(UiRoot, "SpellManager");
 
 		GameObject CamRig = Root("CameraRig");
 		GameObject CamObj = Child(CamRig, "Main Camera");
 		CamObj.tag = "MainCamera";
 		CamObj.transform.position = new Vector3(0, 18, -22);
-		CamObj.transform.LookAt(new Vector3(0, 0, 20));
+		CamObj.transform.rotation = Quaternion.LookRotation(new Vector3(0, -18, 42));
 		CamObj.AddComponent<Camera>();
 		CamObj.AddComponent<CameraLayer>();
 		CamObj.AddComponent<MetaGesture>();
 		CamObj.AddComponent<GestureRecognized>();
-		CamObj.AddComponent<SpellGesture>().HudCam = Hud.HudCam;
+		SpellGesture Gesture = CamObj.AddComponent<SpellGesture>();
+		Gesture.HudCam = Hud.HudCam;
+		Gesture.ShowGestureDebug = true;
 
 		InitGame Init = Ui<InitGame>(Root("InitGame"), "Init");
+		Init.DropManaPrefab = Load<GameObject>("Pickups/Mana");
+		Init.StarDropPrefab = Load<GameObject>("Pickups/Star");
 
 		GameObject Spawns = Root("SpawnGroups");
 		Spline Path = Child(Spawns, "Path").AddComponent<Spline>();

@@ -54,7 +54,7 @@ static partial class Scenes
 	{
 		HudUI Hud = Ui<HudUI>(UiRoot, "Hud");
 		GameObject HudObj = Hud.gameObject;
-		Hud.HudCam = UiRoot.GetComponentInChildren<Camera>();
+		Hud.HudCam = UiRoot.GetComponentsInChildren<Camera>(true)[0];
 		Hud.ButtonHudPause = Button(HudObj, "ButtonHudPause");
 		Hud.ButtonHudPause.AddComponent<PauseButton>();
 		Hud.ButtonHudSpells = Button(HudObj, "ButtonHudSpells");
@@ -76,6 +76,18 @@ static partial class Scenes
 		Hud.ResurrectObj = Ui<ResurrectUI>(HudObj, "Resurrect", false).gameObject;
 		Hud.ShippingObj = Child(HudObj, "Shipping", false);
 		Hud.InfoUI = Ui<NewInfoUI>(HudObj, "NewInfo");
+		SpellManager Spells = Ui<SpellManager>(UiRoot, "SpellManager");
+		Spells.SpellGlyph = Child(Spells.gameObject, "SpellGlyph", false).AddComponent<UISprite>();
+		Spells.SpellGlyph.gameObject.AddComponent<TweenScale>();
+		Spells.SpellGlyph.gameObject.AddComponent<TweenAlpha>();
+		Hud.EnemiesUI = Spells.EnemiesUI = Child(HudObj, "EnemiesUI", false);
+		foreach (EnemyAI.EnemyType Type in System.Enum.GetValues(typeof(EnemyAI.EnemyType)))
+		{
+			InfoCardUI Card = Ui<InfoCardUI>(Hud.EnemiesUI, Type == EnemyAI.EnemyType.None ? "SpellCard" : Type + "Card", false);
+			Card.EnemyType = Type;
+			Card.IsSpellInfo = Type == EnemyAI.EnemyType.None;
+			Card.ButtonClose = Button(Card.gameObject, "ButtonClose");
+		}
 		foreach (GameObject Menu in new[] { Hud.MenuMap, Hud.MenuPause, Hud.MenuCredits, Hud.MenuInv, Hud.MenuSpells })
 		{
 			Button(Menu, "ButtonClose").AddComponent<PauseButton>();

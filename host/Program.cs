@@ -25,19 +25,36 @@ static class Program
 			Console.WriteLine("> " + Line);
 			string[] Args = Line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
 			string Rest = Line.Substring(Args[0].Length).Trim();
-			switch (Args[0])
+			try
 			{
-			case "wait":	Engine.Run(Args.Length > 1 ? ParseFloat(Args[1]) : 1f); break;
-			case "click":	Click(Rest); break;
-			case "tap":		Stroke(new[] { Rest }); break;
-			case "stroke":	Stroke(Rest.Split(' ', StringSplitOptions.RemoveEmptyEntries)); break;
-			case "key":		Key(Rest); break;
-			case "type":	Type(Args.Length > 1 ? Args[1] : "", Args.Length > 2 ? Rest.Substring(Args[1].Length).Trim() : ""); break;
-			case "list":	List(); break;
-			case "quit":	return;
-			default:		Console.WriteLine("? commands: wait S | click Name | tap x,y | stroke x,y x,y ... | key Name | type Name text | list | quit"); break;
+				if (!Command(Args, Rest))
+				{
+					return;
+				}
+			}
+			catch (Exception Ex)
+			{
+				Debug.LogError(Ex.ToString());
 			}
 		}
+	}
+
+	// Runs one command; false ends the program.
+	static bool Command(string[] Args, string Rest)
+	{
+		switch (Args[0])
+		{
+		case "wait":	Engine.Run(Args.Length > 1 ? ParseFloat(Args[1]) : 1f); break;
+		case "click":	Click(Rest); break;
+		case "tap":		Stroke(new[] { Rest }); break;
+		case "stroke":	Stroke(Rest.Split(' ', StringSplitOptions.RemoveEmptyEntries)); break;
+		case "key":		Key(Rest); break;
+		case "type":	Type(Args.Length > 1 ? Args[1] : "", Args.Length > 2 ? Rest.Substring(Args[1].Length).Trim() : ""); break;
+		case "list":	List(); break;
+		case "quit":	return false;
+		default:		Console.WriteLine("? commands: wait S | click Name | tap x,y | stroke x,y x,y ... | key Name | type Name text | list | quit"); break;
+		}
+		return true;
 	}
 
 	static float ParseFloat(string Text)
@@ -68,13 +85,13 @@ static class Program
 		return Obj.transform.parent ? Path(Obj.transform.parent.gameObject) + "/" + Obj.name : Obj.name;
 	}
 
-	// What NGUI's camera could hit and would tell: an object with an enabled collider, or a listener or OnClick receiver.
+	// What NGUI's camera could hit and would tell: an object with a listener or OnClick receiver, whose collider (if any) is on.
 	static bool Clickable(GameObject Obj)
 	{
 		Collider Col = Obj.GetComponent<Collider>();
-		if (Col)
+		if (Col && !Col.enabled)
 		{
-			return Col.enabled;
+			return false;
 		}
 		foreach (MonoBehaviour Comp in Obj.GetComponents<MonoBehaviour>())
 		{
@@ -203,7 +220,8 @@ static class Program
 			}
 			else if (Has(Obj, "OnInputTouched") && Cam)
 			{
-				Vector3 Screen = Cam.WorldToScreenPoint(Obj.transform.position);
+				Collider Col = Obj.GetComponent<Collider>();
+				Vector3 Screen = Cam.WorldToScreenPoint(Col ? Col.bounds.center : Obj.transform.position);
 				Lines.Add(string.Format(CultureInfo.InvariantCulture, "  {0}  [tap {1:0},{2:0}]", Path(Obj), Screen.x, Screen.y));
 			}
 			else if (Clickable(Obj))

@@ -143,8 +143,7 @@ static partial class Scenes
 	// Loaded on top of a level: the finger, heads, popup and the "play the tutorial?" dialog.
 	static void TutorialScene()
 	{
-		GameObject UiRoot = UiCamera("Tutorial UI");
-		UiRoot.GetComponentInChildren<Camera>().enabled = false;
+		GameObject UiRoot = Root("Tutorial UI");
 		TutorialInit Init = Ui<TutorialInit>(UiRoot, "TutorialInit");
 		TutorialPanel Panel = Ui<TutorialPanel>(Init.gameObject, "TutorialPanel");
 		Panel.TutorialCharacters = new List<GameObject>();
@@ -176,7 +175,7 @@ static partial class Scenes
 		GameObject CamObj = Child(Master, "Main Camera");
 		CamObj.tag = "MainCamera";
 		CamObj.transform.position = new Vector3(0, 20, -20);
-		CamObj.transform.LookAt(Vector3.zero);
+		CamObj.transform.rotation = Quaternion.LookRotation(new Vector3(0, -20, 20));
 		CamObj.AddComponent<Camera>();
 		CamObj.AddComponent<TouchScript.Layers.CameraLayer>();
 		ToBlank.Add(CamObj.AddComponent<MiniGameTouchEvents>());
