@@ -8,34 +8,42 @@ using UnityEngine;
 using TouchScript;
 using InControl;
 
-static class Program
+public static class Program
 {
 	static void Main()
 	{
+		Start();
+		string Line;
+		while ((Line = Console.ReadLine()) != null && Run(Line))
+		{
+		}
+	}
+
+	public static void Start()
+	{
 		Engine.SceneBuilder = Scenes.Build;
 		Engine.LoadScene(Scenes.First);
-		string Line;
-		while ((Line = Console.ReadLine()) != null)
+	}
+
+	// One typed line; false once the user quits.
+	public static bool Run(string Line)
+	{
+		Line = Line.Trim();
+		if (Line.Length == 0 || Line.StartsWith("#"))
 		{
-			Line = Line.Trim();
-			if (Line.Length == 0 || Line.StartsWith("#"))
-			{
-				continue;
-			}
-			Console.WriteLine("> " + Line);
-			string[] Args = Line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-			string Rest = Line.Substring(Args[0].Length).Trim();
-			try
-			{
-				if (!Command(Args, Rest))
-				{
-					return;
-				}
-			}
-			catch (Exception Ex)
-			{
-				Debug.LogError(Ex.ToString());
-			}
+			return true;
+		}
+		Console.WriteLine("> " + Line);
+		string[] Args = Line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+		string Rest = Line.Substring(Args[0].Length).Trim();
+		try
+		{
+			return Command(Args, Rest);
+		}
+		catch (Exception Ex)
+		{
+			Debug.LogError(Ex.ToString());
+			return true;
 		}
 	}
 
