@@ -1,5 +1,6 @@
 // A level scene: the castle with the player on it, the camera that takes touches and strokes, the HUD, the spell
 // manager, and spawn groups that send enemies (Resources/Enemies) down a path at the castle.
+using System.Collections.Generic;
 using UnityEngine;
 using TouchScript.Layers;
 using TouchScript.Gestures;
@@ -15,10 +16,26 @@ static partial class Scenes
 
 		GameObject CastleRoot = Root("CastleRoot");
 		Castle CastleComp = Ui<Castle>(CastleRoot, "Castle");
-		Ui<Player>(Root("Player"), "Lorlanix").Wands = new WeaponReference[0];
+		Player Wizard = Ui<Player>(Root("Player"), "Lorlanix");
+		Wizard.Wands = new WeaponReference[0];
+		Equipment(Wizard, CastleComp);
+		Child(Wizard.gameObject, "wrist_lt_bn");
+		Child(Wizard.gameObject, "wrist_rt_bn");
 
 		GameObject UiRoot = UiCamera("UI Root");
 		HudUI Hud = HudMenus(UiRoot);
+		FastForwardUI FastForward = Ui<FastForwardUI>(UiRoot, "FastForward");
+		FastForward.FastForwardButton = Button(FastForward.gameObject, "FastForwardButton");
+		// The level's end screen: a button whose message sends GameSave on to the mini game.
+		UIEventListener.Get(Button(Hud.GameOverObj, "MiniGameButton")).onClick = Obj => GameSave.Instance.SendMessage("PlayMiniGame");
+		Hud.BuffPrefab = Load<GameObject>("UI/Buff");
+		GameObject[] SlotButtons = { Hud.ButtonSpellSlot01, Hud.ButtonSpellSlot02, Hud.ButtonSpellSlot03, Hud.ButtonSpellSlot04 };
+		for (int Slot = 0; Slot < 4; Slot++)
+		{
+			SpellButton SlotButton = SlotButtons[Slot].AddComponent<SpellButton>();
+			SlotButton.SpellSlotID = Slot;
+			ToBlank.Add(SlotButton);
+		}
 
 		GameObject CamRig = Root("CameraRig");
 		GameObject CamObj = Child(CamRig, "Main Camera");
@@ -37,6 +54,29 @@ static partial class Scenes
 		Init.DropManaPrefab = Load<GameObject>("Pickups/Mana");
 		Init.StarDropPrefab = Load<GameObject>("Pickups/Star");
 
+		// Kills in a row pay out; the labels that tell of it, and of XP earned.
+		KillstreakManager Streaks = Ui<KillstreakManager>(Root("Killstreaks"), "KillstreakManager");
+		Streaks.Enabled = true;
+		Streaks.Datums.Add(new KillstreakManager.Datum() { Kills = 3, Reward = Killstreak.RewardType.Coins, RewardAmount = 10 });
+		Streaks.Datums.Add(new KillstreakManager.Datum() { Kills = 5, Reward = Killstreak.RewardType.XP, RewardAmount = 20 });
+		Streaks.ManaPickup = Load<Pickup>("Pickups/Mana");
+		Streaks.CoinPickup = Load<Pickup>("Pickups/Coin");
+		Streaks.GemPickup = Load<Pickup>("Pickups/Gem");
+		Popup<KillstreakUI>(UiRoot, "KillstreakUI");
+		Popup<XPUI>(UiRoot, "XPUI");
+		KillstreakRewardUI Reward = Popup<KillstreakRewardUI>(UiRoot, "KillstreakRewardUI");
+		Reward.KillstreakRewardLabel = Reward.GetComponentsInChildren<UILabel>(true)[0];
+		Reward.KillstreakRewardLabel.gameObject.AddComponent<TweenScale>();
+
+		// The level's own loot, added to each enemy of the waves: gems and a potion now and then.
+		GameObject Catalogue = Load<GameObject>("GameSettings");
+		LootTable LevelLoot = Root("LevelLoot").AddComponent<LootTable>();
+		LootGroup Group = new LootGroup();
+		Group.Drops.Add(new LootDatum() { Prefab = Load<GameObject>("Pickups/Gem"), DropPct = 0.3f });
+		Group.Drops.Add(new LootDatum() { Prefab = Catalogue.transform.Find("Items/Health Potion").gameObject, DropPct = 0.2f });
+		LevelLoot.Groups.Add(Group);
+		DropLootInLevel LootInLevel = LevelLoot.gameObject.AddComponent<DropLootInLevel>();
+
 		GameObject Spawns = Root("SpawnGroups");
 		Spline Path = Child(Spawns, "Path").AddComponent<Spline>();
 		foreach (Vector3 Point in new[] { new Vector3(0, 0, 60), new Vector3(-6, 0, 35), new Vector3(0, 0, 8) })
@@ -51,12 +91,41 @@ static partial class Scenes
 		Next.PctDead = 1.0f;
 		Next.EnableGroup = Wave2;
 		Wave1.TriggerList.Add(Next);
+		LootInLevel.DropOnSpawnGroup = new List<SpawnGroup>() { Wave1, Wave2 };
 
 		if (MapName == "SnowForest" && LevelIdx < 2)
 		{
-			Ui<Tutorial>(Root("Tutorial"), "Tutorial");
+			Tutorial Tut = Ui<Tutorial>(Root("Tutorial"), "Tutorial");
+			if (LevelIdx == 0)
+			{
+				TutorialRegion(Tut.gameObject, "Trigger01", new Vector3(0, 0, 40), Wave1.gameObject, "OnTutorial01");
+			}
 		}
 		Ui<InControlUpdateMan>(Root("InControl"), "UpdateMan");
+	}
+
+	// A region on the path: the first enemy of the group to walk into it starts a tutorial step.
+	static void TutorialRegion(GameObject Tut, string Name, Vector3 Pos, GameObject Group, string Function)
+	{
+		GameObject Region = Child(Tut.transform.parent.gameObject, Name);
+		Region.transform.position = Pos;
+		BoxCollider Box = Region.AddComponent<BoxCollider>();
+		Box.isTrigger = true;
+		Box.size = new Vector3(40, 4, 4);
+		Region.AddComponent<Rigidbody>().isKinematic = true;
+		TutorialTrigger Trigger = Region.AddComponent<TutorialTrigger>();
+		Trigger.TriggerOnSpawnGroup = Group;
+		Trigger.TutorialObject = Tut;
+		Trigger.TutorialFunction = Function;
+	}
+
+	// A label that fades in and out on its panel.
+	static T Popup<T>(GameObject UiRoot, string Name) where T : Component
+	{
+		T Comp = Ui<T>(UiRoot, Name);
+		Comp.gameObject.AddComponent<UIPanel>();
+		Child(Comp.gameObject, "Label").AddComponent<UILabel>();
+		return Comp;
 	}
 
 	static SpawnGroup Wave(GameObject Parent, string Name, Spline Path, GameObject Prefab, int Count, bool Active)

@@ -46,6 +46,24 @@ static partial class Scenes
 		Menu.RedeemWaitPanel = Child(MenuObj, "RedeemWaitPanel", false).AddComponent<UIPanel>();
 		Menu.PanelReview = Child(MenuObj, "PanelReview", false).AddComponent<UIPanel>();
 
+		// Gamepad and arrow keys: the menu column is a focus stack, each button a key with its neighbours; Play starts selected.
+		InControlKeys Above = null;
+		foreach (string Name in new[] { "ButtonPlay", "ButtonStore", "ButtonSpellBook", "ButtonOptions", "ButtonCredits" })
+		{
+			InControlKeys Keys = MenuObj.transform.Find(Name).gameObject.AddComponent<InControlKeys>();
+			Keys.StartSelected = !Above;
+			Keys.SelectOnUp = Above;
+			if (Above)
+			{
+				Above.SelectOnDown = Keys;
+			}
+			Above = Keys;
+		}
+		MenuObj.AddComponent<InControlFocusStack>();
+		InControlHint Hint = MenuObj.transform.Find("ButtonPlay").gameObject.AddComponent<InControlHint>();
+		Hint.HintObj = Child(Hint.gameObject, "HintAction1", false);
+		Hint.ShowWhenSelected = true;
+		Hint.CheckSelection = Hint.GetComponent<InControlKeys>();
 		Ui<InControlUpdateMan>(Root("InControl"), "UpdateMan");
 	}
 
@@ -64,18 +82,49 @@ static partial class Scenes
 		Hud.MainMenuDisableList.Add(Hud.ButtonHudPause);
 		Hud.MainMenuDisableList.Add(Hud.ButtonHudSpells);
 		Hud.MainMenuDisableList.Add(Hud.ButtonHudStore);
+		// The buttons a tutorial step locks and unlocks by their colliders.
+		foreach (string Name in new[] { "ButtonHudMenu", "ButtonHudItemsTab", "ButtonHudUpgrades", "ButtonHudCoins", "ButtonHudGems", "ButtonHudItems",
+			"ButtonHudItemA", "ButtonHudItemB", "ButtonSpellSlot01", "ButtonSpellSlot02", "ButtonSpellSlot03", "ButtonSpellSlot04" })
+		{
+			typeof(HudUI).GetField(Name).SetValue(Hud, Button(HudObj, Name));
+		}
 
 		Hud.MenuMap = Map(HudObj);
 		Hud.MenuPause = Options(HudObj);
+		// Gamepad: while no menu or dialog is over it, Start opens the pause menu.
+		GameObject PadPause = Child(HudObj, "GamePadPause");
+		PadPause.AddComponent<PauseButton>().MenuObj = Hud.MenuPause;
+		PadPause.AddComponent<InputFocusStack>();
 		Hud.MenuCredits = Credits(HudObj);
-		Hud.MenuInv = Child(HudObj, "MenuInv", false);
-		Hud.MenuSpells = Child(HudObj, "MenuSpells", false);
+		Hud.MenuInv = Market(Hud);
+		Hud.MenuSpells = SpellBook(HudObj);
+		ItemSlots(Hud);
 		Hud.MenuPopupcards = Child(HudObj, "MenuPopupcards", false);
 		Hud.MenuControls = Child(HudObj, "MenuControls", false);
-		Hud.GameOverObj = Ui<GameOverUI>(HudObj, "GameOver", false).gameObject;
+		GameOverUI Over = Ui<GameOverUI>(HudObj, "GameOver", false);
+		Hud.GameOverObj = Over.gameObject;
+		Over.DialogPanel = Child(Over.gameObject, "DialogPanel").AddComponent<UIPanel>();
+		TweenAlpha Fade = Over.DialogPanel.gameObject.AddComponent<TweenAlpha>();
+		Fade.from = 0f;
+		Fade.eventReceiver = Over.gameObject;
+		Fade.callWhenFinished = "FadeInFinished";
+		Over.MapButton = Button(Over.gameObject, "MapButton");
+		Over.KilledLabel = Child(Child(Over.gameObject, "KilledRow"), "KilledLabel").AddComponent<UILabel>();
+		Over.CoinLabel = Child(Child(Over.gameObject, "CoinRow"), "CoinLabel").AddComponent<UILabel>();
 		Hud.ResurrectObj = Ui<ResurrectUI>(HudObj, "Resurrect", false).gameObject;
-		Hud.ShippingObj = Child(HudObj, "Shipping", false);
 		Hud.InfoUI = Ui<NewInfoUI>(HudObj, "NewInfo");
+		Hud.InfoUI.InfoIconPrefab = Load<GameObject>("NewInfoIcon");
+		Hud.InfoUI.JournalPageObj = Journal(Hud.MenuSpells);
+		// The developer cheat panel, opened and closed by a button in the options menu.
+		Button(Hud.MenuPause, "ButtonCheats").AddComponent<ToggleActive>().Target = Ui<CheatMenuUI>(HudObj, "CheatMenu", false).gameObject;
+		GoldUI Gold = Ui<GoldUI>(HudObj, "GoldUI");
+		foreach (string Name in new[] { "TextUpdateObject", "MasterPanelObject" })
+		{
+			GameObject Panel = Child(Gold.gameObject, Name);
+			Panel.AddComponent<UIPanel>();
+			Child(Panel, "Label").AddComponent<UILabel>();
+			typeof(GoldUI).GetField(Name).SetValue(Gold, Panel);
+		}
 		SpellManager Spells = Ui<SpellManager>(UiRoot, "SpellManager");
 		Spells.SpellGlyph = Child(Spells.gameObject, "SpellGlyph", false).AddComponent<UISprite>();
 		Spells.SpellGlyph.gameObject.AddComponent<TweenScale>();
@@ -90,7 +139,10 @@ static partial class Scenes
 		}
 		foreach (GameObject Menu in new[] { Hud.MenuMap, Hud.MenuPause, Hud.MenuCredits, Hud.MenuInv, Hud.MenuSpells })
 		{
-			Button(Menu, "ButtonClose").AddComponent<PauseButton>();
+			// Gamepad: Action2 or Start closes the open menu.
+			GameObject Close = Button(Menu, "ButtonClose");
+			Close.AddComponent<PauseButton>().MenuObj = Menu;
+			Close.AddComponent<InputFocusStack>();
 		}
 		return Hud;
 	}
@@ -105,6 +157,9 @@ static partial class Scenes
 		Map.ToSnowObj = Button(MapObj, "ToSnowForest");
 		Map.ToDarkObj = Button(MapObj, "ToDarkForest");
 		Map.ToDarkDisableObj = Button(MapObj, "ToDarkForestLocked");
+		// Gamepad: left and right walk the row of level flags.
+		InControlFocusStack Focus = MapObj.AddComponent<InControlFocusStack>();
+		Focus.Group = MapObj.AddComponent<InControlKeysGroup>();
 		foreach (GameObject MapRoot in new[] { Map.SnowMapObj, Map.DarkMapObj })
 		{
 			for (int LevelID = 1; LevelID <= 10; LevelID++)
@@ -115,6 +170,15 @@ static partial class Scenes
 				Icon.LevelID = LevelID;
 				Icon.TeleportButton = Button(Icon.gameObject, "TeleportButton", false);
 				Icon.RequiredMsgBox = Child(Icon.gameObject, "RequiredMsgBox", false);
+				if (MapRoot == Map.DarkMapObj && LevelID == 10)
+				{
+					Icon.RequiredItem = Load<GameObject>("GameSettings").transform.Find("Items/Wand of Mortality").GetComponent<InventoryItem>();
+				}
+				InControlKeys Keys = Icon.gameObject.AddComponent<InControlKeys>();
+				if (MapRoot == Map.SnowMapObj)
+				{
+					Focus.Group.Items.Add(Keys);
+				}
 			}
 		}
 		Map.RuneObj = Ui<RuneUI>(MapObj, "Runes");
@@ -148,6 +212,20 @@ static partial class Scenes
 		Check.AddComponent<UICheckbox>().startsChecked = true;
 		ToBlank.Add(Check.AddComponent<CheckboxSpriteColor>());
 		return Options.gameObject;
+	}
+
+	// The journal page of the spell book: the cutscenes, each replayable once seen.
+	static GameObject Journal(GameObject SpellsObj)
+	{
+		GameObject JournalObj = Child(SpellsObj, "Journal");
+		for (MovieID ID = MovieID.CutScene01; ID <= MovieID.CutScene07; ID++)
+		{
+			CutSceneUI CutScene = Button(JournalObj, ID.ToString()).AddComponent<CutSceneUI>();
+			CutScene.CutSceneID = ID;
+			CutScene.LockObj = Child(CutScene.gameObject, "Lock");
+			CutScene.PreviewObj = Child(CutScene.gameObject, "Preview");
+		}
+		return JournalObj;
 	}
 
 	static GameObject Credits(GameObject HudObj)

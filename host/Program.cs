@@ -215,7 +215,7 @@ public static class Program
 		}
 	}
 
-	// What is on screen for a user: the clickable widgets, the text fields, and the touchable world objects at their screen points.
+	// What is on screen for a user: the clickable widgets, the text fields, the labels, and the touchable world objects at their screen points.
 	static void List()
 	{
 		Camera Cam = Camera.main;
@@ -234,7 +234,12 @@ public static class Program
 			}
 			else if (Clickable(Obj))
 			{
-				Lines.Add("  " + Path(Obj));
+				bool Focused = InControlFocusStack.Current && InControlFocusStack.Current.Selected && InControlFocusStack.Current.Selected.gameObject == Obj;
+				Lines.Add("  " + Path(Obj) + (Focused ? "  [focus]" : ""));
+			}
+			else if (Obj.GetComponent<UILabel>() && Obj.GetComponent<UILabel>().text.Length > 0)
+			{
+				Lines.Add("  " + Path(Obj) + "  [label: " + Obj.GetComponent<UILabel>().text.Replace("\n", " / ") + "]");
 			}
 		}
 		Lines.Sort(StringComparer.Ordinal);

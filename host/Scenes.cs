@@ -149,9 +149,19 @@ static partial class Scenes
 		Panel.TutorialCharacters = new List<GameObject>();
 		Init.TutorialPanelObject = Panel.gameObject;
 		TutorialFinger Finger = Ui<TutorialFinger>(UiRoot, "TutorialFinger");
+		Finger.FingerTip = Child(Finger.gameObject, "FingerTip");
+		Finger.FingerTip.AddComponent<RotationFixed>();
+		Finger.TutorialPopup = Child(UiRoot, "TutorialPopup");
+		Finger.PopPosA = Child(UiRoot, "PopPosA").transform;
+		Finger.PopPosB = Child(UiRoot, "PopPosB").transform;
+		Child(Finger.TutorialPopup, "Label").AddComponent<UILabel>();
+		Camera Cam = Child(UiRoot, "Camera").AddComponent<Camera>();
+		Cam.orthographic = true;
+		Finger.gameObject.AddComponent<FollowTarget>().Camera2D = Cam;
 		Finger.ModalDialog = Ui<UIDialog>(UiRoot, "ModalDialog", false);
 		Finger.ModalDialog.ConfirmButton = Button(Finger.ModalDialog.gameObject, "ConfirmButton");
 		Finger.ModalDialog.CancelButton = Button(Finger.ModalDialog.gameObject, "CancelButton");
+		Finger.ModalDialog.gameObject.AddComponent<InputFocusStack>();
 	}
 
 	static void MiniGameLoader()
@@ -180,6 +190,7 @@ static partial class Scenes
 		CamObj.AddComponent<TouchScript.Layers.CameraLayer>();
 		ToBlank.Add(CamObj.AddComponent<MiniGameTouchEvents>());
 		ToBlank.Add(CamObj.AddComponent<MiniGameCamera>());
+		CamObj.GetComponent<MiniGameCamera>().CameraTarget = Child(Mini.Caravan.gameObject, "CameraTarget").transform;
 		Ui<MiniGameHudUI>(UiCamera("UI Root"), "MiniGameHud");
 	}
 }

@@ -238,12 +238,15 @@ public class Game : MonoBehaviour
 	public bool CanTeleport { get { return InGame && StarsEarned > 0; } }
 
 	/// <summary>
-	/// One star for the collected star drop, one at half the enemies killed and one when all are.
+	/// One star for the collected star drop, one at half the enemies killed and one when all are;
+	/// on the Dark Wizard's level the wizard's remaining health decides.
 	/// </summary>
 	public int StarsEarned
 	{
 		get
 		{
+			if (DarkWizardLevel)
+				return DarkWizard ? DarkWizard.GetStarsEarned() : 3;
 			float KilledPct = GetEnemyKilledPct();
 			return (EarnedRuneStar ? 1 : 0) + (KilledPct >= 0.5f ? 1 : 0) + (KilledPct >= 1f ? 1 : 0);
 		}
@@ -296,6 +299,9 @@ public class Game : MonoBehaviour
 		}
 		Settings = GameSave.Instance.Settings;
 		LoadItems();
+		AudioController.SetCategoryVolume("Music", GameSave.Instance.MusicVolume);
+		AudioController.SetCategoryVolume("SFX", GameSave.Instance.SoundVolume);
+		AudioController.SetCategoryVolume("Dialog", GameSave.Instance.VoiceVolume);
 	}
 
 	#region Levels
@@ -495,6 +501,8 @@ public class Game : MonoBehaviour
 
 	void Update()
 	{
+		// A scene that never asks for Game (the mini game's loader) still starts over, unpaused.
+		CheckLevelLoaded();
 		RefreshBuffs();
 		if (SelectedTarget && SelectionObject)
 		{
@@ -679,6 +687,8 @@ public class Game : MonoBehaviour
 	{
 		int Added = GameSave.Instance.AddXp(DoubleXP ? Amount * 2 : Amount);
 		XpEarned += Added;
+		if (XPUI)
+			XPUI.UpdateXP(string.Format("+{0} XP", Added));
 		CheckLevelUp(false);
 		return Added;
 	}
@@ -754,6 +764,8 @@ public class Game : MonoBehaviour
 				GameSave.Instance.SetSeenEnemyInfo(SelectedEnemy.Type);
 				if (SpellMan)
 					SpellMan.ShowEnemyInfo(SelectedEnemy.Type);
+				if (Hud)
+					Hud.NotifyNewEnemy(SelectedEnemy.Type);
 			}
 		}
 
@@ -1115,11 +1127,14 @@ public class Game : MonoBehaviour
 		{
 			return;
 		}
+		bool IsNew = !Spells.ContainsKey(Sp.SpellID.ToString());
 		GameSave.Instance.UnlockSpell(Sp.SpellID - 1);
 		Spells[Sp.SpellID.ToString()] = Sp;
 		Sp.UnlockFinished = true;
 		if (OnSpellUnlocked != null)
 			OnSpellUnlocked(Sp, SkipAnim);
+		if (IsNew && Hud)
+			Hud.NotifyNewSpell(Sp);
 	}
 
 	public Spell GetSpellInSlot(int Slot)
@@ -1278,6 +1293,8 @@ public class Game : MonoBehaviour
 
 		Sp.SetCaster(PlayerObject);
 		Sp.CastSpell(PlayerObject, Target);
+		if (Target && WeaponManager)
+			WeaponManager.EquippedWeapon.Weapon.SendMessage("OnWeaponFire", Weapon.MakeWeaponFireEvent(PlayerObject, Target, null, Sp, Weapon.EventType.WeaponStart, string.Empty), SendMessageOptions.DontRequireReceiver);
 		if (OnSpellCast != null)
 			OnSpellCast(Sp);
 	}

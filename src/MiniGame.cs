@@ -78,6 +78,7 @@ public class MiniGame : MonoBehaviour
 	
 	void Awake()
 	{
+		s_Inst = this;
 		InitGame();
 	}
 	

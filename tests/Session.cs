@@ -27,6 +27,7 @@ public class Session : IDisposable
 		PlayerPrefs.Reload();
 		typeof(SaveSystemJson).GetField("Loaded", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
 		typeof(SaveSystemJson).GetField("Dict", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, new System.Collections.Generic.Dictionary<string, object>());
+		typeof(AudioController).GetField("CategoryVolumes", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, new System.Collections.Generic.Dictionary<string, float>());
 		Console.SetOut(Out);
 		Program.Start();
 	}

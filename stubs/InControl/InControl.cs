@@ -1,5 +1,6 @@
 // Stand-in for InControl (gamepad input plug-in): one local gamepad whose buttons and sticks the host sets
-// through InputManager.SetPressed / SetLeftStick / SetRightStick; InputManager.Update turns them into per-frame presses.
+// through InputManager.SetPressed / SetLeftStick / SetRightStick, or with the arrow keys; InputManager.Update turns them into per-frame presses.
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -106,8 +107,15 @@ namespace InControl
 		{
 		}
 
+		// The arrow keys work the d-pad, as the plug-in's keyboard profile maps them.
+		static readonly KeyCode[] Arrows = { KeyCode.UpArrow, KeyCode.DownArrow, KeyCode.LeftArrow, KeyCode.RightArrow };
+
 		public static void Update()
 		{
+			if (Device == null && Array.Exists(Arrows, Input.GetKey))
+			{
+				Device = new InputDevice();
+			}
 			if (Device == null)
 			{
 				return;
@@ -116,7 +124,7 @@ namespace InControl
 			bool Changed = false;
 			for (int Idx = 0; Idx < Pressed.Length; Idx++)
 			{
-				Changed |= Device.GetControl((InputControlType)Idx).Apply(Pressed[Idx]);
+				Changed |= Device.GetControl((InputControlType)Idx).Apply(Pressed[Idx] || (Idx < Arrows.Length && Input.GetKey(Arrows[Idx])));
 			}
 			Changed |= Device.LeftStick.Apply(LeftStick);
 			Changed |= Device.RightStick.Apply(RightStick);

@@ -10,7 +10,7 @@ namespace UnityEngine
 		public bool castShadows = true;
 		public bool receiveShadows = true;
 		public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
-		public Material material { get { return mats.Length > 0 ? mats[0] : null; } set { mats = new[] { value }; } }
+		public Material material { get { return mats.Length > 0 ? mats[0] : null; } set { mats = new[] { value ?? new Material((Shader)null) }; } }
 		public Material[] materials { get { return mats; } set { mats = value; } }
 		public Material[] sharedMaterials { get { return mats; } set { mats = value; } }
 		public Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }

@@ -23,6 +23,7 @@ namespace UnityEngine
 		public static int touchCount { get { return 0; } }
 		public static bool anyKeyDown { get { return down.Count > 0 || mouseDown; } }
 		public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
+		public static bool GetKey(KeyCode key) { return held.Contains(key); }
 		public static bool GetMouseButton(int button) { return button == 0 && mouseHeld; }
 		public static float GetAxis(string axisName) { float v; return axes.TryGetValue(axisName, out v) ? v : 0f; }
 
@@ -75,7 +76,7 @@ namespace UnityEngine
 	{
 		public static bool PlayFullScreenMovie(string path, Color bgColor, FullScreenMovieControlMode controlMode, FullScreenMovieScalingMode scalingMode)
 		{
-			Debug.Log("Handheld.PlayFullScreenMovie: " + path);
+			Debug.Log("Handheld.PlayFullScreenMovie: " + path + " (" + controlMode + ")");
 			return true;
 		}
 	}

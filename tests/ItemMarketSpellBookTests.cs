@@ -1,0 +1,137 @@
+using UnityEngine;
+using Xunit;
+
+public class ItemMarketSpellBookTests
+{
+	const string HealthPotion = "8e3c5a71-2f4b-4c1d-9e6a-7b2d0c9f1a53";
+	const string RobeOfVigor = "5b0f1c2e-8d5a-4d8e-9a57-3c1e6f0a2b41";
+	const string WandOfMortality = "3e9b1c7a-5d2f-4a8e-b6c1-7f0d2a9e4c58";
+	const string HealthRow = "1. MarketButton - Health Potion";
+
+	static string ToLevel1(Session S)
+	{
+		return S.Do("click ButtonPlay", "click SnowForest/Level01", "click TeleportButton", "wait 3", "click CancelButton", "wait 1");
+	}
+
+	static bool Active(string Path)
+	{
+		GameObject Obj = GameObject.Find(Path);
+		return Obj && Obj.activeInHierarchy;
+	}
+
+	[Fact]
+	public void PotionFromItemSlotHealsOnceThenOpensTheMarket()
+	{
+		using (Session S = new Session())
+		{
+			S.ToMainMenu();
+			S.Do("click ButtonStore", "click ItemSlot0", "click " + HealthRow, "click MenuInv/ButtonClose");
+			Assert.Equal(HealthPotion, GameSave.Instance.GetSlotItemID(0));
+			ToLevel1(S);
+			InventoryItem Potion = Game.Instance.GetInventoryItem(HealthPotion);
+			Game.Instance.Health = 40f;
+			S.Do("click ItemButton0");
+			Assert.Equal(90f, Game.Instance.Health);
+			Assert.Equal(0, GameSave.Instance.GetItemCount(Potion));
+			Assert.True(Potion.CooldownActive);
+
+			Game.Instance.Health = 40f;
+			S.Do("click ItemButton0");
+			Assert.Equal(40f, Game.Instance.Health);
+			Assert.True(Game.Instance.Hud.IsItemMenuOpen());
+		}
+	}
+
+	[Fact]
+	public void EquippedRobeRaisesHealthAndBoughtWandIsWieldedAndFires()
+	{
+		using (Session S = new Session())
+		{
+			S.ToMainMenu();
+			GameSave.Instance.AddCoins(800);
+			S.Do("click ButtonStore", "click Label - Tab1", "click EquipItem2/ButtonBuy", "click EquipItem2/ButtonEquip");
+			Assert.Equal(RobeOfVigor, GameSave.Instance.GetEquipSlot(InventoryItem.EquipmentType.Chest));
+			Assert.Equal(150f, Game.Instance.HealthMax);
+			S.Do("click EquipItem3/ButtonBuy", "click EquipItem3/ButtonEquip", "click MenuInv/ButtonClose");
+			Assert.Equal(0, GameSave.Instance.GetCoins());
+
+			ToLevel1(S);
+			Assert.Equal(WandOfMortality, Game.Instance.WeaponManager.EquippedWeapon.ItemUID);
+			Game.Instance.SelectedTarget = Object.FindObjectOfType<EnemyAI>().gameObject;
+			string Out = S.Do("stroke 300,300 400,300 500,300 600,300", "wait 0.5");
+			Assert.Contains("Not Immortal : Zombie", Out);
+		}
+	}
+
+	[Fact]
+	public void CoinPurchaseIsDeliveredAndSavedTooFewCoinsRefusedGemsGoToBilling()
+	{
+		using (Session S = new Session())
+		{
+			S.ToMainMenu();
+			GameSave.Instance.AddCoins(150);
+			S.Do("click ButtonStore", "click " + HealthRow + "/ButtonBuy");
+			Assert.Equal(50, GameSave.Instance.GetCoins());
+			Assert.Equal(1, GameSave.Instance.GetItemCount(HealthPotion));
+			Assert.Contains("[label: 2]", S.Do("list"));
+			string Refused = S.Do("click " + HealthRow + "/ButtonBuy", "list");
+			Assert.Contains("You need 50 more coins", Refused);
+			Assert.Equal(50, GameSave.Instance.GetCoins());
+			S.Do("click ModalDialog/ConfirmButton");
+			Assert.True(Active("Gems"));
+			Assert.Contains("GoogleIAB: purchase of wizards.iap.pileofgems not paid", S.Do("click pileofgems/ButtonBuy"));
+			Assert.Equal(0, GameSave.Instance.GetGems());
+			S.Do("click MenuInv/ButtonClose");
+
+			S.Restart();
+			Assert.Equal(2, GameSave.Instance.GetItemCount(HealthPotion));
+			Assert.Equal(50, GameSave.Instance.GetCoins());
+		}
+	}
+
+	[Fact]
+	public void InLevelTheShippingFeeInGemsComesBeforeAnyPurchase()
+	{
+		using (Session S = new Session())
+		{
+			S.ToMainMenu();
+			ToLevel1(S);
+			GameSave.Instance.AddCoins(100);
+			S.Do("click ButtonHudStore", "click " + HealthRow + "/ButtonBuy");
+			Assert.True(Game.Instance.Hud.ShippingObj.activeSelf);
+			S.Do("click Shipping/ButtonBuy");
+			Assert.True(Active("Gems"));
+			Assert.Equal(100, GameSave.Instance.GetCoins());
+
+			GameSave.Instance.AddGems(1);
+			S.Do("click Shipping/ButtonBuy", "click " + HealthRow + "/ButtonBuy", "click MenuInv/ButtonClose");
+			Assert.Equal(0, GameSave.Instance.GetGems());
+			Assert.Equal(0, GameSave.Instance.GetCoins());
+			Assert.Equal(2, GameSave.Instance.GetItemCount(HealthPotion));
+		}
+	}
+
+	[Fact]
+	public void SpellBookSlotsAnUnlockedSpellAndShowsItsCardButNotALockedOne()
+	{
+		using (Session S = new Session())
+		{
+			S.ToMainMenu();
+			Transform Catalogue = (Resources.Load("GameSettings") as GameObject).transform;
+			Game.Instance.UnlockSpell(Catalogue.Find("Spells/Ice Storm").GetComponent<Spell>(), true);
+			S.Do("click ButtonSpellBook");
+			Assert.False(Active("MenuSpells/Book/Tornado"));
+			Assert.False(Game.Instance.TryPlaceSpellInSlot(Catalogue.Find("Spells/Tornado").GetComponent<Spell>()));
+			S.Do("click Book/Ice Storm");
+			Assert.Equal(2, GameSave.Instance.GetSlotSpellID(1));
+
+			string Card = S.Do("click SpellSlot2", "click Cards/Magic Missile", "list");
+			Assert.Contains("DescDialog/DialogTitle  [label: Magic Missile]", Card);
+			Assert.Null(SpellSlotUI.ActiveSlot);
+
+			S.Do("click MenuSpells/ButtonClose");
+			S.Restart();
+			Assert.Equal(2, GameSave.Instance.GetSlotSpellID(1));
+		}
+	}
+}

@@ -1,0 +1,125 @@
+using System.Globalization;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class LevelTests
+{
+	static string ToLevelOne(Session S)
+	{
+		S.ToMainMenu();
+		return S.Do("click ButtonPlay", "click SnowForest/Level01", "click TeleportButton", "wait 3", "click CancelButton", "wait 3");
+	}
+
+	// Taps the first live enemy and strokes Magic Missile at it, closing info cards, until the game-over screen shows.
+	static void ClearLevel(Session S)
+	{
+		for (int Idx = 0; Idx < 90 && !Game.Instance.GameOverUI.activeSelf; Idx++)
+		{
+			EnemyAI Enemy = Object.FindObjectsOfType<EnemyAI>().FirstOrDefault(E => E.Health > 0);
+			if (Enemy)
+			{
+				Vector3 Pos = Camera.main.WorldToScreenPoint(Enemy.transform.position + Vector3.up);
+				S.Do(string.Format(CultureInfo.InvariantCulture, "tap {0:0},{1:0}", Pos.x, Pos.y), "stroke 300,300 400,300 500,300 600,300");
+			}
+			foreach (InfoCardUI Card in Object.FindObjectsOfType<InfoCardUI>())
+			{
+				S.Do("click " + Card.name + "/ButtonClose");
+			}
+			S.Do("wait 1");
+		}
+	}
+
+	[Fact]
+	public void MapTeleportsToTheLevelAndDarkForestTenNeedsItsItem()
+	{
+		using (Session S = new Session())
+		{
+			ToLevelOne(S);
+			Assert.Equal("w_sm_level01", Application.loadedLevelName);
+			Assert.True(Game.Instance.InGame);
+			Assert.Equal(7, Game.Instance.EnemiesTotal);
+
+			S.Do("click ButtonHudPause", "click MenuPause/ButtonClose", "click ButtonHudPause", "click ButtonClose");
+			Assert.Equal("w_sm_level01", Application.loadedLevelName);
+
+			S.Do("click ButtonHudPause", "click ButtonQuit");
+			foreach (string Map in new[] { "SnowForest", "DarkForest" })
+				for (int Idx = 0; Idx < 10; Idx++)
+					GameSave.Instance.SetNumStars(Map, Idx, 1);
+			for (int Rune = 0; Rune < 7; Rune++)
+				GameSave.Instance.UnlockRune("SnowForest", Rune);
+			GameSave.Instance.SaveGame();
+			S.Restart();
+			S.ToMainMenu();
+			S.Do("click ButtonPlay", "click ToDarkForest", "click DarkForest/Level10", "click Level10/TeleportButton", "wait 3");
+			Assert.Equal("MainMenu", Application.loadedLevelName);
+			Assert.True(GameObject.Find("RequiredMsgBox"));
+			InventoryItem Wand = Game.Instance.GetInventoryItem(Object.FindObjectsOfType<MapIconUI>().First(I => I.LevelID == 10).RequiredItem.UID);
+			GameSave.Instance.AddItem(Wand, 1, "test");
+			S.Do("click Level10/TeleportButton", "wait 3");
+			Assert.Equal("w_df_level10", Application.loadedLevelName);
+		}
+	}
+
+	[Fact]
+	public void ClearingLevelOneWinsWithStarsXpAndCoinsSaved()
+	{
+		using (Session S = new Session())
+		{
+			ToLevelOne(S);
+			int Coins = GameSave.Instance.GetCoins();
+			ClearLevel(S);
+			string Out = S.Do("wait 10");
+			Assert.Equal(7, Game.Instance.EnemiesKilled);
+			Assert.Equal(3, GameSave.Instance.GetNumStars("SnowForest", 0));
+			Assert.Equal(0, GameSave.Instance.GetNumStars("SnowForest", 1));
+			GameSettings Set = Game.Instance.Settings;
+			Assert.Equal(Coins + Set.StarCoins01 + Set.StarCoins02 + Set.StarCoins03 + Game.Instance.CoinsCollected, GameSave.Instance.GetCoins());
+			Assert.True(Game.Instance.XpEarned > 0);
+			Assert.True(Game.Instance.Hud.GameOverObj.transform.Find("MapButton").gameObject.activeSelf);
+			S.Do("click MapButton", "wait 2");
+			Assert.Equal("MainMenu", Application.loadedLevelName);
+			S.Restart();
+			S.Do("wait 1");
+			Assert.Equal(3, GameSave.Instance.GetNumStars("SnowForest", 0));
+		}
+	}
+
+	[Fact]
+	public void HudPausesAndFastForwardsAndDeathResurrectsForGemsOrEndsTheGame()
+	{
+		using (Session S = new Session())
+		{
+			ToLevelOne(S);
+			S.Do("click ButtonHudPause");
+			Assert.True(Game.Instance.Paused);
+			Assert.Equal(0f, Time.timeScale);
+			S.Do("click MenuPause/ButtonClose");
+			Assert.False(Game.Instance.Paused);
+			Assert.Equal(1f, Time.timeScale);
+			S.Do("click FastForwardButton", "click FastForwardButton");
+			Assert.Equal(4f, Time.timeScale);
+			S.Do("click FastForwardButton", "click FastForwardButton");
+			Assert.Equal(1f, Time.timeScale);
+
+			S.Do("wait 60");
+			Assert.Equal(0f, Game.Instance.Health);
+			Assert.True(Game.Instance.ResurrectObj.activeSelf);
+			Assert.Equal(0f, Time.timeScale);
+			S.Do("click ButtonBuyGems");
+			Assert.Equal(0f, Game.Instance.Health);
+			Assert.True(Game.Instance.ResurrectObj.transform.Find("IAPPanel").gameObject.activeSelf);
+			GameSave.Instance.AddGems(1);
+			S.Do("click ButtonBuyGems");
+			Assert.Equal(Game.Instance.HealthMax * Game.Instance.Settings.ResurrectHealthPct, Game.Instance.Health);
+			Assert.Equal(0, GameSave.Instance.GetGems());
+			Assert.False(Game.Instance.Paused);
+
+			S.Do("wait 60", "click Resurrect/ButtonClose", "wait 5");
+			Assert.True(Game.Instance.GameOverUI.activeSelf);
+			Assert.Equal("FAILURE!", Game.Instance.GameOverUI.GetComponent<GameOverUI>().ResultLabel.text);
+			Assert.Equal(-1, GameSave.Instance.GetNumStars("SnowForest", 1));
+		}
+	}
+}

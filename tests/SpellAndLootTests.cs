@@ -1,0 +1,198 @@
+using System.Globalization;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class SpellAndLootTests
+{
+	const string MagicMissile = "stroke 300,300 400,300 500,300 600,300";
+
+	// Level 1 with the tutorial declined and the first zombie's info card seen and closed.
+	static void ToLevel(Session S)
+	{
+		S.ToMainMenu();
+		S.Do("click ButtonPlay", "click SnowForest/Level01", "click TeleportButton", "wait 3", "click CancelButton", "wait 5");
+		S.Do(Tap(Zombie()), "wait 1", "click ZombieCard/ButtonClose");
+	}
+
+	static EnemyAI Zombie()
+	{
+		return Object.FindObjectsOfType<EnemyAI>().First(E => E.Health > 0);
+	}
+
+	static string Tap(EnemyAI Enemy)
+	{
+		Vector3 Pos = Camera.main.WorldToScreenPoint(Enemy.GetComponent<Collider>().bounds.center);
+		return string.Format(CultureInfo.InvariantCulture, "tap {0:0},{1:0}", Pos.x, Pos.y);
+	}
+
+	static Spell UnlockInSlot(int SpellID)
+	{
+		Game.Instance.UnlockSpell(Game.Instance.Settings.GetComponentsInChildren<Spell>(true).First(Sp => Sp.SpellID == SpellID), true);
+		Game.Instance.SetSpellSlot(0, Game.Instance.GetSpell(SpellID));
+		return Game.Instance.GetSpell(SpellID);
+	}
+
+	[Fact]
+	public void StrokeCastsMagicMissileOnTheSelectedZombie()
+	{
+		using (Session S = new Session())
+		{
+			ToLevel(S);
+			Spell Missile = Game.Instance.GetSpell(1);
+			EnemyAI Enemy = Zombie();
+			float Mana = Game.Instance.ManaCur;
+			Assert.Contains("Matched Spell Magic Missile", S.Do(Tap(Enemy), MagicMissile));
+			Assert.Equal(1, Missile.StatCast);
+			Assert.InRange(Game.Instance.ManaCur, Mana - 10, Mana - 9);
+			Assert.True(Missile.CooldownPct > 0);
+
+			// Still cooling down: recognised, not cast.
+			S.Do(MagicMissile);
+			Assert.Equal(1, Missile.StatCast);
+			Assert.Equal(1, Missile.StatCD);
+			S.Do("wait 1");
+			Assert.Equal(10, Enemy.Health);
+		}
+	}
+
+	[Fact]
+	public void UnknownStrokeTooLittleManaAndGlobalCooldownCastNothing()
+	{
+		using (Session S = new Session())
+		{
+			ToLevel(S);
+			Spell Missile = Game.Instance.GetSpell(1);
+			EnemyAI Enemy = Zombie();
+			string Out = S.Do(Tap(Enemy), "stroke 300,300 400,300 400,400 300,400");
+			Assert.Contains("InputGesture:  064", Out);
+			Assert.DoesNotContain("Matched", Out);
+
+			Game.Instance.ManaCur = 5;
+			S.Do(MagicMissile);
+			Assert.Equal(1, Missile.StatOOM);
+			Assert.Equal(0, Missile.StatCast);
+
+			Game.Instance.ManaCur = 100;
+			Game.Instance.ApplyCooldownDebuf(2);
+			S.Do("click ButtonSpellSlot01");
+			Assert.Equal(1, Missile.StatCD);
+			Assert.Equal(1f, Game.Instance.Hud.ButtonSpellSlot01.GetComponent<SpellButton>().Cooldown.fillAmount, 1);
+			S.Do("wait 2", "click ButtonSpellSlot01", "wait 1");
+			Assert.Equal(1, Missile.StatCast);
+			Assert.Equal(10, Enemy.Health);
+		}
+	}
+
+	[Fact]
+	public void EachSpellOfTheDataIsDrawnAndDoesItsWork()
+	{
+		using (Session S = new Session())
+		{
+			ToLevel(S);
+			Assert.NotNull(UnlockInSlot(Game.SpellType.Holy).GetComponent<SpellShieldBreaker>());
+			Assert.NotNull(UnlockInSlot(Game.SpellType.NightShield).GetComponent<SpellNightShield>());
+			string[] Strokes = {
+				"2", "stroke 300,300 400,300 400,400 500,400",
+				"3", "stroke 300,300 300,400 300,500 300,600",
+				"4", "stroke 300,300 400,300 400,200 300,200 300,300",
+				"6", "stroke 300,300 300,400 400,400 400,500",
+				"7", "stroke 300,300 400,300 400,400 300,400 300,300",
+				"9", "stroke 300,300 400,200 500,300 600,200",
+			};
+			for (int Idx = 0; Idx < Strokes.Length; Idx += 2)
+			{
+				Spell Sp = UnlockInSlot(int.Parse(Strokes[Idx]));
+				foreach (Pickup Drop in Object.FindObjectsOfType<Pickup>())
+					Object.Destroy(Drop.gameObject);
+				S.Do("wait 0.1");
+				EnemyAI Enemy = Object.FindObjectsOfType<EnemyAI>().OrderBy(E => -E.Health).First();
+				int Before = Enemy.Health;
+				Game.Instance.ManaCur = 100;
+				Assert.Contains("Matched Spell " + Sp.SpellName, S.Do(Tap(Enemy), Strokes[Idx + 1]));
+				// Area spells and the fire wall wait for the ring: a tap places it, a drag draws the wall.
+				Vector3 Pos = Camera.main.WorldToScreenPoint(Enemy.transform.position);
+				S.Do(Sp.IsFireWall ? string.Format(CultureInfo.InvariantCulture, "stroke {0:0},{1:0} {2:0},{1:0} {3:0},{1:0} {4:0},{1:0} {5:0},{1:0}", Pos.x - 30, Pos.y, Pos.x - 15, Pos.x, Pos.x + 15, Pos.x + 30) : Tap(Enemy), "wait 4");
+				Assert.True(Sp.StatCast == 1, Sp.SpellName + " not cast");
+				Assert.True(Enemy.Health < Before, Sp.SpellName + " did no damage");
+			}
+
+			UnlockInSlot(Game.SpellType.NightShield);
+			Assert.Contains("Matched Spell Night Shield", S.Do("stroke 300,300 300,200 400,200 400,100", "wait 1"));
+			Assert.Equal(50, Game.Instance.Shield);
+		}
+	}
+
+	[Fact]
+	public void KillsDropLootThatIsPickedUpAndCountedWithStreaksAndLevelUp()
+	{
+		using (Session S = new Session())
+		{
+			ToLevel(S);
+			int Coins = GameSave.Instance.GetCoins(), Gems = GameSave.Instance.GetGems(), GemsPicked = 0, ItemsPicked = 0;
+			InventoryItem Potion = Game.Instance.Settings.HealthItems[0];
+			int Potions = GameSave.Instance.GetItemCount(Potion);
+			Game.Instance.OnGemPickup += Amount => GemsPicked += Amount;
+			Game.Instance.OnItemPickup += Item => ItemsPicked += Item.UID == Potion.UID ? 1 : 0;
+
+			while (Game.Instance.EnemiesKilled < 5)
+			{
+				EnemyAI Enemy = Object.FindObjectsOfType<EnemyAI>().FirstOrDefault(E => E.Health > 0);
+				if (Enemy)
+					Game.Instance.KillTarget(Enemy.gameObject, Game.Instance);
+				S.Do("wait 0.5");
+			}
+			Assert.Equal("New KillStreak: 5 Kills!", GameObject.Find("KillstreakUI").GetComponentInChildren<UILabel>().text);
+			Assert.Equal(5 * 5 + 20, GameSave.Instance.GetXp());
+			Assert.Equal("+20 XP", GameObject.Find("XPUI").GetComponentInChildren<UILabel>().text);
+			S.Do("wait 7");
+			Assert.Empty(Object.FindObjectsOfType<Pickup>());
+			Assert.True(Game.Instance.CoinDrops >= 10);
+			Assert.Equal(Game.Instance.CoinDrops, Game.Instance.CoinsCollected);
+			Assert.Equal(Coins + Game.Instance.CoinsCollected, GameSave.Instance.GetCoins());
+			Assert.Equal(Gems + GemsPicked, GameSave.Instance.GetGems());
+			Assert.Equal(Potions + ItemsPicked, GameSave.Instance.GetItemCount(Potion));
+
+			Assert.Equal(1, GameSave.Instance.GetLevel());
+			Game.Instance.KillTarget(Zombie().gameObject, Game.Instance);
+			Assert.Equal(2, GameSave.Instance.GetLevel());
+			Assert.Equal(120, Game.Instance.Health);
+		}
+	}
+
+	[Fact]
+	public void BuffLastsItsTimeAndPickupsFollowTheirRules()
+	{
+		using (Session S = new Session())
+		{
+			ToLevel(S);
+			InventoryItem Elixir = Game.Instance.GetInventoryItem(Game.Instance.Settings.GetComponentsInChildren<InventoryItem>(true).First(I => I.ItemName == "Elixir of Power").UID);
+			Game.Instance.UnlockItem(Elixir);
+			Game.Instance.UseItem(Elixir);
+			S.Do("wait 0.1");
+			Assert.Equal(1f, Game.Instance.GetStatValue(BuffStat.DamageSpellPct));
+			Assert.Contains(Object.FindObjectsOfType<BuffUI>(), Buff => Buff.InvItem == Elixir);
+			EnemyAI Enemy = Zombie();
+			S.Do(Tap(Enemy), MagicMissile, "wait 1");
+			Assert.True(Enemy.Health <= 0);
+			S.Do("wait 10");
+			Assert.Equal(0f, Game.Instance.GetStatValue(BuffStat.DamageSpellPct));
+
+			// An item at its limit stays on the ground; health and double damage potions act on pickup.
+			Pickup Robe = new GameObject("Robe").AddComponent<Pickup>();
+			Robe.ItemPrefab = Game.Instance.Settings.DefaultRobe;
+			Assert.False(Game.Instance.PickupItem(Robe));
+			Pickup Heal = new GameObject("Heal").AddComponent<Pickup>();
+			Heal.PickupType = "Health";
+			Heal.PickupValue = 30;
+			Game.Instance.Health = 50;
+			Assert.True(Game.Instance.PickupItem(Heal));
+			Assert.Equal(80, Game.Instance.Health);
+			Heal.PickupType = "PotionXX";
+			Game.Instance.PickupItem(Heal);
+			Assert.Equal(30, Game.Instance.DoubleDamageDuration);
+			Game.Instance.Health = 0;
+			Assert.False(Game.Instance.PickupItem(Heal));
+		}
+	}
+}
