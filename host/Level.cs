@@ -52,7 +52,11 @@ static partial class Scenes
 
 		InitGame Init = Ui<InitGame>(Root("InitGame"), "Init");
 		Init.DropManaPrefab = Load<GameObject>("Pickups/Mana");
-		Init.StarDropPrefab = Load<GameObject>("Pickups/Star");
+		// Where the save maps a rune piece to the level, that piece (RuneID = the save's index + 1) is the star drop.
+		int RuneIdx = GameSave.Instance.GetRuneID(MapName, LevelIdx);
+		Init.StarDropPrefab = Load<GameObject>(RuneIdx == -1 ? "Pickups/Star" : "Pickups/Rune");
+		Load<Rune>("Pickups/Rune").RuneID = RuneIdx + 1;
+		Ui<DamageText>(Root("DamageText"), "DamageText");
 
 		// Kills in a row pay out; the labels that tell of it, and of XP earned.
 		KillstreakManager Streaks = Ui<KillstreakManager>(Root("Killstreaks"), "KillstreakManager");
@@ -84,7 +88,9 @@ static partial class Scenes
 			Path.AddSplineNode().transform.position = Point;
 		}
 		GameObject Zombie = Load<GameObject>("Enemies/Zombie");
-		SpawnGroup Wave1 = Wave(Spawns, "Wave01", Path, Zombie, 3 + LevelIdx, true);
+		// The Dark Wizard's level sends only the groups of his castle's places.
+		bool WizardLevel = MapName == "DarkForest" && LevelIdx == 9;
+		SpawnGroup Wave1 = Wave(Spawns, "Wave01", Path, Zombie, 3 + LevelIdx, !WizardLevel);
 		SpawnGroup Wave2 = Wave(Spawns, "Wave02", Path, Zombie, 4 + LevelIdx, false);
 		SpawnGroup.Trigger Next = new SpawnGroup.Trigger();
 		Next.Type = SpawnGroup.TriggerType.OnPercentDead;
@@ -92,13 +98,26 @@ static partial class Scenes
 		Next.EnableGroup = Wave2;
 		Wave1.TriggerList.Add(Next);
 		LootInLevel.DropOnSpawnGroup = new List<SpawnGroup>() { Wave1, Wave2 };
+		CastleAndAllies(CastleComp, Hud, UiRoot, Path);
+		Hazards(MapName);
 
+		if (WizardLevel)
+		{
+			DarkWizardLevel(Hud, Path, Zombie);
+		}
 		if (MapName == "SnowForest" && LevelIdx < 2)
 		{
 			Tutorial Tut = Ui<Tutorial>(Root("Tutorial"), "Tutorial");
 			if (LevelIdx == 0)
 			{
 				TutorialRegion(Tut.gameObject, "Trigger01", new Vector3(0, 0, 40), Wave1.gameObject, "OnTutorial01");
+				// The group saves the tutorial as done under its name once the level's last wave is killed, and
+				// turns it (and the Tutorial beside it) off on later loads.
+				Tut.gameObject.name = "TutorialSnowForest01";
+				TutorialGroup TutGroup = Tut.gameObject.AddComponent<TutorialGroup>();
+				TutGroup.FailSafeCondition = TutorialGroup.FailsafeConditions.OnDeath;
+				TutGroup.FailSafeCompletor = Wave2.gameObject;
+				TutGroup.UICleanupObjects = new List<GameObject>();
 			}
 		}
 		Ui<InControlUpdateMan>(Root("InControl"), "UpdateMan");

@@ -226,7 +226,7 @@ public static class Program
 			{
 				Lines.Add("  " + Path(Obj) + "  [text: " + Obj.GetComponent<UIInput>().text + "]");
 			}
-			else if (Has(Obj, "OnInputTouched") && Cam)
+			else if ((Has(Obj, "OnInputTouched") || Obj.GetComponent<MiniGamePathSelect>()) && Cam)
 			{
 				Collider Col = Obj.GetComponent<Collider>();
 				Vector3 Screen = Cam.WorldToScreenPoint(Col ? Col.bounds.center : Obj.transform.position);

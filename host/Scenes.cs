@@ -168,29 +168,4 @@ static partial class Scenes
 	{
 		Ui<MiniGameLoader>(UiCamera("UI Root"), "MiniGameLoader").TweenList = new TweenAlpha[0];
 	}
-
-	// The mini game: the caravan on its path, the camera that takes taps, and the mini game's HUD.
-	static void MiniGameMaster()
-	{
-		GameObject Master = Root("MiniGame");
-		Spline Path = Child(Master, "CaravanPath").AddComponent<Spline>();
-		foreach (Vector3 Point in new[] { new Vector3(0, 0, 0), new Vector3(0, 0, 100), new Vector3(40, 0, 200) })
-		{
-			Path.AddSplineNode().transform.position = Point;
-		}
-		MiniGame Mini = Ui<MiniGame>(Master, "MiniGame");
-		Mini.Caravan = Ui<MiniGameCaravan>(Master, "Caravan");
-		Mini.Caravan.Spline = Path;
-		Mini.CheckPointPath = Path;
-		GameObject CamObj = Child(Master, "Main Camera");
-		CamObj.tag = "MainCamera";
-		CamObj.transform.position = new Vector3(0, 20, -20);
-		CamObj.transform.rotation = Quaternion.LookRotation(new Vector3(0, -20, 20));
-		CamObj.AddComponent<Camera>();
-		CamObj.AddComponent<TouchScript.Layers.CameraLayer>();
-		ToBlank.Add(CamObj.AddComponent<MiniGameTouchEvents>());
-		ToBlank.Add(CamObj.AddComponent<MiniGameCamera>());
-		CamObj.GetComponent<MiniGameCamera>().CameraTarget = Child(Mini.Caravan.gameObject, "CameraTarget").transform;
-		Ui<MiniGameHudUI>(UiCamera("UI Root"), "MiniGameHud");
-	}
 }

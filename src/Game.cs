@@ -371,6 +371,7 @@ public class Game : MonoBehaviour
 		PendingBombItem = null;
 		TutorialSetStarDropPct(UnityEngine.Random.Range(Settings.RuneDropKillPctMin, Settings.RuneDropKillPctMax));
 		RandomizeArtifactDrop(true);
+		ResetCastleAllies();
 
 		RefreshBuffs();
 		Health = HealthMax;
@@ -529,6 +530,7 @@ public class Game : MonoBehaviour
 			WeaponEquipped = true;
 			WeaponManager.EquipInventoryWeapon(GetEquipSlot(InventoryItem.EquipmentType.MainHand));
 		}
+		UpdateCastleAllies(DeltaTime);
 	}
 
 	#region Stats and buffs
@@ -589,6 +591,143 @@ public class Game : MonoBehaviour
 	}
 	#endregion
 
+	#region Castle and allies
+	float CannonTimer;
+	float GabuscusTimer;
+	float RepairLeft;
+	float RepairMult = 1f;
+	GameObject RepairButton;
+	RepairDialog RepairDlg;
+
+	void ResetCastleAllies()
+	{
+		CannonTimer = GabuscusTimer = RepairLeft = 0f;
+		RepairMult = 1f;
+		ActiveCannon = null;
+	}
+
+	bool OwnsItem(InventoryItem Item)
+	{
+		InventoryItem Own = Item ? GetInventoryItem(Item.UID) : null;
+		return Own && Own.ItemCount > 0;
+	}
+
+	EnemyAI FindAllyTarget()
+	{
+		List<EnemyAI> Targets = EnemyAI.AllEnemies.FindAll(E => E && E.Health > 0 && E.CanTakeDamage);
+		return Targets.Count > 0 ? Targets[UnityEngine.Random.Range(0, Targets.Count)] : null;
+	}
+
+	/// <summary>
+	/// The castle items at work: a cannon shoots every CastleCannonDelay, Gabeuscus throws a rock every
+	/// GabuscusThrowDelay (SpawnRock and ThrowRock are his throw animation's events), and a repair started from the castle's health bar heals RepairAmount over RepairDuration.
+	/// </summary>
+	void UpdateCastleAllies(float DeltaTime)
+	{
+		CannonTimer += DeltaTime;
+		if (CannonTimer >= Settings.CastleCannonDelay && !ActiveCannon && Cannons.Count > 0 && OwnsItem(Settings.CastleCannonItem))
+		{
+			EnemyAI Target = FindAllyTarget();
+			if (Target)
+			{
+				CannonTimer = 0f;
+				Cannon Shooter = Cannons[UnityEngine.Random.Range(0, Cannons.Count)];
+				Shooter.gameObject.SetActive(true);
+				Shooter.ShootAt(Target);
+			}
+		}
+
+		GabuscusTimer += DeltaTime;
+		Gabeuscus Gabe = GabuscusObject ? GabuscusObject.GetComponentInChildren<Gabeuscus>() : null;
+		if (GabuscusTimer >= Settings.GabuscusThrowDelay && Gabe && OwnsItem(Settings.GabuscusThrowItem))
+		{
+			EnemyAI Target = FindAllyTarget();
+			if (Target)
+			{
+				GabuscusTimer = 0f;
+				Gabe.Target = Target.gameObject;
+				Gabe.SendMessage("SpawnRock");
+				Gabe.SendMessage("ThrowRock");
+			}
+		}
+
+		if (CastleHealthBarObj && RepairButton != CastleHealthBarObj)
+		{
+			RepairButton = CastleHealthBarObj;
+			UIEventListener.Get(RepairButton).onClick += OnCastleHealthBarClick;
+		}
+		if (Hud && Hud.RepairDlg && RepairDlg != Hud.RepairDlg)
+		{
+			RepairDlg = Hud.RepairDlg;
+			RepairDlg.OnClosed += () => CloseRepairDialog(1f);
+			RepairDlg.OnExpedited += () => CloseRepairDialog(Settings.RepairExpediteMult);
+		}
+		if (RepairLeft > 0f && Health > 0f)
+		{
+			float Amount = Mathf.Min(RepairLeft, Settings.RepairAmount / Settings.RepairDuration * RepairMult * DeltaTime);
+			RepairLeft -= Amount;
+			Health = Mathf.Min(HealthMax, Health + Amount);
+		}
+	}
+
+	/// <summary>
+	/// A tap on the castle's health bar starts a repair; during one it opens the dialog that pays to speed it up.
+	/// </summary>
+	void OnCastleHealthBarClick(GameObject Obj)
+	{
+		if (!InGame || Paused || Health <= 0f)
+		{
+			return;
+		}
+		if (RepairLeft <= 0f)
+		{
+			RepairLeft = Settings.RepairAmount;
+			RepairMult = 1f;
+		}
+		else if (RepairDlg && !RepairDlg.gameObject.activeSelf)
+		{
+			RepairDlg.gameObject.SetActive(true);
+			SetPaused(true, RepairDlg.gameObject);
+		}
+	}
+
+	void CloseRepairDialog(float Mult)
+	{
+		RepairMult = Mathf.Max(RepairMult, Mult);
+		RepairDlg.gameObject.SetActive(false);
+		SetPaused(false, RepairDlg.gameObject);
+	}
+
+	/// <summary>
+	/// The castle's defenses that stand (their models shown) scale the damage it takes.
+	/// </summary>
+	float GetCastleDefenseMult()
+	{
+		float Mult = 1f;
+		if (CastleObject)
+		{
+			foreach (CastleDefense Defense in CastleObject.GetComponentsInChildren<CastleDefense>())
+			{
+				Mult *= Defense.DamageMultiplier;
+			}
+		}
+		return Mult;
+	}
+
+	/// <summary>
+	/// An enemy that hits the castle takes the thorns' damage, the upgraded thorns' when owned.
+	/// </summary>
+	void CastleThorns(DamageInfo Info)
+	{
+		EnemyAI Enemy = Info.Instigator as EnemyAI;
+		int Damage = OwnsItem(Settings.CastleThornItemL2) ? Settings.CastleThornDamageL2 : OwnsItem(Settings.CastleThornItemL1) ? Settings.CastleThornDamageL1 : 0;
+		if (Enemy && Damage > 0 && Enemy.Health > 0)
+		{
+			Enemy.TakeDamage(MakeDamageInfo(Damage, CastleObject, DeathType.Fall));
+		}
+	}
+	#endregion
+
 	#region Health and mana
 	public void PlayerTakeDamage(DamageInfo Info, bool IgnoreShield)
 	{
@@ -597,7 +736,8 @@ public class Game : MonoBehaviour
 			return;
 		}
 
-		float Damage = Info.Damage;
+		float Damage = Info.Damage * GetCastleDefenseMult();
+		CastleThorns(Info);
 		if (!IgnoreShield)
 		{
 			if (Info.Instigator is Spell)
@@ -1492,7 +1632,14 @@ public class Game : MonoBehaviour
 			ConsumeItem(PendingBombItem);
 			PendingBombItem = null;
 		}
-		Transform From = Loc.LaunchCannon ? Loc.LaunchCannon.transform : (CastleObject ? CastleObject.transform : Loc.transform);
+		// A cannon that is still firing hides itself when done, so the gryphon then leaves from the castle.
+		if (Loc.LaunchCannon && Loc.LaunchCannon != ActiveCannon)
+		{
+			Loc.LaunchCannon.gameObject.SetActive(true);
+			Loc.LaunchCannon.Launch(Gryphon, Loc);
+			return;
+		}
+		Transform From = CastleObject ? CastleObject.transform : Loc.transform;
 		Vector3 ToLoc = Loc.transform.position - From.position;
 		ToLoc.y = 0f;
 		Gryphon.Target = Loc.gameObject;

@@ -101,10 +101,7 @@ public class MiniGameAmbush : MonoBehaviour
 			{
 				GameObject.Destroy(EnemyAI.AllEnemies[0].gameObject);
 			}
-			else
-			{
-				EnemyAI.AllEnemies.RemoveAt(0);
-			}
+			EnemyAI.AllEnemies.RemoveAt(0);
 		}
 
 		// Reset enabled state

@@ -55,30 +55,149 @@ public class TutorialAndMiniGameTests
 		}
 	}
 
+	// Kills the waves nearest first; taps the pickup a tutorial step points at.
+	static void PlayToLevelEnd(Session S)
+	{
+		for (int Idx = 0; Idx < 200 && !GameObject.Find("MiniGameButton"); Idx++)
+		{
+			string Text = Popup();
+			Pickup Drop = Text.Contains("mana orb") ? Pickup.FindType("Mana") : Text.Contains("star") ? Pickup.FindType("Star") : null;
+			EnemyAI Near = null;
+			foreach (EnemyAI Enemy in Object.FindObjectsOfType<EnemyAI>())
+				if (Enemy.Health > 0 && (!Near || Enemy.transform.position.z < Near.transform.position.z))
+					Near = Enemy;
+			if (Drop)
+				S.Do(Tap(Drop.gameObject));
+			else if (Near)
+				S.Do(Tap(Near.gameObject), "click ZombieCard/ButtonClose", "stroke 300,300 400,300 500,300 600,300");
+			S.Do("wait 1");
+		}
+	}
+
 	[Fact]
-	public void MiniGameLoadsFromLevelEndAndCaravanMovesAlongItsSpline()
+	public void TutorialPlayedToLevelEndIsSavedAndNotAskedAgain()
 	{
 		using (Session S = new Session())
 		{
 			ToLevel01(S);
+			S.Do("click ConfirmButton", "wait 8");
+			PlayToLevelEnd(S);
+			Assert.True(GameSave.Instance.GetTutorialComplete("TutorialSnowForest01"));
+			S.Restart();
+			ToLevel01(S);
+			Assert.False(GameObject.Find("ModalDialog") || Game.Instance.Paused);
+			Assert.False(GameObject.Find("TutorialSnowForest01"));
+		}
+	}
+
+	// Declining is kept per level and written at the next save; it is not a completion.
+	[Fact]
+	public void DecliningSkipsTheTutorialOnceSavedAndIsNotACompletion()
+	{
+		using (Session S = new Session())
+		{
+			ToLevel01(S);
+			S.Do("click CancelButton");
+			Assert.False(Game.Instance.Paused);
+			Assert.True(GameSave.Instance.GetSkipTutorial("w_sm_level01") && !GameSave.Instance.GetSkipTutorial("w_sm_level02"));
+			S.Restart();
+			ToLevel01(S);
+			Assert.True(GameObject.Find("ModalDialog"));
 			S.Do("click CancelButton", "wait 5");
-			for (int Idx = 0; Idx < 200 && !GameObject.Find("MiniGameButton"); Idx++)
-			{
-				EnemyAI Near = null;
-				foreach (EnemyAI Enemy in Object.FindObjectsOfType<EnemyAI>())
-					if (Enemy.Health > 0 && (!Near || Enemy.transform.position.z < Near.transform.position.z))
-						Near = Enemy;
-				if (Near)
-					S.Do(Tap(Near.gameObject), "click ZombieCard/ButtonClose", "stroke 300,300 400,300 500,300 600,300");
-				S.Do("wait 1");
-			}
-			S.Do("click MiniGameButton", "wait 3");
+			PlayToLevelEnd(S);
+			Assert.False(GameSave.Instance.GetTutorialComplete("TutorialSnowForest01"));
+			S.Restart();
+			ToLevel01(S);
+			Assert.False(GameObject.Find("ModalDialog") || Game.Instance.Paused);
+		}
+	}
+
+	// Wins level 1 and clicks the end screen's mini game button.
+	static void ToMiniGame(Session S)
+	{
+		ToLevel01(S);
+		S.Do("click CancelButton", "wait 5");
+		for (int Idx = 0; Idx < 200 && !GameObject.Find("MiniGameButton"); Idx++)
+		{
+			EnemyAI Near = null;
+			foreach (EnemyAI Enemy in Object.FindObjectsOfType<EnemyAI>())
+				if (Enemy.Health > 0 && (!Near || Enemy.transform.position.z < Near.transform.position.z))
+					Near = Enemy;
+			if (Near)
+				S.Do(Tap(Near.gameObject), "click ZombieCard/ButtonClose", "stroke 300,300 400,300 500,300 600,300");
+			S.Do("wait 1");
+		}
+		S.Do("click MiniGameButton", "wait 3");
+	}
+
+	// The direction marker of the branch that starts the named path.
+	static string TapBranch(string PathName)
+	{
+		foreach (MiniGamePathSelect Select in MiniGamePathSelect.AllPathSelect)
+			if (Select.Path.name == PathName)
+				return Tap(Select.gameObject);
+		return "tap 0,0";
+	}
+
+	[Fact]
+	public void MiniGameFromLevelEndPlaysWithTapsAndSavesResultsAndRewards()
+	{
+		using (Session S = new Session())
+		{
+			ToMiniGame(S);
 			Assert.Equal("MiniGame_Loader", Application.loadedLevelName);
-			Assert.True(MiniGame.HasInstance && MiniGame.Instance.Caravan);
 			Assert.Equal(1f, Time.timeScale);
-			Vector3 From = MiniGame.Instance.Caravan.transform.position;
+			int Coins = GameSave.Instance.GetCoins();
+			S.Do("wait 3", "tap 5,5", "wait 1");
+			MiniGameCaravan Caravan = MiniGame.Instance.Caravan;
+			Assert.Equal("Path01", Caravan.Spline.name);
+			Assert.Equal(2, MiniGamePathSelect.AllPathSelect.Count);
+			S.Do(TapBranch("PathRight"), "wait 15");
+			Assert.Equal("PathRight", Caravan.Spline.name);
+			Assert.Empty(MiniGamePathSelect.AllPathSelect);
+			Assert.True(GameObject.Find("Results") && Game.Instance.Paused);
+			Assert.Equal("50", GameObject.Find("Results/LabelCoins").GetComponent<UILabel>().text);
+			Assert.Equal(Coins + 50, GameSave.Instance.GetCoins());
+			S.Do("click ButtonMainMenu", "wait 1");
+			Assert.Equal("MainMenu", Application.loadedLevelName);
+			S.Restart();
+			Assert.Equal(50, MiniGameSave.Instance.GetTotalCoins());
+			Assert.Equal(2, MiniGameSave.Instance.GetTotalGems());
+			Assert.Equal(Coins + 50, GameSave.Instance.GetCoins());
+		}
+	}
+
+	[Fact]
+	public void MiniGameAmbushFailsOnItsCountdownAndTheCheckpointRestoresProgress()
+	{
+		using (Session S = new Session())
+		{
+			ToMiniGame(S);
+			S.Do("wait 3");
+			S.Do(TapBranch("PathLeft"), "wait 5");
+			MiniGameCaravan Caravan = MiniGame.Instance.Caravan;
+			Assert.True(MiniGame.Instance.CurrentAmbush);
+			float CheckPoint = MiniGame.Instance.CheckPointPosition;
+			Assert.Equal("PathLeft", MiniGame.Instance.CheckPointPath.name);
+			Assert.True(CheckPoint > 0.1f && CheckPoint < Caravan.ElapsedTime);
+			S.Do("wait 12");
+			Assert.True(GameObject.Find("RetryDialog"));
+			Assert.Null(MiniGame.Instance.CurrentAmbush);
+			Assert.Empty(EnemyAI.AllEnemies);
+
+			S.Do("click ButtonRetry");
+			Assert.Equal(2, MiniGame.Instance.NumLives);
+			Assert.False(GameObject.Find("RetryDialog"));
+			Assert.Equal("PathLeft", Caravan.Spline.name);
+			Assert.InRange(Caravan.ElapsedTime, CheckPoint, CheckPoint + 0.01f);
+			S.Do("wait 3");
+			Assert.True(MiniGame.Instance.CurrentAmbush);
+			for (int Idx = 0; Idx < 20 && MiniGame.Instance.CurrentAmbush; Idx++)
+				S.Do(MiniGame.Instance.DangerTimer > 0 ? "click ButtonGryph01" : "wait 0.5", "wait 0.5");
+			Assert.Null(MiniGame.Instance.CurrentAmbush);
+			Assert.Equal(3, MiniGame.Instance.NumLives);
 			S.Do("wait 2");
-			Assert.NotEqual(From, MiniGame.Instance.Caravan.transform.position);
+			Assert.True(Caravan.ElapsedTime > 0.4f);
 		}
 	}
 }

@@ -129,7 +129,7 @@ namespace UnityEngine
 
 	public struct AnimatorStateInfo
 	{
-		internal string stateName;
+		public string stateName;
 		public float length;
 		public bool IsName(string name) { return stateName != null && (stateName == name || stateName.EndsWith("." + name) || name.EndsWith("." + stateName)); }
 	}

@@ -234,8 +234,8 @@ namespace UnityEngine
 				if (!moved) { stack.Pop(); continue; }
 				object y = top.Current;
 				if (y is IEnumerator) { stack.Push((IEnumerator)y); continue; }
+				// A nested coroutine, even one already finished, is waited on until the next frame at least.
 				Coroutine c = y as Coroutine;
-				if (c != null && c.done) continue;
 				resumeFrame = Time.frameCount + 1;
 				waitFor = c;
 				WaitForSeconds w = y as WaitForSeconds;

@@ -147,31 +147,49 @@ namespace UnityEngine
 		public const int DefaultRaycastLayers = ~(1 << 2);
 		public const int AllLayers = ~0;
 		static HashSet<KeyValuePair<Collider, Collider>> touching = new HashSet<KeyValuePair<Collider, Collider>>();
+		static HashSet<KeyValuePair<Collider, Collider>> colliding = new HashSet<KeyValuePair<Collider, Collider>>();
 
-		// Moves non-kinematic bodies by their velocity (no gravity: there is no ground to land on) and sends
-		// OnTriggerEnter/Stay/Exit for overlapping pairs where one is a trigger and one has a Rigidbody.
+		// Moves non-kinematic bodies by their velocity (and gravity where used) and sends OnTriggerEnter/Stay/Exit for
+		// overlapping pairs where one is a trigger and one has a Rigidbody. A moving body that meets a solid collider
+		// gets OnCollisionEnter (both sides) and stops falling while they touch; there is no other response.
 		internal static void Simulate(float dt)
 		{
 			foreach (Rigidbody rb in (Rigidbody[])Object.FindObjectsOfType(typeof(Rigidbody)))
 				if (!rb.isKinematic)
 				{
+					if (rb.useGravity) rb.velocity += new Vector3(0, -9.81f, 0) * dt;
 					rb.velocity *= Mathf.Clamp01(1 - rb.drag * dt);
 					rb.transform.position += rb.velocity * dt;
 				}
 			var list = new List<Collider>(Colliders(AllLayers));
 			var now = new HashSet<KeyValuePair<Collider, Collider>>();
+			var solid = new HashSet<KeyValuePair<Collider, Collider>>();
 			for (int i = 0; i < list.Count; i++)
 				for (int j = i + 1; j < list.Count; j++)
 				{
 					Collider a = list[i], b = list[j];
 					if ((a.isTrigger || b.isTrigger) && (Body(a) != null || Body(b) != null) && Body(a) != Body(b) && Touch(a, b))
 						now.Add(new KeyValuePair<Collider, Collider>(a, b));
+					else if (!a.isTrigger && !b.isTrigger && (Moving(a) || Moving(b)) && Body(a) != Body(b) && Touch(a, b))
+						solid.Add(new KeyValuePair<Collider, Collider>(a, b));
 				}
 			foreach (var p in now) Notify(p, touching.Contains(p) ? "OnTriggerStay" : "OnTriggerEnter");
 			foreach (var p in touching)
 				if (!now.Contains(p)) Notify(p, "OnTriggerExit");
 			touching = now;
+			foreach (var p in solid)
+			{
+				foreach (Collider c in new[] { p.Key, p.Value })
+					if (Moving(c) && Body(c).velocity.y < 0) Body(c).velocity = new Vector3(Body(c).velocity.x, 0, Body(c).velocity.z);
+				if (!colliding.Contains(p))
+				{
+					p.Key.SendMessage("OnCollisionEnter", new Collision { collider = p.Value }, SendMessageOptions.DontRequireReceiver);
+					if (p.Key != null && p.Value != null) p.Value.SendMessage("OnCollisionEnter", new Collision { collider = p.Key }, SendMessageOptions.DontRequireReceiver);
+				}
+			}
+			colliding = solid;
 		}
+		static bool Moving(Collider c) { return Body(c) != null && !Body(c).isKinematic; }
 		static Rigidbody Body(Collider c)
 		{
 			for (Transform t = c.transform; t != null; t = t.parent)
@@ -193,7 +211,7 @@ namespace UnityEngine
 			p.Key.SendMessage(message, p.Value, SendMessageOptions.DontRequireReceiver);
 			if (p.Key != null && p.Value != null) p.Value.SendMessage(message, p.Key, SendMessageOptions.DontRequireReceiver);
 		}
-		internal static void Reset() { touching.Clear(); }
+		internal static void Reset() { touching.Clear(); colliding.Clear(); }
 
 		static IEnumerable<Collider> Colliders(int layerMask)
 		{

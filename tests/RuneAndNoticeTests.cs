@@ -1,0 +1,86 @@
+using System.Globalization;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class RuneAndNoticeTests
+{
+	static string Tap(Component Obj)
+	{
+		Vector3 Pos = Camera.main.WorldToScreenPoint(Obj.GetComponent<Collider>().bounds.center);
+		return string.Format(CultureInfo.InvariantCulture, "tap {0:0},{1:0}", Pos.x, Pos.y);
+	}
+
+	static void KillOne()
+	{
+		EnemyAI Enemy = Object.FindObjectsOfType<EnemyAI>().FirstOrDefault(E => E.Health > 0);
+		if (Enemy)
+			Game.Instance.KillTarget(Enemy.gameObject, Game.Instance);
+	}
+
+	[Fact]
+	public void RuneOfTheLevelIsLabelledTappedEarnedAndSaved()
+	{
+		using (Session S = new Session())
+		{
+			S.ToMainMenu();
+			GameSave.Instance.SetNumStars("SnowForest", 1, 0);
+			S.Do("click ButtonPlay", "click SnowForest/Level02", "click Level02/TeleportButton", "wait 3", "click CancelButton", "wait 4");
+			Game.Instance.TutorialSetStarDropPct(0f);
+			KillOne();
+			S.Do("wait 6");
+			Pickup Rune = Object.FindObjectsOfType<Pickup>().Single();
+			Assert.Equal(1, Rune.RunePrefab.RuneID);
+			Assert.Contains("FloatingName(Clone)/Label  [label: Rune Piece]", S.Do("list"));
+			Assert.False(Game.Instance.EarnedRuneStar);
+
+			S.Do(Tap(Rune), "wait 0.1");
+			Assert.True(Game.Instance.EarnedRuneStar);
+			Assert.True(GameSave.Instance.IsRuneUnlocked("SnowForest", 0));
+			Assert.DoesNotContain("Rune Piece", S.Do("list"));
+			while (!Game.Instance.GameOverUI.activeSelf)
+			{
+				KillOne();
+				S.Do("wait 1");
+			}
+			S.Do("wait 10");
+
+			S.Restart();
+			S.ToMainMenu();
+			Assert.Contains("Runes/RuneAmountLabel  [label: 1/7]", S.Do("click ButtonPlay", "list"));
+			Assert.Equal(3, GameSave.Instance.GetNumStars("SnowForest", 1));
+		}
+	}
+
+	[Fact]
+	public void SpellBookPagesToEveryUnlockedSpell()
+	{
+		using (Session S = new Session())
+		{
+			S.ToMainMenu();
+			foreach (Spell Sp in Game.Instance.Settings.GetComponentsInChildren<Spell>(true))
+				Game.Instance.UnlockSpell(Sp, true);
+			string First = S.Do("click ButtonSpellBook", "list");
+			string Second = S.Do("click ButtonNextPage", "list");
+			foreach (Spell Sp in Game.Instance.Settings.GetComponentsInChildren<Spell>(true))
+				Assert.Contains("Cards/" + Sp.SpellName + "/SpellName  [label: " + Sp.SpellName + "]", First + Second);
+			Assert.DoesNotContain("MenuSpells/ButtonNextPage", Second);
+			Assert.DoesNotContain("Cards/Chain Lightning", S.Do("click ButtonPrevPage", "list"));
+		}
+	}
+
+	[Fact]
+	public void ItemUnlockedByLevelRaisesANoticeThatOpensTheMarket()
+	{
+		using (Session S = new Session())
+		{
+			S.ToMainMenu();
+			S.Do("click ButtonPlay", "click SnowForest/Level01", "click TeleportButton", "wait 3", "click CancelButton", "wait 1");
+			S.Do("key Start", "click ButtonCheats", "click LevelUpButton", "key Action2", "wait 1");
+			NewInfoButton Notice = Game.Instance.Hud.InfoUI.GetComponentsInChildren<NewInfoButton>().Single(Info => Info.InfoType == NewInfoType.Item);
+			S.Do("click NewInfo/" + Notice.name);
+			Assert.True(Game.Instance.Hud.MenuInv.activeSelf);
+			Assert.False(Notice.gameObject.activeSelf);
+		}
+	}
+}
