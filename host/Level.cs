@@ -110,7 +110,14 @@ static partial class Scenes
 			Tutorial Tut = Ui<Tutorial>(Root("Tutorial"), "Tutorial");
 			if (LevelIdx == 0)
 			{
-				TutorialRegion(Tut.gameObject, "Trigger01", new Vector3(0, 0, 40), Wave1.gameObject, "OnTutorial01");
+				GameObject Region = TutorialRegion(Tut.gameObject, "Trigger01", new Vector3(0, 0, 40), Wave1.gameObject, "OnTutorial01");
+				// The same enemy drops mana, for the lesson on picking it up.
+				ReplaceLootTrigger Replace = Region.AddComponent<ReplaceLootTrigger>();
+				Replace.TriggerOnSpawnGroup = Wave1.gameObject;
+				Replace.Loot = Region.AddComponent<LootTable>();
+				LootGroup ManaDrop = new LootGroup();
+				ManaDrop.Drops.Add(new LootDatum() { Prefab = Load<GameObject>("Pickups/Mana"), DropPct = 1f });
+				Replace.Loot.Groups.Add(ManaDrop);
 				// The group saves the tutorial as done under its name once the level's last wave is killed, and
 				// turns it (and the Tutorial beside it) off on later loads.
 				Tut.gameObject.name = "TutorialSnowForest01";
@@ -124,7 +131,7 @@ static partial class Scenes
 	}
 
 	// A region on the path: the first enemy of the group to walk into it starts a tutorial step.
-	static void TutorialRegion(GameObject Tut, string Name, Vector3 Pos, GameObject Group, string Function)
+	static GameObject TutorialRegion(GameObject Tut, string Name, Vector3 Pos, GameObject Group, string Function)
 	{
 		GameObject Region = Child(Tut.transform.parent.gameObject, Name);
 		Region.transform.position = Pos;
@@ -136,6 +143,7 @@ static partial class Scenes
 		Trigger.TriggerOnSpawnGroup = Group;
 		Trigger.TutorialObject = Tut;
 		Trigger.TutorialFunction = Function;
+		return Region;
 	}
 
 	// A label that fades in and out on its panel.

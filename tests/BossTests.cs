@@ -1,4 +1,3 @@
-using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -29,8 +28,7 @@ public class BossTests
 	// Taps the enemy and strokes Magic Missile at it.
 	static string Hit(Session S, Component Enemy)
 	{
-		Vector3 Pos = Camera.main.WorldToScreenPoint(Enemy.transform.position + Vector3.up);
-		return S.Do(string.Format(CultureInfo.InvariantCulture, "tap {0:0},{1:0}", Pos.x, Pos.y), Stroke, "wait 0.6");
+		return S.Do(S.Tap(Enemy.transform.position + Vector3.up), Stroke, "wait 0.6");
 	}
 
 	static UILabel GolemName()

@@ -1,25 +1,16 @@
-using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
 
 public class CastleAndHazardsTests
 {
-	// To level 1 owning the given items (by catalogue name), the tutorial declined.
-	static void ToLevelOne(Session S, params string[] Owned)
+	// At the main menu: the given items (by catalogue name) owned, saved and the game's items reloaded.
+	static void Own(params string[] Owned)
 	{
-		S.ToMainMenu();
 		foreach (string Name in Owned)
 			GameSave.Instance.AddItem(Game.Instance.Items.Values.First(I => I.ItemName == Name), 1, "test");
 		GameSave.Instance.SaveGame();
 		Game.Instance.LoadItems();
-		S.Do("click ButtonPlay", "click SnowForest/Level01", "click TeleportButton", "wait 3", "click CancelButton");
-	}
-
-	static string Tap(Vector3 World)
-	{
-		Vector3 Pos = Camera.main.WorldToScreenPoint(World);
-		return string.Format(CultureInfo.InvariantCulture, "tap {0:0},{1:0}", Pos.x, Pos.y);
 	}
 
 	static int Wounds()
@@ -32,7 +23,9 @@ public class CastleAndHazardsTests
 	{
 		using (Session S = new Session())
 		{
-			ToLevelOne(S, "Castle Cannon", "Gabeuscus Rocks", "Dog Biscuit");
+			S.ToMainMenu();
+			Own("Castle Cannon", "Gabeuscus Rocks", "Dog Biscuit");
+			S.ToLevel01FromMenu();
 			Assert.Equal(2, Game.Instance.Cannons.Count);
 			S.Do("wait 16");
 			Assert.True(Wounds() >= 25 + 10, "the cannon's ball and Gabeuscus' rock hit");
@@ -41,11 +34,11 @@ public class CastleAndHazardsTests
 			Game.Instance.UseItem(Game.Instance.Items.Values.First(I => I.ItemName == "Dog Biscuit"));
 			Assert.True(Game.Instance.BombLocSelectionMode);
 			BiscuitBombLoc Spot = Game.Instance.BombLocations[2];
-			S.Do(Tap(Spot.transform.position), "wait 12");
+			S.Do(S.Tap(Spot.transform.position), "wait 12");
 			Assert.True(Spot.Bomb, "a bomb lies on the chosen spot");
 			Assert.Null(Game.Instance.BombLocations[0].Bomb);
 			Assert.Equal(0, Game.Instance.Items.Values.First(I => I.ItemName == "Dog Biscuit").ItemCount);
-			S.Do(Tap(Spot.Bomb.transform.position), "wait 1");
+			S.Do(S.Tap(Spot.Bomb.transform.position), "wait 1");
 			Assert.Null(Spot.Bomb);
 
 			// While a teleport runs, rocks fall from the sky and explode.
@@ -65,7 +58,9 @@ public class CastleAndHazardsTests
 	{
 		using (Session S = new Session())
 		{
-			ToLevelOne(S);
+			S.ToMainMenu();
+			Own();
+			S.ToLevel01FromMenu();
 			Game.Instance.Health = 40;
 			S.Do("click CastleHealthBar", "wait 4");
 			float Healed = Game.Instance.Health - 40;
@@ -89,7 +84,9 @@ public class CastleAndHazardsTests
 	{
 		using (Session S = new Session())
 		{
-			ToLevelOne(S, "Thorns");
+			S.ToMainMenu();
+			Own("Thorns");
+			S.ToLevel01FromMenu();
 			S.Do("wait 6");
 			EnemyAI Zombie = EnemyAI.AllEnemies[0];
 			Game.Instance.PlayerTakeDamage(Game.MakeDamageInfo(10, Zombie, Game.DeathType.Fall), false);
@@ -108,7 +105,9 @@ public class CastleAndHazardsTests
 	{
 		using (Session S = new Session())
 		{
-			ToLevelOne(S);
+			S.ToMainMenu();
+			Own();
+			S.ToLevel01FromMenu();
 			Assert.True(Object.FindObjectOfType<SnowstormManager>());
 			GameObject Storm = (GameObject)Object.Instantiate(Resources.Load("Hazards/RockStorm"), new Vector3(0, 0, 40), Quaternion.identity);
 			S.Do("wait 2");

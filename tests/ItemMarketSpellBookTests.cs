@@ -8,11 +8,6 @@ public class ItemMarketSpellBookTests
 	const string WandOfMortality = "3e9b1c7a-5d2f-4a8e-b6c1-7f0d2a9e4c58";
 	const string HealthRow = "1. MarketButton - Health Potion";
 
-	static string ToLevel1(Session S)
-	{
-		return S.Do("click ButtonPlay", "click SnowForest/Level01", "click TeleportButton", "wait 3", "click CancelButton", "wait 1");
-	}
-
 	static bool Active(string Path)
 	{
 		GameObject Obj = GameObject.Find(Path);
@@ -27,7 +22,7 @@ public class ItemMarketSpellBookTests
 			S.ToMainMenu();
 			S.Do("click ButtonStore", "click ItemSlot0", "click " + HealthRow, "click MenuInv/ButtonClose");
 			Assert.Equal(HealthPotion, GameSave.Instance.GetSlotItemID(0));
-			ToLevel1(S);
+			S.ToLevel01FromMenu(Wait: 1);
 			InventoryItem Potion = Game.Instance.GetInventoryItem(HealthPotion);
 			Game.Instance.Health = 40f;
 			S.Do("click ItemButton0");
@@ -55,7 +50,7 @@ public class ItemMarketSpellBookTests
 			S.Do("click EquipItem3/ButtonBuy", "click EquipItem3/ButtonEquip", "click MenuInv/ButtonClose");
 			Assert.Equal(0, GameSave.Instance.GetCoins());
 
-			ToLevel1(S);
+			S.ToLevel01FromMenu(Wait: 1);
 			Assert.Equal(WandOfMortality, Game.Instance.WeaponManager.EquippedWeapon.ItemUID);
 			Game.Instance.SelectedTarget = Object.FindObjectOfType<EnemyAI>().gameObject;
 			string Out = S.Do("stroke 300,300 400,300 500,300 600,300", "wait 0.5");
@@ -94,8 +89,7 @@ public class ItemMarketSpellBookTests
 	{
 		using (Session S = new Session())
 		{
-			S.ToMainMenu();
-			ToLevel1(S);
+			S.ToLevel01(Wait: 1);
 			GameSave.Instance.AddCoins(100);
 			S.Do("click ButtonHudStore", "click " + HealthRow + "/ButtonBuy");
 			Assert.True(Game.Instance.Hud.ShippingObj.activeSelf);

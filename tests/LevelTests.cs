@@ -1,41 +1,15 @@
-using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
 
 public class LevelTests
 {
-	static string ToLevelOne(Session S)
-	{
-		S.ToMainMenu();
-		return S.Do("click ButtonPlay", "click SnowForest/Level01", "click TeleportButton", "wait 3", "click CancelButton", "wait 3");
-	}
-
-	// Taps the first live enemy and strokes Magic Missile at it, closing info cards, until the game-over screen shows.
-	static void ClearLevel(Session S)
-	{
-		for (int Idx = 0; Idx < 90 && !Game.Instance.GameOverUI.activeSelf; Idx++)
-		{
-			EnemyAI Enemy = Object.FindObjectsOfType<EnemyAI>().FirstOrDefault(E => E.Health > 0);
-			if (Enemy)
-			{
-				Vector3 Pos = Camera.main.WorldToScreenPoint(Enemy.transform.position + Vector3.up);
-				S.Do(string.Format(CultureInfo.InvariantCulture, "tap {0:0},{1:0}", Pos.x, Pos.y), "stroke 300,300 400,300 500,300 600,300");
-			}
-			foreach (InfoCardUI Card in Object.FindObjectsOfType<InfoCardUI>())
-			{
-				S.Do("click " + Card.name + "/ButtonClose");
-			}
-			S.Do("wait 1");
-		}
-	}
-
 	[Fact]
 	public void MapTeleportsToTheLevelAndDarkForestTenNeedsItsItem()
 	{
 		using (Session S = new Session())
 		{
-			ToLevelOne(S);
+			S.ToLevel01(Wait: 3);
 			Assert.Equal("w_sm_level01", Application.loadedLevelName);
 			Assert.True(Game.Instance.InGame);
 			Assert.Equal(7, Game.Instance.EnemiesTotal);
@@ -67,9 +41,9 @@ public class LevelTests
 	{
 		using (Session S = new Session())
 		{
-			ToLevelOne(S);
+			S.ToLevel01(Wait: 3);
 			int Coins = GameSave.Instance.GetCoins();
-			ClearLevel(S);
+			S.ClearLevel(Seconds: 90);
 			string Out = S.Do("wait 10");
 			Assert.Equal(7, Game.Instance.EnemiesKilled);
 			Assert.Equal(3, GameSave.Instance.GetNumStars("SnowForest", 0));
@@ -91,7 +65,7 @@ public class LevelTests
 	{
 		using (Session S = new Session())
 		{
-			ToLevelOne(S);
+			S.ToLevel01(Wait: 3);
 			S.Do("click ButtonHudPause");
 			Assert.True(Game.Instance.Paused);
 			Assert.Equal(0f, Time.timeScale);

@@ -13,12 +13,6 @@ public class NavigationCheatNoticeTests
 		return Game.Instance.Hud.EnemiesUI.transform.Find(Name).gameObject.activeSelf;
 	}
 
-	static string ToLevel01(Session S)
-	{
-		S.ToMainMenu();
-		return S.Do("click ButtonPlay", "click SnowForest/Level01", "click TeleportButton", "wait 3", "click CancelButton", "wait 1");
-	}
-
 	[Fact]
 	public void DPadAndArrowKeysMoveTheFocusAndAction1PressesIt()
 	{
@@ -65,7 +59,7 @@ public class NavigationCheatNoticeTests
 	{
 		using (Session S = new Session())
 		{
-			ToLevel01(S);
+			S.ToLevel01(Wait: 1);
 			S.Do("key Start", "click ButtonCheats");
 			int Coins = GameSave.Instance.GetCoins();
 			string Out = S.Do("click GodModeButton", "click AddGoldButton", "click UnlockSpellsButton", "click LevelUpButton", "wait 1");
@@ -83,7 +77,7 @@ public class NavigationCheatNoticeTests
 			Assert.Equal(Coins + 1000, GameSave.Instance.GetCoins());
 			Assert.Equal(2, GameSave.Instance.GetLevel());
 
-			ToLevel01(S);
+			S.ToLevel01(Wait: 1);
 			S.Do("key Start", "click ButtonCheats", "click ResetGameButton", "wait 3");
 			Assert.Equal(1, GameSave.Instance.GetLevel());
 			Assert.Null(Game.Instance.GetSpell(2));
@@ -95,7 +89,7 @@ public class NavigationCheatNoticeTests
 	{
 		using (Session S = new Session())
 		{
-			ToLevel01(S);
+			S.ToLevel01(Wait: 1);
 			S.Do("key Start", "click ButtonCheats");
 			for (int Idx = 1; Idx < 12; Idx++)
 			{
@@ -111,10 +105,10 @@ public class NavigationCheatNoticeTests
 	{
 		using (Session S = new Session())
 		{
-			Assert.Contains("CutScene01.mp4 (Hidden)", ToLevel01(S));
+			Assert.Contains("CutScene01.mp4 (Hidden)", S.ToLevel01(Wait: 1));
 			Assert.True(GameSave.Instance.HasSeenMovie(MovieID.CutScene01));
 			S.Restart();
-			Assert.Contains("CutScene01.mp4 (CancelOnInput)", ToLevel01(S));
+			Assert.Contains("CutScene01.mp4 (CancelOnInput)", S.ToLevel01(Wait: 1));
 
 			S.Do("click ButtonHudSpells");
 			Assert.Contains("CutScene01.mp4 (CancelOnInput)", S.Do("click Journal/CutScene01"));
@@ -128,7 +122,7 @@ public class NavigationCheatNoticeTests
 	{
 		using (Session S = new Session())
 		{
-			ToLevel01(S);
+			S.ToLevel01(Wait: 1);
 			S.Do("key Start", "click ButtonCheats", "click UnlockSpellsButton", "click UnlockSpellsButton", "key Action2");
 			Transform Notices = Game.Instance.Hud.InfoUI.transform;
 			Assert.NotNull(Notices.Find("InfoButton1"));
@@ -138,8 +132,7 @@ public class NavigationCheatNoticeTests
 
 			S.Do("wait 4");
 			EnemyAI Zombie = Object.FindObjectOfType<EnemyAI>();
-			Vector3 At = Camera.main.WorldToScreenPoint(Zombie.GetComponent<Collider>().bounds.center);
-			S.Do(string.Format(System.Globalization.CultureInfo.InvariantCulture, "tap {0},{1}", At.x, At.y), "wait 1", "click ZombieCard/ButtonClose");
+			S.Do(S.Tap(Zombie), "wait 1", "click ZombieCard/ButtonClose");
 			Assert.False(CardShown("ZombieCard"));
 			S.Do("click NewInfo/InfoButton2");
 			Assert.True(CardShown("ZombieCard"));

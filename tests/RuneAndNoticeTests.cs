@@ -1,23 +1,9 @@
-using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
 
 public class RuneAndNoticeTests
 {
-	static string Tap(Component Obj)
-	{
-		Vector3 Pos = Camera.main.WorldToScreenPoint(Obj.GetComponent<Collider>().bounds.center);
-		return string.Format(CultureInfo.InvariantCulture, "tap {0:0},{1:0}", Pos.x, Pos.y);
-	}
-
-	static void KillOne()
-	{
-		EnemyAI Enemy = Object.FindObjectsOfType<EnemyAI>().FirstOrDefault(E => E.Health > 0);
-		if (Enemy)
-			Game.Instance.KillTarget(Enemy.gameObject, Game.Instance);
-	}
-
 	[Fact]
 	public void RuneOfTheLevelIsLabelledTappedEarnedAndSaved()
 	{
@@ -27,22 +13,18 @@ public class RuneAndNoticeTests
 			GameSave.Instance.SetNumStars("SnowForest", 1, 0);
 			S.Do("click ButtonPlay", "click SnowForest/Level02", "click Level02/TeleportButton", "wait 3", "click CancelButton", "wait 4");
 			Game.Instance.TutorialSetStarDropPct(0f);
-			KillOne();
+			S.KillNearest(Outright: true);
 			S.Do("wait 6");
 			Pickup Rune = Object.FindObjectsOfType<Pickup>().Single();
 			Assert.Equal(1, Rune.RunePrefab.RuneID);
 			Assert.Contains("FloatingName(Clone)/Label  [label: Rune Piece]", S.Do("list"));
 			Assert.False(Game.Instance.EarnedRuneStar);
 
-			S.Do(Tap(Rune), "wait 0.1");
+			S.Do(S.Tap(Rune), "wait 0.1");
 			Assert.True(Game.Instance.EarnedRuneStar);
 			Assert.True(GameSave.Instance.IsRuneUnlocked("SnowForest", 0));
 			Assert.DoesNotContain("Rune Piece", S.Do("list"));
-			while (!Game.Instance.GameOverUI.activeSelf)
-			{
-				KillOne();
-				S.Do("wait 1");
-			}
+			S.ClearLevel(Outright: true);
 			S.Do("wait 10");
 
 			S.Restart();
@@ -74,8 +56,7 @@ public class RuneAndNoticeTests
 	{
 		using (Session S = new Session())
 		{
-			S.ToMainMenu();
-			S.Do("click ButtonPlay", "click SnowForest/Level01", "click TeleportButton", "wait 3", "click CancelButton", "wait 1");
+			S.ToLevel01(Wait: 1);
 			S.Do("key Start", "click ButtonCheats", "click LevelUpButton", "key Action2", "wait 1");
 			NewInfoButton Notice = Game.Instance.Hud.InfoUI.GetComponentsInChildren<NewInfoButton>().Single(Info => Info.InfoType == NewInfoType.Item);
 			S.Do("click NewInfo/" + Notice.name);

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
@@ -47,6 +49,78 @@ public class Session : IDisposable
 	public string ToMainMenu()
 	{
 		return Do("wait 1", "click Splash", "wait 1", "click AgreeCheckbox", "click AcceptButton");
+	}
+
+	// From the start to SnowForest level 1, the tutorial declined unless asked not to; then Wait seconds.
+	public string ToLevel01(bool DeclineTutorial = true, float Wait = 0)
+	{
+		ToMainMenu();
+		return ToLevel01FromMenu(DeclineTutorial, Wait);
+	}
+
+	// The same from the main menu.
+	public string ToLevel01FromMenu(bool DeclineTutorial = true, float Wait = 0)
+	{
+		List<string> Lines = new List<string> { "click ButtonPlay", "click SnowForest/Level01", "click TeleportButton", "wait 3" };
+		if (DeclineTutorial)
+			Lines.Add("click CancelButton");
+		if (Wait > 0)
+			Lines.Add("wait " + Wait.ToString(CultureInfo.InvariantCulture));
+		return Do(Lines.ToArray());
+	}
+
+	// The typed line that taps the screen where the camera sees the point, or the object's collider.
+	public string Tap(Vector3 World)
+	{
+		Vector3 Pos = Camera.main.WorldToScreenPoint(World);
+		return string.Format(CultureInfo.InvariantCulture, "tap {0:0},{1:0}", Pos.x, Pos.y);
+	}
+
+	public string Tap(GameObject Obj)
+	{
+		return Tap(Obj.GetComponent<Collider>().bounds.center);
+	}
+
+	public string Tap(Component Obj)
+	{
+		return Tap(Obj.gameObject);
+	}
+
+	// The live enemy nearest the castle, or null.
+	public EnemyAI NearestEnemy()
+	{
+		EnemyAI Near = null;
+		foreach (EnemyAI Enemy in UnityEngine.Object.FindObjectsOfType<EnemyAI>())
+			if (Enemy.Health > 0 && (!Near || Enemy.transform.position.z < Near.transform.position.z))
+				Near = Enemy;
+		return Near;
+	}
+
+	// A step at killing the nearest live enemy: tap it, close the info cards shown, stroke Magic Missile; or, Outright, the game kills it.
+	public void KillNearest(bool Outright = false)
+	{
+		EnemyAI Near = NearestEnemy();
+		if (!Near)
+			return;
+		if (Outright)
+		{
+			Game.Instance.KillTarget(Near.gameObject, Game.Instance);
+			return;
+		}
+		Do(Tap(Near));
+		foreach (InfoCardUI Card in UnityEngine.Object.FindObjectsOfType<InfoCardUI>())
+			Do("click " + Card.name + "/ButtonClose");
+		Do("stroke 300,300 400,300 500,300 600,300");
+	}
+
+	// Kills the nearest enemy each second until the level's end screen shows.
+	public void ClearLevel(bool Outright = false, int Seconds = 200)
+	{
+		for (int Idx = 0; Idx < Seconds && !Game.Instance.GameOverUI.activeSelf; Idx++)
+		{
+			KillNearest(Outright);
+			Do("wait 1");
+		}
 	}
 
 	public void Dispose()

@@ -7,23 +7,15 @@ public class SpellAndLootTests
 {
 	const string MagicMissile = "stroke 300,300 400,300 500,300 600,300";
 
-	// Level 1 with the tutorial declined and the first zombie's info card seen and closed.
-	static void ToLevel(Session S)
+	// In level 1: the first zombie's info card seen and closed.
+	static void SeeZombieCard(Session S)
 	{
-		S.ToMainMenu();
-		S.Do("click ButtonPlay", "click SnowForest/Level01", "click TeleportButton", "wait 3", "click CancelButton", "wait 5");
-		S.Do(Tap(Zombie()), "wait 1", "click ZombieCard/ButtonClose");
+		S.Do(S.Tap(Zombie()), "wait 1", "click ZombieCard/ButtonClose");
 	}
 
 	static EnemyAI Zombie()
 	{
 		return Object.FindObjectsOfType<EnemyAI>().First(E => E.Health > 0);
-	}
-
-	static string Tap(EnemyAI Enemy)
-	{
-		Vector3 Pos = Camera.main.WorldToScreenPoint(Enemy.GetComponent<Collider>().bounds.center);
-		return string.Format(CultureInfo.InvariantCulture, "tap {0:0},{1:0}", Pos.x, Pos.y);
 	}
 
 	static Spell UnlockInSlot(int SpellID)
@@ -38,11 +30,12 @@ public class SpellAndLootTests
 	{
 		using (Session S = new Session())
 		{
-			ToLevel(S);
+			S.ToLevel01(Wait: 5);
+			SeeZombieCard(S);
 			Spell Missile = Game.Instance.GetSpell(1);
 			EnemyAI Enemy = Zombie();
 			float Mana = Game.Instance.ManaCur;
-			Assert.Contains("Matched Spell Magic Missile", S.Do(Tap(Enemy), MagicMissile));
+			Assert.Contains("Matched Spell Magic Missile", S.Do(S.Tap(Enemy), MagicMissile));
 			Assert.Equal(1, Missile.StatCast);
 			Assert.InRange(Game.Instance.ManaCur, Mana - 10, Mana - 9);
 			Assert.True(Missile.CooldownPct > 0);
@@ -61,10 +54,11 @@ public class SpellAndLootTests
 	{
 		using (Session S = new Session())
 		{
-			ToLevel(S);
+			S.ToLevel01(Wait: 5);
+			SeeZombieCard(S);
 			Spell Missile = Game.Instance.GetSpell(1);
 			EnemyAI Enemy = Zombie();
-			string Out = S.Do(Tap(Enemy), "stroke 300,300 400,300 400,400 300,400");
+			string Out = S.Do(S.Tap(Enemy), "stroke 300,300 400,300 400,400 300,400");
 			Assert.Contains("InputGesture:  064", Out);
 			Assert.DoesNotContain("Matched", Out);
 
@@ -89,7 +83,8 @@ public class SpellAndLootTests
 	{
 		using (Session S = new Session())
 		{
-			ToLevel(S);
+			S.ToLevel01(Wait: 5);
+			SeeZombieCard(S);
 			Assert.NotNull(UnlockInSlot(Game.SpellType.Holy).GetComponent<SpellShieldBreaker>());
 			Assert.NotNull(UnlockInSlot(Game.SpellType.NightShield).GetComponent<SpellNightShield>());
 			string[] Strokes = {
@@ -109,10 +104,10 @@ public class SpellAndLootTests
 				EnemyAI Enemy = Object.FindObjectsOfType<EnemyAI>().OrderBy(E => -E.Health).First();
 				int Before = Enemy.Health;
 				Game.Instance.ManaCur = 100;
-				Assert.Contains("Matched Spell " + Sp.SpellName, S.Do(Tap(Enemy), Strokes[Idx + 1]));
+				Assert.Contains("Matched Spell " + Sp.SpellName, S.Do(S.Tap(Enemy), Strokes[Idx + 1]));
 				// Area spells and the fire wall wait for the ring: a tap places it, a drag draws the wall.
 				Vector3 Pos = Camera.main.WorldToScreenPoint(Enemy.transform.position);
-				S.Do(Sp.IsFireWall ? string.Format(CultureInfo.InvariantCulture, "stroke {0:0},{1:0} {2:0},{1:0} {3:0},{1:0} {4:0},{1:0} {5:0},{1:0}", Pos.x - 30, Pos.y, Pos.x - 15, Pos.x, Pos.x + 15, Pos.x + 30) : Tap(Enemy), "wait 4");
+				S.Do(Sp.IsFireWall ? string.Format(CultureInfo.InvariantCulture, "stroke {0:0},{1:0} {2:0},{1:0} {3:0},{1:0} {4:0},{1:0} {5:0},{1:0}", Pos.x - 30, Pos.y, Pos.x - 15, Pos.x, Pos.x + 15, Pos.x + 30) : S.Tap(Enemy), "wait 4");
 				Assert.True(Sp.StatCast == 1, Sp.SpellName + " not cast");
 				Assert.True(Enemy.Health < Before, Sp.SpellName + " did no damage");
 			}
@@ -128,7 +123,8 @@ public class SpellAndLootTests
 	{
 		using (Session S = new Session())
 		{
-			ToLevel(S);
+			S.ToLevel01(Wait: 5);
+			SeeZombieCard(S);
 			int Coins = GameSave.Instance.GetCoins(), Gems = GameSave.Instance.GetGems(), GemsPicked = 0, ItemsPicked = 0;
 			InventoryItem Potion = Game.Instance.Settings.HealthItems[0];
 			int Potions = GameSave.Instance.GetItemCount(Potion);
@@ -137,9 +133,7 @@ public class SpellAndLootTests
 
 			while (Game.Instance.EnemiesKilled < 5)
 			{
-				EnemyAI Enemy = Object.FindObjectsOfType<EnemyAI>().FirstOrDefault(E => E.Health > 0);
-				if (Enemy)
-					Game.Instance.KillTarget(Enemy.gameObject, Game.Instance);
+				S.KillNearest(Outright: true);
 				S.Do("wait 0.5");
 			}
 			Assert.Equal("New KillStreak: 5 Kills!", GameObject.Find("KillstreakUI").GetComponentInChildren<UILabel>().text);
@@ -165,7 +159,8 @@ public class SpellAndLootTests
 	{
 		using (Session S = new Session())
 		{
-			ToLevel(S);
+			S.ToLevel01(Wait: 5);
+			SeeZombieCard(S);
 			InventoryItem Elixir = Game.Instance.GetInventoryItem(Game.Instance.Settings.GetComponentsInChildren<InventoryItem>(true).First(I => I.ItemName == "Elixir of Power").UID);
 			Game.Instance.UnlockItem(Elixir);
 			Game.Instance.UseItem(Elixir);
@@ -173,7 +168,7 @@ public class SpellAndLootTests
 			Assert.Equal(1f, Game.Instance.GetStatValue(BuffStat.DamageSpellPct));
 			Assert.Contains(Object.FindObjectsOfType<BuffUI>(), Buff => Buff.InvItem == Elixir);
 			EnemyAI Enemy = Zombie();
-			S.Do(Tap(Enemy), MagicMissile, "wait 1");
+			S.Do(S.Tap(Enemy), MagicMissile, "wait 1");
 			Assert.True(Enemy.Health <= 0);
 			S.Do("wait 10");
 			Assert.Equal(0f, Game.Instance.GetStatValue(BuffStat.DamageSpellPct));

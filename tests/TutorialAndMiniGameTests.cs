@@ -1,4 +1,3 @@
-using System.Globalization;
 using UnityEngine;
 using Xunit;
 
@@ -10,36 +9,19 @@ public class TutorialAndMiniGameTests
 		return Label && Label.activeInHierarchy ? Label.GetComponent<UILabel>().text : "";
 	}
 
-	static string Tap(GameObject Obj)
-	{
-		Vector3 Pos = Camera.main.WorldToScreenPoint(Obj.GetComponent<Collider>().bounds.center);
-		return string.Format(CultureInfo.InvariantCulture, "tap {0:0},{1:0}", Pos.x, Pos.y);
-	}
-
-	static void ToLevel01(Session S)
-	{
-		S.ToMainMenu();
-		S.Do("click ButtonPlay", "click SnowForest/Level01", "click TeleportButton", "wait 3");
-	}
-
 	[Fact]
 	public void TutorialInFirstLevelAdvancesOnTapStrokeAndPickup()
 	{
 		using (Session S = new Session())
 		{
-			ToLevel01(S);
+			S.ToLevel01(DeclineTutorial: false);
 			Assert.True(GameObject.Find("ModalDialog") && Game.Instance.Paused);
 			S.Do("click ConfirmButton", "wait 8");
 			Assert.Equal("Tap to select the enemy", Popup());
 			Assert.True(Game.Instance.Paused);
-			EnemyAI First = null;
-			foreach (EnemyAI Enemy in Object.FindObjectsOfType<EnemyAI>())
-				if (!First || Enemy.transform.position.z < First.transform.position.z)
-					First = Enemy;
-			foreach (LootDatum Drop in First.GetComponent<LootTable>().Groups[0].Drops)
-				Drop.DropPct = Drop.Prefab.name == "Mana" ? 1 : 0;
+			EnemyAI First = S.NearestEnemy();
 
-			S.Do(Tap(First.gameObject), "wait 1");
+			S.Do(S.Tap(First), "wait 1");
 			Assert.StartsWith("Diagonally swipe", Popup());
 			Assert.True(Game.Instance.CanCastSpells);
 			for (int Idx = 0; Idx < 6 && First.Health > 0; Idx++)
@@ -48,7 +30,7 @@ public class TutorialAndMiniGameTests
 			S.Do("wait 3");
 			Assert.Equal("Tap the mana orb to add it to your reserve", Popup());
 			Assert.True(Game.Instance.Paused);
-			S.Do(Tap(Pickup.FindType("Mana").gameObject), "wait 1");
+			S.Do(S.Tap(Pickup.FindType("Mana")), "wait 1");
 			Assert.Equal(1, Game.Instance.ManaPickups);
 			Assert.False(Game.Instance.Paused);
 			Assert.Equal("", Popup());
@@ -62,14 +44,10 @@ public class TutorialAndMiniGameTests
 		{
 			string Text = Popup();
 			Pickup Drop = Text.Contains("mana orb") ? Pickup.FindType("Mana") : Text.Contains("star") ? Pickup.FindType("Star") : null;
-			EnemyAI Near = null;
-			foreach (EnemyAI Enemy in Object.FindObjectsOfType<EnemyAI>())
-				if (Enemy.Health > 0 && (!Near || Enemy.transform.position.z < Near.transform.position.z))
-					Near = Enemy;
 			if (Drop)
-				S.Do(Tap(Drop.gameObject));
-			else if (Near)
-				S.Do(Tap(Near.gameObject), "click ZombieCard/ButtonClose", "stroke 300,300 400,300 500,300 600,300");
+				S.Do(S.Tap(Drop));
+			else
+				S.KillNearest();
 			S.Do("wait 1");
 		}
 	}
@@ -79,12 +57,12 @@ public class TutorialAndMiniGameTests
 	{
 		using (Session S = new Session())
 		{
-			ToLevel01(S);
+			S.ToLevel01(DeclineTutorial: false);
 			S.Do("click ConfirmButton", "wait 8");
 			PlayToLevelEnd(S);
 			Assert.True(GameSave.Instance.GetTutorialComplete("TutorialSnowForest01"));
 			S.Restart();
-			ToLevel01(S);
+			S.ToLevel01(DeclineTutorial: false);
 			Assert.False(GameObject.Find("ModalDialog") || Game.Instance.Paused);
 			Assert.False(GameObject.Find("TutorialSnowForest01"));
 		}
@@ -96,18 +74,17 @@ public class TutorialAndMiniGameTests
 	{
 		using (Session S = new Session())
 		{
-			ToLevel01(S);
-			S.Do("click CancelButton");
+			S.ToLevel01();
 			Assert.False(Game.Instance.Paused);
 			Assert.True(GameSave.Instance.GetSkipTutorial("w_sm_level01") && !GameSave.Instance.GetSkipTutorial("w_sm_level02"));
 			S.Restart();
-			ToLevel01(S);
+			S.ToLevel01(DeclineTutorial: false);
 			Assert.True(GameObject.Find("ModalDialog"));
 			S.Do("click CancelButton", "wait 5");
 			PlayToLevelEnd(S);
 			Assert.False(GameSave.Instance.GetTutorialComplete("TutorialSnowForest01"));
 			S.Restart();
-			ToLevel01(S);
+			S.ToLevel01(DeclineTutorial: false);
 			Assert.False(GameObject.Find("ModalDialog") || Game.Instance.Paused);
 		}
 	}
@@ -115,27 +92,17 @@ public class TutorialAndMiniGameTests
 	// Wins level 1 and clicks the end screen's mini game button.
 	static void ToMiniGame(Session S)
 	{
-		ToLevel01(S);
-		S.Do("click CancelButton", "wait 5");
-		for (int Idx = 0; Idx < 200 && !GameObject.Find("MiniGameButton"); Idx++)
-		{
-			EnemyAI Near = null;
-			foreach (EnemyAI Enemy in Object.FindObjectsOfType<EnemyAI>())
-				if (Enemy.Health > 0 && (!Near || Enemy.transform.position.z < Near.transform.position.z))
-					Near = Enemy;
-			if (Near)
-				S.Do(Tap(Near.gameObject), "click ZombieCard/ButtonClose", "stroke 300,300 400,300 500,300 600,300");
-			S.Do("wait 1");
-		}
+		S.ToLevel01(Wait: 5);
+		S.ClearLevel();
 		S.Do("click MiniGameButton", "wait 3");
 	}
 
 	// The direction marker of the branch that starts the named path.
-	static string TapBranch(string PathName)
+	static string TapBranch(Session S, string PathName)
 	{
 		foreach (MiniGamePathSelect Select in MiniGamePathSelect.AllPathSelect)
 			if (Select.Path.name == PathName)
-				return Tap(Select.gameObject);
+				return S.Tap(Select);
 		return "tap 0,0";
 	}
 
@@ -152,7 +119,7 @@ public class TutorialAndMiniGameTests
 			MiniGameCaravan Caravan = MiniGame.Instance.Caravan;
 			Assert.Equal("Path01", Caravan.Spline.name);
 			Assert.Equal(2, MiniGamePathSelect.AllPathSelect.Count);
-			S.Do(TapBranch("PathRight"), "wait 15");
+			S.Do(TapBranch(S, "PathRight"), "wait 15");
 			Assert.Equal("PathRight", Caravan.Spline.name);
 			Assert.Empty(MiniGamePathSelect.AllPathSelect);
 			Assert.True(GameObject.Find("Results") && Game.Instance.Paused);
@@ -174,7 +141,7 @@ public class TutorialAndMiniGameTests
 		{
 			ToMiniGame(S);
 			S.Do("wait 3");
-			S.Do(TapBranch("PathLeft"), "wait 5");
+			S.Do(TapBranch(S, "PathLeft"), "wait 5");
 			MiniGameCaravan Caravan = MiniGame.Instance.Caravan;
 			Assert.True(MiniGame.Instance.CurrentAmbush);
 			float CheckPoint = MiniGame.Instance.CheckPointPosition;
