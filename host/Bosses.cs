@@ -1,6 +1,5 @@
 // The Dark Wizard's level (DarkForest level 10): three places his castle moves between, each with the group of enemies
-// it sends down the path (the first an immortal golem), the wizard in his castle, and the HUD's teleport button that
-// ends the level once he is killed.
+// it sends down the path (the first an immortal golem) and the wizard in his castle.
 using UnityEngine;
 
 static partial class Scenes
@@ -22,7 +21,5 @@ static partial class Scenes
 		Wizard.transform.parent = Child(Tower, "DarkCastle").transform;
 
 		Hud.transform.parent.Find("SpellManager").GetComponent<SpellManager>().FloatingWizardTextUI = Load<GameObject>("UI/FloatingName");
-		TeleportButton Teleport = Ui<TeleportButton>(Hud.gameObject, "TeleportButton");
-		Teleport.TeleportUI = Button(Teleport.gameObject, "TeleportUI");
 	}
 }

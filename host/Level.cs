@@ -26,6 +26,9 @@ static partial class Scenes
 		HudUI Hud = HudMenus(UiRoot);
 		FastForwardUI FastForward = Ui<FastForwardUI>(UiRoot, "FastForward");
 		FastForward.FastForwardButton = Button(FastForward.gameObject, "FastForwardButton");
+		// The HUD's teleport: once a star is earned it ends the level early.
+		TeleportButton Teleport = Ui<TeleportButton>(Hud.gameObject, "TeleportButton");
+		Teleport.TeleportUI = Button(Teleport.gameObject, "TeleportUI");
 		// The level's end screen: a button whose message sends GameSave on to the mini game.
 		UIEventListener.Get(Button(Hud.GameOverObj, "MiniGameButton")).onClick = Obj => GameSave.Instance.SendMessage("PlayMiniGame");
 		Hud.BuffPrefab = Load<GameObject>("UI/Buff");

@@ -27,11 +27,22 @@ public class Session : IDisposable
 		Engine.Reset();
 		Time.timeScale = 1f;
 		PlayerPrefs.Reload();
-		typeof(SaveSystemJson).GetField("Loaded", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
-		typeof(SaveSystemJson).GetField("Dict", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, new System.Collections.Generic.Dictionary<string, object>());
-		typeof(AudioController).GetField("CategoryVolumes", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, new System.Collections.Generic.Dictionary<string, float>());
+		// What a new process starts without: the save's cache, the audio volumes, the gamepad and its focus timers.
+		SetStatic(typeof(SaveSystemJson), "Loaded", false);
+		SetStatic(typeof(SaveSystemJson), "Dict", new Dictionary<string, object>());
+		SetStatic(typeof(AudioController), "CategoryVolumes", new Dictionary<string, float>());
+		SetStatic(typeof(InControl.InputManager), "Device", null);
+		SetStatic(typeof(InControlFocusStack), "NextDirEvent", 0f);
+		SetStatic(typeof(InControlFocusStack), "LastChangeTick", 0UL);
+		SetStatic(typeof(InControlFocusStack), "ControlMode", null);
 		Console.SetOut(Out);
 		Program.Start();
+	}
+
+	static void SetStatic(Type Owner, string Name, object Value)
+	{
+		FieldInfo Field = Owner.GetField(Name, BindingFlags.Static | BindingFlags.NonPublic);
+		Field.SetValue(null, Value ?? (Field.FieldType.IsValueType ? Activator.CreateInstance(Field.FieldType) : null));
 	}
 
 	// Runs typed lines; returns what the game printed meanwhile.
