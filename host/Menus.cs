@@ -128,6 +128,7 @@ static partial class Scenes
 		SpellManager Spells = Ui<SpellManager>(UiRoot, "SpellManager");
 		Spells.SpellGlyph = Child(Spells.gameObject, "SpellGlyph", false).AddComponent<UISprite>();
 		Spells.FloatingNameUI = Load<GameObject>("UI/FloatingName");
+		Spells.FloatTextUI = Spells.FloatingNameUI;
 		Spells.SpellGlyph.gameObject.AddComponent<TweenScale>();
 		Spells.SpellGlyph.gameObject.AddComponent<TweenAlpha>();
 		Hud.EnemiesUI = Spells.EnemiesUI = Child(HudObj, "EnemiesUI", false);
