@@ -24,6 +24,13 @@ static partial class Scenes
 
 		GameObject UiRoot = UiCamera("UI Root");
 		HudUI Hud = HudMenus(UiRoot);
+		// The developer cheat panel, opened and closed by a button in the level's pause menu. No Market Cost stays hidden:
+		// it would hand out gem packs without the billing service.
+		CheatMenuUI Cheats = Ui<CheatMenuUI>(Hud.gameObject, "CheatMenu", false);
+		Cheats.NoMarketCostButton = Child(Cheats.gameObject, "NoMarketCostButton", false);
+		Button(Hud.MenuPause, "ButtonCheats").AddComponent<ToggleActive>().Target = Cheats.gameObject;
+		// Gamepad: the level HUD's focus stack reads the pad (the stick steers the tornado in gamepad mode).
+		Hud.gameObject.AddComponent<InControlFocusStack>();
 		FastForwardUI FastForward = Ui<FastForwardUI>(UiRoot, "FastForward");
 		FastForward.FastForwardButton = Button(FastForward.gameObject, "FastForwardButton");
 		// The HUD's teleport: once a star is earned it ends the level early.

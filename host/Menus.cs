@@ -18,7 +18,6 @@ static partial class Scenes
 		Menu.AchvButton = Button(MenuObj, "AchvButton");
 		Menu.FBLoginButton = Button(MenuObj, "FBLoginButton");
 		Menu.RateButton = Button(MenuObj, "RateButton");
-		Menu.ReviewButton = Button(MenuObj, "ReviewButton");
 		Menu.BuildButton = Button(MenuObj, "BuildButton");
 
 		Menu.TermsDialog = Child(MenuObj, "TermsDialog", false);
@@ -45,6 +44,8 @@ static partial class Scenes
 		Menu.RedeemSubmitButton = Button(Menu.RedeemPanel.gameObject, "RedeemSubmitButton");
 		Menu.RedeemWaitPanel = Child(MenuObj, "RedeemWaitPanel", false).AddComponent<UIPanel>();
 		Menu.PanelReview = Child(MenuObj, "PanelReview", false).AddComponent<UIPanel>();
+		Menu.ReviewButton = Button(MenuObj, "ReviewButton");
+		Menu.ReviewButton.AddComponent<ToggleActive>().Target = Menu.PanelReview.gameObject;
 
 		// Gamepad and arrow keys: the menu column is a focus stack, each button a key with its neighbours; Play starts selected.
 		InControlKeys Above = null;
@@ -111,12 +112,12 @@ static partial class Scenes
 		Over.MapButton = Button(Over.gameObject, "MapButton");
 		Over.KilledLabel = Child(Child(Over.gameObject, "KilledRow"), "KilledLabel").AddComponent<UILabel>();
 		Over.CoinLabel = Child(Child(Over.gameObject, "CoinRow"), "CoinLabel").AddComponent<UILabel>();
-		Hud.ResurrectObj = Ui<ResurrectUI>(HudObj, "Resurrect", false).gameObject;
+		ResurrectUI Resurrect = Ui<ResurrectUI>(HudObj, "Resurrect", false);
+		Resurrect.IAPPanel = Child(Resurrect.gameObject, "IAPPanel", false);
+		Hud.ResurrectObj = Resurrect.gameObject;
 		Hud.InfoUI = Ui<NewInfoUI>(HudObj, "NewInfo");
 		Hud.InfoUI.InfoIconPrefab = Load<GameObject>("NewInfoIcon");
 		Hud.InfoUI.JournalPageObj = Journal(Hud.MenuSpells);
-		// The developer cheat panel, opened and closed by a button in the options menu.
-		Button(Hud.MenuPause, "ButtonCheats").AddComponent<ToggleActive>().Target = Ui<CheatMenuUI>(HudObj, "CheatMenu", false).gameObject;
 		GoldUI Gold = Ui<GoldUI>(HudObj, "GoldUI");
 		foreach (string Name in new[] { "TextUpdateObject", "MasterPanelObject" })
 		{
@@ -152,17 +153,14 @@ static partial class Scenes
 	// The map menu: one flag a level on each of the two maps, the rune counter and the map switches.
 	static GameObject Map(GameObject HudObj)
 	{
-		MapUI Map = Ui<MapUI>(HudObj, "MenuMap", false);
-		GameObject MapObj = Map.gameObject;
-		Map.SnowMapObj = Child(MapObj, "SnowForest");
-		Map.DarkMapObj = Child(MapObj, "DarkForest", false);
-		Map.ToSnowObj = Button(MapObj, "ToSnowForest");
-		Map.ToDarkObj = Button(MapObj, "ToDarkForest");
-		Map.ToDarkDisableObj = Button(MapObj, "ToDarkForestLocked");
+		// Both maps stand in the menu, and MapUI after them: their flags wake before MapUI hides one.
+		GameObject MapObj = Child(HudObj, "MenuMap", false);
+		GameObject SnowMapObj = Child(MapObj, "SnowForest");
+		GameObject DarkMapObj = Child(MapObj, "DarkForest");
 		// Gamepad: left and right walk the row of level flags.
 		InControlFocusStack Focus = MapObj.AddComponent<InControlFocusStack>();
 		Focus.Group = MapObj.AddComponent<InControlKeysGroup>();
-		foreach (GameObject MapRoot in new[] { Map.SnowMapObj, Map.DarkMapObj })
+		foreach (GameObject MapRoot in new[] { SnowMapObj, DarkMapObj })
 		{
 			for (int LevelID = 1; LevelID <= 10; LevelID++)
 			{
@@ -172,17 +170,23 @@ static partial class Scenes
 				Icon.LevelID = LevelID;
 				Icon.TeleportButton = Button(Icon.gameObject, "TeleportButton", false);
 				Icon.RequiredMsgBox = Child(Icon.gameObject, "RequiredMsgBox", false);
-				if (MapRoot == Map.DarkMapObj && LevelID == 10)
+				if (MapRoot == DarkMapObj && LevelID == 10)
 				{
 					Icon.RequiredItem = Load<GameObject>("GameSettings").transform.Find("Items/Wand of Mortality").GetComponent<InventoryItem>();
 				}
 				InControlKeys Keys = Icon.gameObject.AddComponent<InControlKeys>();
-				if (MapRoot == Map.SnowMapObj)
+				if (MapRoot == SnowMapObj)
 				{
 					Focus.Group.Items.Add(Keys);
 				}
 			}
 		}
+		MapUI Map = Ui<MapUI>(MapObj, "Maps");
+		Map.SnowMapObj = SnowMapObj;
+		Map.DarkMapObj = DarkMapObj;
+		Map.ToSnowObj = Button(MapObj, "ToSnowForest");
+		Map.ToDarkObj = Button(MapObj, "ToDarkForest");
+		Map.ToDarkDisableObj = Button(MapObj, "ToDarkForestLocked");
 		Map.RuneObj = Ui<RuneUI>(MapObj, "Runes");
 		Map.RuneObj.MapName = "SnowForest";
 		Map.RuneObj.gameObject.AddComponent<BoxCollider>();
@@ -233,7 +237,10 @@ static partial class Scenes
 	static GameObject Credits(GameObject HudObj)
 	{
 		CreditsUI Credits = Ui<CreditsUI>(HudObj, "MenuCredits", false);
-		Credits.gameObject.AddComponent<UIPanel>();
+		// The names scroll up through the panel's clip range (the screen) and are let go once above it.
+		UIPanel Panel = Credits.gameObject.AddComponent<UIPanel>();
+		Panel.clipping = UIDrawCall.Clipping.SoftClip;
+		Panel.clipRange = new Vector4(0, 0, 1280, 720);
 		Credits.Background = Button(Credits.gameObject, "Background");
 		return Credits.gameObject;
 	}

@@ -57,10 +57,12 @@ public static class Program
 		case "tap":		Stroke(new[] { Rest }); break;
 		case "stroke":	Stroke(Rest.Split(' ', StringSplitOptions.RemoveEmptyEntries)); break;
 		case "key":		Key(Rest); break;
+		case "tilt":	Input.SetAcceleration(Vector(Args.Length > 1 ? Args[1] : "0,0,-1")); break;
+		case "stick":	InputManager.SetLeftStick(Point(Args.Length > 1 ? Args[1] : "0,0")); break;
 		case "type":	Type(Args.Length > 1 ? Args[1] : "", Args.Length > 2 ? Rest.Substring(Args[1].Length).Trim() : ""); break;
 		case "list":	List(); break;
 		case "quit":	return false;
-		default:		Console.WriteLine("? commands: wait S | click Name | tap x,y | stroke x,y x,y ... | key Name | type Name text | list | quit"); break;
+		default:		Console.WriteLine("? commands: wait S | click Name | tap x,y | stroke x,y x,y ... | key Name | tilt x,y,z | stick x,y | type Name text | list | quit"); break;
 		}
 		return true;
 	}
@@ -172,6 +174,12 @@ public static class Program
 	{
 		string[] XY = Text.Split(',');
 		return new Vector2(ParseFloat(XY[0]), ParseFloat(XY[1]));
+	}
+
+	static Vector3 Vector(string Text)
+	{
+		string[] XYZ = Text.Split(',');
+		return new Vector3(ParseFloat(XYZ[0]), ParseFloat(XYZ[1]), ParseFloat(XYZ[2]));
 	}
 
 	// A key (KeyCode name) or a gamepad control (InControl.InputControlType name) held for one frame.

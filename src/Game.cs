@@ -505,6 +505,9 @@ public class Game : MonoBehaviour
 		// A scene that never asks for Game (the mini game's loader) still starts over, unpaused.
 		CheckLevelLoaded();
 		RefreshBuffs();
+		// The device's tilt pushes the tornado, laid on the ground plane and turned by the camera's yaw.
+		float Yaw = Camera.main ? Camera.main.transform.rotation.eulerAngles.y : 0f;
+		TiltNormal = (Quaternion.Euler(0f, Yaw, 0f) * new Vector3(Input.acceleration.x, 0f, Input.acceleration.y)).normalized;
 		if (SelectedTarget && SelectionObject)
 		{
 			SelectionObject.transform.position = SelectedTarget.transform.position;
@@ -881,7 +884,7 @@ public class Game : MonoBehaviour
 		}
 
 		SelectedTarget = Target;
-		SelectedEnemy = Target.GetComponent<EnemyAI>();
+		EnemyAI Enemy = SelectedEnemy = Target.GetComponent<EnemyAI>();
 		if (SelectionObject)
 		{
 			SelectionObject.transform.position = Target.transform.position;
@@ -889,7 +892,7 @@ public class Game : MonoBehaviour
 			SelectionObject.SetActive(true);
 		}
 
-		if (SelectedEnemy)
+		if (Enemy)
 		{
 			if (InstaKill && Touched)
 			{
@@ -897,15 +900,15 @@ public class Game : MonoBehaviour
 			}
 			if (DebugOnSelectAI)
 			{
-				Debug.Log(string.Format("Selected {0}: {1} health {2}", SelectedEnemy.name, SelectedEnemy.Type, SelectedEnemy.Health));
+				Debug.Log(string.Format("Selected {0}: {1} health {2}", Enemy.name, Enemy.Type, Enemy.Health));
 			}
-			if (AllowEnemyInfo && !GameSave.Instance.HasSeenEnemyInfo(SelectedEnemy.Type))
+			if (AllowEnemyInfo && !GameSave.Instance.HasSeenEnemyInfo(Enemy.Type))
 			{
-				GameSave.Instance.SetSeenEnemyInfo(SelectedEnemy.Type);
+				GameSave.Instance.SetSeenEnemyInfo(Enemy.Type);
 				if (SpellMan)
-					SpellMan.ShowEnemyInfo(SelectedEnemy.Type);
+					SpellMan.ShowEnemyInfo(Enemy.Type);
 				if (Hud)
-					Hud.NotifyNewEnemy(SelectedEnemy.Type);
+					Hud.NotifyNewEnemy(Enemy.Type);
 			}
 		}
 

@@ -983,6 +983,7 @@ public class HudUI : MonoBehaviour
 					if (CardUI.EnemyType == EnemyAI.EnemyType.None && CardUI.IsSpellInfo)
 					{
 						CardUI.gameObject.SetActive(true);
+						EnemiesUI.SetActive(true);
 						CardUI.SetSpellInfo(SpellInfo);
 						UITweener[]		Tweeners = CardUI.gameObject.GetComponentsInChildren<UITweener>(true);
 						foreach (UITweener Tweener in Tweeners)

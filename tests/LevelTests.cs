@@ -26,7 +26,9 @@ public class LevelTests
 			GameSave.Instance.SaveGame();
 			S.Restart();
 			S.ToMainMenu();
-			S.Do("click ButtonPlay", "click ToDarkForest", "click DarkForest/Level10", "click Level10/TeleportButton", "wait 3");
+			Assert.DoesNotContain("Exception", S.Do("click ButtonPlay", "click SnowForest/Level03"));
+			Assert.True(GameObject.Find("Level03/TeleportButton"));
+			S.Do("click ToDarkForest", "click DarkForest/Level10", "click Level10/TeleportButton", "wait 3");
 			Assert.Equal("MainMenu", Application.loadedLevelName);
 			Assert.True(GameObject.Find("RequiredMsgBox"));
 			InventoryItem Wand = Game.Instance.GetInventoryItem(Object.FindObjectsOfType<MapIconUI>().First(I => I.LevelID == 10).RequiredItem.UID);
@@ -81,6 +83,7 @@ public class LevelTests
 			Assert.Equal(0f, Game.Instance.Health);
 			Assert.True(Game.Instance.ResurrectObj.activeSelf);
 			Assert.Equal(0f, Time.timeScale);
+			Assert.False(Game.Instance.ResurrectObj.transform.Find("IAPPanel").gameObject.activeSelf);
 			S.Do("click ButtonBuyGems");
 			Assert.Equal(0f, Game.Instance.Health);
 			Assert.True(Game.Instance.ResurrectObj.transform.Find("IAPPanel").gameObject.activeSelf);

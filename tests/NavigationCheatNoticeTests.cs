@@ -10,7 +10,7 @@ public class NavigationCheatNoticeTests
 
 	static bool CardShown(string Name)
 	{
-		return Game.Instance.Hud.EnemiesUI.transform.Find(Name).gameObject.activeSelf;
+		return Game.Instance.Hud.EnemiesUI.transform.Find(Name).gameObject.activeInHierarchy;
 	}
 
 	[Fact]
@@ -59,7 +59,10 @@ public class NavigationCheatNoticeTests
 	{
 		using (Session S = new Session())
 		{
-			S.ToLevel01(Wait: 1);
+			S.ToMainMenu();
+			Assert.DoesNotContain("ButtonCheats", S.Do("click ButtonOptions", "list"));
+			S.Do("click MenuPause/ButtonClose");
+			S.ToLevel01FromMenu(Wait: 1);
 			S.Do("key Start", "click ButtonCheats");
 			int Coins = GameSave.Instance.GetCoins();
 			string Out = S.Do("click GodModeButton", "click AddGoldButton", "click UnlockSpellsButton", "click LevelUpButton", "wait 1");
@@ -73,6 +76,11 @@ public class NavigationCheatNoticeTests
 			Assert.Equal(Coins + 1000, GameSave.Instance.GetCoins());
 			Assert.NotNull(Game.Instance.GetSpell(2));
 			Assert.Equal(2, GameSave.Instance.GetLevel());
+			Assert.Null(GameObject.Find("NoMarketCostButton"));
+			S.Do("click InstaKillButton", "key Action2", "wait 4");
+			EnemyAI Zombie = S.NearestEnemy();
+			Assert.DoesNotContain("Exception", S.Do(S.Tap(Zombie), "wait 1"));
+			Assert.True(Zombie.Health <= 0);
 			S.Restart();
 			Assert.Equal(Coins + 1000, GameSave.Instance.GetCoins());
 			Assert.Equal(2, GameSave.Instance.GetLevel());

@@ -119,6 +119,26 @@ public class SpellAndLootTests
 	}
 
 	[Fact]
+	public void TiltSteersTheTornadoAndTheStickSteersItInGamepadMode()
+	{
+		using (Session S = new Session())
+		{
+			S.ToLevel01(Wait: 5);
+			SeeZombieCard(S);
+			UnlockInSlot(4);
+			EnemyAI Enemy = Zombie();
+			S.Do(S.Tap(Enemy), "stroke 300,300 400,300 400,200 300,200 300,300", S.Tap(Enemy), "wait 0.2");
+			Transform Tornado = Object.FindObjectOfType<TornadoMovement>().transform;
+			Vector3 Start = Tornado.position;
+			S.Do("tilt 1,0,-0.5", "wait 1");
+			Assert.True(Tornado.position.x > Start.x + 0.5f);
+			Start = Tornado.position;
+			S.Do("tilt 0,0,-1", "stick 0,-1", "wait 1", "stick 0,0");
+			Assert.True(Tornado.position.z < Start.z - 0.5f);
+		}
+	}
+
+	[Fact]
 	public void KillsDropLootThatIsPickedUpAndCountedWithStreaksAndLevelUp()
 	{
 		using (Session S = new Session())

@@ -1,5 +1,5 @@
 // Stand-in for the Google Play in-app billing plug-in: the store knows no products and every purchase comes back
-// unpaid. Only a test may set AnswerPaid to have purchases come back paid.
+// unpaid.
 using UnityEngine;
 
 public class GoogleIABItem
@@ -18,8 +18,6 @@ public class GoogleIAB
 
 	static GoogleIAB instance;
 
-	public static bool AnswerPaid { private get; set; }
-
 	public static GoogleIAB Instance()
 	{
 		return instance ?? (instance = new GoogleIAB());
@@ -33,7 +31,7 @@ public class GoogleIAB
 	// True when the purchase was paid.
 	public bool Purchase(string ProductId, PurchaseType Type)
 	{
-		Debug.Log("GoogleIAB: purchase of " + ProductId + (AnswerPaid ? " paid" : " not paid"));
-		return AnswerPaid;
+		Debug.Log("GoogleIAB: purchase of " + ProductId + " not paid");
+		return false;
 	}
 }

@@ -1,5 +1,5 @@
 // Stand-in for InControl (gamepad input plug-in): one local gamepad whose buttons and sticks the host sets
-// through InputManager.SetPressed / SetLeftStick / SetRightStick, or with the arrow keys; InputManager.Update turns them into per-frame presses.
+// through InputManager.SetPressed / SetLeftStick, or with the arrow keys; InputManager.Update turns them into per-frame presses.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -97,7 +97,6 @@ namespace InControl
 		static InputDevice Device;
 		static bool[] Pressed = new bool[(int)InputControlType.Count];
 		static Vector2 LeftStick;
-		static Vector2 RightStick;
 		static ulong Tick;
 
 		// The Null device until the host first sets a control, as when no gamepad is attached.
@@ -127,7 +126,6 @@ namespace InControl
 				Changed |= Device.GetControl((InputControlType)Idx).Apply(Pressed[Idx] || (Idx < Arrows.Length && Input.GetKey(Arrows[Idx])));
 			}
 			Changed |= Device.LeftStick.Apply(LeftStick);
-			Changed |= Device.RightStick.Apply(RightStick);
 			if (Changed)
 			{
 				Device.LastChangeTick = Tick;
@@ -144,12 +142,6 @@ namespace InControl
 		{
 			Device = Device ?? new InputDevice();
 			LeftStick = Value;
-		}
-
-		public static void SetRightStick(Vector2 Value)
-		{
-			Device = Device ?? new InputDevice();
-			RightStick = Value;
 		}
 	}
 }

@@ -1,5 +1,5 @@
 // Stand-in for TouchScript (multi-touch input plug-in): the host feeds touches through
-// TouchManager.Instance.BeginTouch / MoveTouch / EndTouch / CancelTouch; each raises its event at once.
+// TouchManager.Instance.BeginTouch / MoveTouch / EndTouch; each raises its event at once.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -70,16 +70,6 @@ namespace TouchScript
 			{
 				Touches.Remove(Id);
 				Raise(TouchesEnded, Point);
-			}
-		}
-
-		public void CancelTouch(int Id)
-		{
-			TouchPoint Point;
-			if (Touches.TryGetValue(Id, out Point))
-			{
-				Touches.Remove(Id);
-				Raise(TouchesCancelled, Point);
 			}
 		}
 

@@ -115,9 +115,7 @@ namespace UnityEngine
 	public class AudioSource : Behaviour
 	{
 		public float pitch = 1f;
-		public AudioClip lastPlayed;
-		public void PlayOneShot(AudioClip clip) { lastPlayed = clip; }
-		public void PlayOneShot(AudioClip clip, float volumeScale) { lastPlayed = clip; }
+		public void PlayOneShot(AudioClip clip) { }
 	}
 
 	public enum WrapMode { Default = 0, Once = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
@@ -136,15 +134,13 @@ namespace UnityEngine
 
 	public class Animator : Behaviour
 	{
-		readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
 		public readonly List<string> triggers = new List<string>();
 		public float speed = 1f;
 		public AnimatorStateInfo currentState = new AnimatorStateInfo { stateName = "Base Layer.Idle", length = 1f };
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return currentState; }
 		public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(); }
 		public bool IsInTransition(int layerIndex) { return false; }
-		public void SetBool(string name, bool value) { bools[name] = value; }
-		public bool GetBool(string name) { bool v; return bools.TryGetValue(name, out v) && v; }
+		public void SetBool(string name, bool value) { }
 		public void SetTrigger(string name) { triggers.Add(name); }
 		public void Update(float deltaTime) { }
 	}

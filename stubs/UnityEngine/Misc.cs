@@ -16,29 +16,29 @@ namespace UnityEngine
 	{
 		static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), pressed = new HashSet<KeyCode>(), released = new HashSet<KeyCode>();
 		static readonly HashSet<KeyCode> down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
-		static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 		static bool mouseHeld, mousePressed, mouseDown;
 
 		public static Vector3 mousePosition { get; private set; }
+		public static Vector3 acceleration { get; private set; }
 		public static int touchCount { get { return 0; } }
 		public static bool anyKeyDown { get { return down.Count > 0 || mouseDown; } }
 		public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
 		public static bool GetKey(KeyCode key) { return held.Contains(key); }
 		public static bool GetMouseButton(int button) { return button == 0 && mouseHeld; }
-		public static float GetAxis(string axisName) { float v; return axes.TryGetValue(axisName, out v) ? v : 0f; }
+		public static float GetAxis(string axisName) { return 0f; }
 
 		public static void SetKey(KeyCode key, bool isDown)
 		{
 			if (isDown && held.Add(key)) pressed.Add(key);
 			if (!isDown && held.Remove(key)) released.Add(key);
 		}
+		public static void SetAcceleration(Vector3 value) { acceleration = value; }
 		public static void SetMouse(Vector3 position, bool isDown)
 		{
 			mousePosition = position;
 			if (isDown && !mouseHeld) mousePressed = true;
 			mouseHeld = isDown;
 		}
-		public static void SetAxis(string axisName, float value) { axes[axisName] = value; }
 
 		// Edges seen by this frame: what was pressed or released since the last frame.
 		internal static void BeginFrame()
@@ -55,9 +55,10 @@ namespace UnityEngine
 		}
 		internal static void Reset()
 		{
-			held.Clear(); pressed.Clear(); released.Clear(); EndFrame(); axes.Clear();
+			held.Clear(); pressed.Clear(); released.Clear(); EndFrame();
 			mouseHeld = mousePressed = false;
 			mousePosition = Vector3.zero;
+			acceleration = Vector3.zero;
 		}
 	}
 
@@ -100,39 +101,11 @@ namespace UnityEngine
 
 	public static class Social
 	{
-		static ISocialPlatform active;
-		public static ISocialPlatform Active { get { return active ?? (active = new LocalPlatform()); } set { active = value; } }
+		public static ISocialPlatform Active { get; set; }
 		public static ILocalUser localUser { get { return Active.localUser; } }
 		public static void LoadAchievements(Action<IAchievement[]> callback) { Active.LoadAchievements(callback); }
 		public static void ReportProgress(string achievementID, double progress, Action<bool> callback) { Active.ReportProgress(achievementID, progress, callback); }
 		public static void ShowAchievementsUI() { Active.ShowAchievementsUI(); }
-
-		// Signs in at once and keeps reported progress in memory.
-		class LocalPlatform : ISocialPlatform, ILocalUser
-		{
-			readonly Dictionary<string, double> progress = new Dictionary<string, double>();
-			public ILocalUser localUser { get { return this; } }
-			public bool authenticated { get; private set; }
-			public void Authenticate(Action<bool> callback) { authenticated = true; if (callback != null) callback(true); }
-			public void LoadAchievements(Action<IAchievement[]> callback)
-			{
-				var list = new List<IAchievement>();
-				foreach (var p in progress) list.Add(new Achievement { id = p.Key, percentCompleted = p.Value });
-				if (callback != null) callback(list.ToArray());
-			}
-			public void ReportProgress(string id, double value, Action<bool> callback)
-			{
-				progress[id] = value;
-				if (callback != null) callback(true);
-			}
-			public void ShowAchievementsUI() { Debug.Log("Social.ShowAchievementsUI"); }
-		}
-
-		class Achievement : IAchievement
-		{
-			public string id { get; set; }
-			public double percentCompleted { get; set; }
-		}
 	}
 }
 
