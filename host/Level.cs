@@ -101,6 +101,7 @@ static partial class Scenes
 		Next.EnableGroup = Wave2;
 		Wave1.TriggerList.Add(Next);
 		LootInLevel.DropOnSpawnGroup = new List<SpawnGroup>() { Wave1, Wave2 };
+		EnemyKinds(Hud, MapName, LevelIdx, Path, Wave2);
 		CastleAndAllies(CastleComp, Hud, UiRoot, Path);
 		Hazards(MapName);
 

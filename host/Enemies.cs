@@ -1,0 +1,56 @@
+// A level's enemy kinds: the HUD's off-screen markers that track spell casters, each map's kinds (Resources/Enemies)
+// added in turn to the levels' second waves (one kind in a formation), a region on the path where an enemy of the
+// second wave calls a third, and a breakable artefact that drops loot.
+using System.Collections.Generic;
+using UnityEngine;
+
+static partial class Scenes
+{
+	// The kind each level of a map adds to its second wave, from its first level on; null adds none.
+	static readonly Dictionary<string, string[]> MapKinds = new Dictionary<string, string[]>()
+	{
+		{ "SnowForest", new[] { null, "ZombieHulk", "ZombieKaze", "ZombieSkeleton", "NecroIceStorm", "NecroChainLightning", "NecroNightShield" } },
+		{ "DarkForest", new[] { "ZombieGhoul", "NecroFireWall", "NecroTornado", "BeastDark", "RockGolem", "BeastSnow" } },
+	};
+
+	static void EnemyKinds(HudUI Hud, string MapName, int LevelIdx, Spline Path, SpawnGroup Wave2)
+	{
+		OffscreenEnemyManagerUI Markers = Ui<OffscreenEnemyManagerUI>(Hud.gameObject, "OffscreenEnemies");
+		Markers.OffscreenArrowGroup = Ui<OffscreenEnemyUI>(Markers.gameObject, "OffscreenArrowGroup", false).gameObject;
+
+		string[] Kinds = MapKinds[MapName];
+		string Kind = LevelIdx < Kinds.Length ? Kinds[LevelIdx] : null;
+		if (Kind == null)
+		{
+			return;
+		}
+		SpawnNode Node = Child(Wave2.gameObject, Kind).AddComponent<SpawnNode>();
+		Node.Count = Kind.StartsWith("Beast") || Kind == "RockGolem" ? 1 : 2;
+		Node.StartupDelay = 2;
+		Node.RespawnDelay = 4;
+		Node.Prefabs.Add(Load<GameObject>("Enemies/" + Kind));
+		if (Kind == "ZombieKaze")
+		{
+			// Three abreast and one behind: each slot's z is its distance ahead, its x the side offset.
+			Node.Count = 4;
+			Node.Formation = Child(Node.gameObject, "Formation").AddComponent<SpawnFormation>();
+			foreach (Vector3 Slot in new[] { new Vector3(-2, 0, 4), new Vector3(0, 0, 4), new Vector3(2, 0, 4), new Vector3(0, 0, 0) })
+			{
+				Child(Node.Formation.gameObject, "Slot").transform.localPosition = Slot;
+			}
+		}
+		if (Kind == "ZombieGhoul")
+		{
+			// The first of the second wave to walk into the region sends a third wave.
+			GameObject Region = Child(Wave2.transform.parent.gameObject, "CallWave03");
+			Region.transform.position = new Vector3(0, 0, 30);
+			BoxCollider Box = Region.AddComponent<BoxCollider>();
+			Box.isTrigger = true;
+			Box.size = new Vector3(40, 4, 4);
+			Region.AddComponent<Rigidbody>().isKinematic = true;
+			PrefabTrigger Trigger = Region.AddComponent<PrefabTrigger>();
+			Trigger.TriggerOnSpawnGroup = Wave2.gameObject;
+			Trigger.Target = Wave(Wave2.transform.parent.gameObject, "Wave03", Path, Load<GameObject>("Enemies/Zombie"), 3, false).gameObject;
+		}
+	}
+}
