@@ -18,6 +18,11 @@ static partial class Scenes
 		OffscreenEnemyManagerUI Markers = Ui<OffscreenEnemyManagerUI>(Hud.gameObject, "OffscreenEnemies");
 		Markers.OffscreenArrowGroup = Ui<OffscreenEnemyUI>(Markers.gameObject, "OffscreenArrowGroup", false).gameObject;
 
+		if (MapName == "SnowForest" && LevelIdx == 1)
+		{
+			Artefact(new Vector3(8, 0, 30));
+		}
+
 		string[] Kinds = MapKinds[MapName];
 		string Kind = LevelIdx < Kinds.Length ? Kinds[LevelIdx] : null;
 		if (Kind == null)
@@ -52,5 +57,23 @@ static partial class Scenes
 			Trigger.TriggerOnSpawnGroup = Wave2.gameObject;
 			Trigger.Target = Wave(Wave2.transform.parent.gameObject, "Wave03", Path, Load<GameObject>("Enemies/Zombie"), 3, false).gameObject;
 		}
+	}
+
+	// A statue beside the path: a tap selects it, a spell breaks it into its damaged model, and it drops coins and a gem.
+	static void Artefact(Vector3 Pos)
+	{
+		GameObject Statue = Root("Statue");
+		Statue.transform.position = Pos;
+		Statue.AddComponent<BoxCollider>().size = new Vector3(2, 3, 2);
+		Destructable Breakable = Statue.AddComponent<Destructable>();
+		Breakable.NormalModel = Child(Statue, "Normal");
+		Breakable.DamageModel = Child(Statue, "Damaged");
+		Breakable.DisableOnDamage = Breakable.NormalModel;
+		Breakable.EnableOnDamage = Child(Statue, "Rubble", false);
+		Breakable.Drops = Statue.AddComponent<LootTable>();
+		LootGroup Loot = new LootGroup();
+		Loot.Drops.Add(new LootDatum() { Prefab = Load<GameObject>("Pickups/Coin"), DropPct = 1f, DropCnt = 25 });
+		Loot.Drops.Add(new LootDatum() { Prefab = Load<GameObject>("Pickups/Gem"), DropPct = 1f, DropCnt = 1 });
+		Breakable.Drops.Groups.Add(Loot);
 	}
 }

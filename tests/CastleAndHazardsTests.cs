@@ -101,20 +101,28 @@ public class CastleAndHazardsTests
 	}
 
 	[Fact]
-	public void ARockStormRainsAroundItsPlaceForItsDurationAndTheSnowstormIsTheSnowForests()
+	public void AKilledRockGolemLeavesARockStormThatRainsAroundItsPlaceForItsDurationAndTheSnowstormIsTheSnowForests()
 	{
 		using (Session S = new Session())
 		{
-			S.ToMainMenu();
-			Own();
-			S.ToLevel01FromMenu();
-			Assert.True(Object.FindObjectOfType<SnowstormManager>());
-			GameObject Storm = (GameObject)Object.Instantiate(Resources.Load("Hazards/RockStorm"), new Vector3(0, 0, 40), Quaternion.identity);
+			EnemyTests.ToLevel(S, "DarkForest", 5);
+			Assert.False(Object.FindObjectOfType<SnowstormManager>());
+			// The Dark Forest's own falling rocks stopped, so that only the storm's fall.
+			Object.FindObjectOfType<FallingRockManager>().RandomSpawning = false;
+			EnemyAI Golem = EnemyTests.KillUntil(S, EnemyAI.EnemyType.RockGolem);
+			// It comes down as a meteor, shielded until it has landed and its shield has faded.
+			Game.Instance.KillTarget(Golem.gameObject, Game.Instance);
+			Assert.Equal(80, Golem.Health);
+			S.Do("wait 10");
+			Assert.True(Golem.CanTakeDamage);
+			Vector3 Place = Golem.transform.position;
+			Game.Instance.KillTarget(Golem.gameObject, Game.Instance);
+			Assert.Equal(15, Object.FindObjectOfType<RockStormManager>().Radius);
 			S.Do("wait 2");
-			FallingRockExplode[] Rocks = Object.FindObjectsOfType<FallingRockExplode>();
+			FallingRockExplode[] Rocks = Object.FindObjectsOfType<FallingRockExplode>().Where(R => !R.Exploded).ToArray();
 			Assert.InRange(Rocks.Length, 3, 6);
-			Assert.All(Rocks, R => Assert.InRange(Vector3.Distance(new Vector3(R.transform.position.x, 0, R.transform.position.z), new Vector3(0, 0, 40)), 0f, 15f));
-			S.Do("wait 8");
+			Assert.All(Rocks, R => Assert.InRange(Vector3.Distance(new Vector3(R.transform.position.x, 0, R.transform.position.z), new Vector3(Place.x, 0, Place.z)), 0f, 15f));
+			S.Do("wait 9");
 			Assert.Empty(Object.FindObjectsOfType<FallingRockExplode>().Where(R => !R.Exploded));
 			Assert.True(Object.FindObjectsOfType<RockExplosion>().Length == 0, "the explosions fade away");
 		}

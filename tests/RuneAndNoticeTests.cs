@@ -44,9 +44,10 @@ public class RuneAndNoticeTests
 				Game.Instance.UnlockSpell(Sp, true);
 			string First = S.Do("click ButtonSpellBook", "list");
 			string Second = S.Do("click ButtonNextPage", "list");
+			string Third = S.Do("click ButtonNextPage", "list");
 			foreach (Spell Sp in Game.Instance.Settings.GetComponentsInChildren<Spell>(true))
-				Assert.Contains("Cards/" + Sp.SpellName + "/SpellName  [label: " + Sp.SpellName + "]", First + Second);
-			Assert.DoesNotContain("MenuSpells/ButtonNextPage", Second);
+				Assert.Contains("Cards/" + Sp.SpellName + "/SpellName  [label: " + Sp.SpellName + "]", First + Second + Third);
+			Assert.DoesNotContain("MenuSpells/ButtonNextPage", Third);
 			Assert.DoesNotContain("Cards/Chain Lightning", S.Do("click ButtonPrevPage", "list"));
 		}
 	}
