@@ -18,7 +18,7 @@ static partial class Scenes
 		OffscreenEnemyManagerUI Markers = Ui<OffscreenEnemyManagerUI>(Hud.gameObject, "OffscreenEnemies");
 		Markers.OffscreenArrowGroup = Ui<OffscreenEnemyUI>(Markers.gameObject, "OffscreenArrowGroup", false).gameObject;
 
-		if (MapName == "SnowForest" && LevelIdx == 1)
+		if (MapName == "SnowForest" && LevelIdx == 2)
 		{
 			Artefact(new Vector3(8, 0, 30));
 		}

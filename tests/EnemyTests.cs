@@ -148,6 +148,7 @@ public class EnemyTests
 			float Z = Beast.transform.position.z;
 			S.Do("wait 12");
 			Assert.True(Object.FindObjectOfType<EnrageAOE>(), "ENRAGE!");
+			Assert.True(Beast.Enraged, "the blast enrages whom it reaches, the beast too");
 			S.Do("wait 3");
 			Assert.True(Beast.Running);
 			S.Do("wait 1");
@@ -231,7 +232,7 @@ public class EnemyTests
 	{
 		using (Session S = new Session())
 		{
-			ToLevel(S, "SnowForest", 2);
+			ToLevel(S, "SnowForest", 3);
 			Destructable Statue = Object.FindObjectOfType<Destructable>();
 			int Coins = GameSave.Instance.GetCoins(), Gems = GameSave.Instance.GetGems();
 			S.Do(S.Tap(Statue));
