@@ -29,6 +29,7 @@ static partial class Scenes
 		// The HUD's teleport: once a star is earned it ends the level early.
 		TeleportButton Teleport = Ui<TeleportButton>(Hud.gameObject, "TeleportButton");
 		Teleport.TeleportUI = Button(Teleport.gameObject, "TeleportUI");
+		LevelHudParts(Hud, Teleport);
 		// The level's end screen: a button whose message sends GameSave on to the mini game.
 		UIEventListener.Get(Button(Hud.GameOverObj, "MiniGameButton")).onClick = Obj => GameSave.Instance.SendMessage("PlayMiniGame");
 		Hud.BuffPrefab = Load<GameObject>("UI/Buff");
