@@ -1,4 +1,5 @@
-// The level HUD's parts beside its menus: the teleport's speed-up dialog with its gem shop.
+// The level HUD's parts beside its menus: the teleport's speed-up dialog with its gem shop, the near-death overlay,
+// the checkbox that opens and closes the HUD's menu, and the coin and gem counters.
 using UnityEngine;
 
 static partial class Scenes
@@ -24,5 +25,24 @@ static partial class Scenes
 		}
 		Button(Dlg.IAPPanel, "ButtonClose").AddComponent<ToggleActive>().Target = Dlg.IAPPanel;
 		Teleport.ModalDialog = Dlg;
+
+		// A red overlay fades in as health falls below the threshold; under half of it a warning shows too.
+		NearDeathEffectUI NearDeath = Ui<NearDeathEffectUI>(Hud.gameObject, "NearDeathEffect");
+		NearDeath.HealthPercentageThreshold = 0.4f;
+		NearDeath.NearDeathEffectTexture = Child(NearDeath.gameObject, "Overlay", false).AddComponent<UISprite>();
+		NearDeath.HealthWarning = Child(NearDeath.gameObject, "HealthWarning", false).AddComponent<UILabel>();
+		NearDeath.HealthWarning.text = "Health low!";
+
+		// The HUD's menu button is a checkbox: checked opens the options menu, unchecked closes it.
+		Hud.ButtonHudMenu.AddComponent<UICheckbox>();
+		Hud.ButtonHudMenu.AddComponent<OpenHudCheckboxUI>().MenuType = HudUI.MenuType.Pause;
+
+		// The coin and gem counters, on their own panel: shown for a while after each pickup, then faded out.
+		CoinGemUI Counters = Ui<CoinGemUI>(Hud.gameObject, "CoinGem");
+		Counters.gameObject.AddComponent<UIPanel>();
+		Counters.CoinObject = Child(Counters.gameObject, "Coins");
+		Counters.CoinLabel = Child(Counters.CoinObject, "CoinLabel").AddComponent<UILabel>();
+		Counters.GemObject = Child(Counters.gameObject, "Gems");
+		Counters.GemLabel = Child(Counters.GemObject, "GemLabel").AddComponent<UILabel>();
 	}
 }

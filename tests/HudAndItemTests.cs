@@ -42,4 +42,57 @@ public class HudAndItemTests
 			Assert.True(Game.Instance.GameOverUI.activeSelf);
 		}
 	}
+
+	[Fact]
+	public void MenuCheckboxClosesOnlyItsOwnMenuAndNearDeathOverlayFollowsFallingHealth()
+	{
+		using (Session S = new Session())
+		{
+			S.ToLevel01(Wait: 1);
+			HudUI Hud = Game.Instance.Hud;
+			S.Do("click ButtonHudMenu");
+			Assert.True(Hud.IsMenuOpen(HudUI.MenuType.Pause));
+			S.Do("click ButtonHudMenu");
+			Assert.False(Hud.IsAnyMenuOpen());
+			S.Do("click ButtonHudMenu", "click ButtonHudStore", "click ButtonHudMenu");
+			Assert.True(Hud.IsMenuOpen(HudUI.MenuType.Inventory));
+			S.Do("click MenuInv/ButtonClose");
+
+			NearDeathEffectUI NearDeath = Object.FindObjectOfType<NearDeathEffectUI>();
+			GameObject Overlay = NearDeath.NearDeathEffectTexture.gameObject;
+			Assert.False(Overlay.activeSelf);
+			for (int Idx = 0; Idx < 120 && Game.Instance.Health >= 40f; Idx++)
+				S.Do("wait 0.5");
+			S.Do("wait 0.1");
+			Assert.True(Overlay.activeSelf);
+			Assert.Equal(1f - Game.Instance.Health / Game.Instance.HealthMax / 0.4f, NearDeath.NearDeathEffectTexture.alpha, 3);
+			Assert.Equal(Game.Instance.Health < 20f, NearDeath.HealthWarning.gameObject.activeSelf);
+			for (int Idx = 0; Idx < 120 && Game.Instance.Health >= 20f; Idx++)
+				S.Do("wait 0.5");
+			S.Do("wait 0.1");
+			Assert.True(NearDeath.HealthWarning.gameObject.activeSelf);
+		}
+	}
+
+	[Fact]
+	public void CoinAndGemCountersShowOnPickupsThenFadeOut()
+	{
+		using (Session S = new Session())
+		{
+			S.ToLevel01();
+			CoinGemUI Counters = Object.FindObjectOfType<CoinGemUI>();
+			Assert.True(Counters.CoinObject.activeSelf);
+			S.Do("wait 6");
+			Assert.False(Counters.GemObject.activeSelf);
+			for (int Idx = 0; Idx < 60 && Game.Instance.CoinsCollected == 0; Idx++)
+			{
+				S.KillNearest();
+				S.Do("wait 1");
+			}
+			Assert.True(Counters.CoinObject.activeSelf);
+			Assert.Equal(GameSave.Instance.GetCoins().ToString("N0"), Counters.CoinLabel.text);
+			S.Do("wait 11");
+			Assert.False(Counters.CoinObject.activeSelf);
+		}
+	}
 }
