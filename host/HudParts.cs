@@ -1,5 +1,5 @@
 // The level HUD's parts beside its menus: the teleport's speed-up dialog with its gem shop, the near-death overlay,
-// the checkbox that opens and closes the HUD's menu, and the coin and gem counters.
+// the checkbox that opens and closes the HUD's menu, and the coin and gem counters; and where level-up loot drops.
 using UnityEngine;
 
 static partial class Scenes
@@ -44,5 +44,13 @@ static partial class Scenes
 		Counters.CoinLabel = Child(Counters.CoinObject, "CoinLabel").AddComponent<UILabel>();
 		Counters.GemObject = Child(Counters.gameObject, "Gems");
 		Counters.GemLabel = Child(Counters.GemObject, "GemLabel").AddComponent<UILabel>();
+	}
+
+	// Where the rewards of a level-up drop: in front of the castle.
+	static void LevelUpLootSpot()
+	{
+		GameObject Spot = Root("LevelUpLoot");
+		Spot.transform.position = new Vector3(0, 1, 12);
+		Spot.AddComponent<LevelUpLoot>();
 	}
 }

@@ -30,6 +30,7 @@ static partial class Scenes
 		TeleportButton Teleport = Ui<TeleportButton>(Hud.gameObject, "TeleportButton");
 		Teleport.TeleportUI = Button(Teleport.gameObject, "TeleportUI");
 		LevelHudParts(Hud, Teleport);
+		LevelUpLootSpot();
 		// The level's end screen: a button whose message sends GameSave on to the mini game.
 		UIEventListener.Get(Button(Hud.GameOverObj, "MiniGameButton")).onClick = Obj => GameSave.Instance.SendMessage("PlayMiniGame");
 		Hud.BuffPrefab = Load<GameObject>("UI/Buff");

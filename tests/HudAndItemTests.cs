@@ -95,4 +95,26 @@ public class HudAndItemTests
 			Assert.False(Counters.CoinObject.activeSelf);
 		}
 	}
+
+	[Fact]
+	public void ReachingALevelWithARewardTableDropsItsTreasureChestAtTheLevelUpSpot()
+	{
+		using (Session S = new Session())
+		{
+			S.ToLevel01(Wait: 3);
+			for (int Idx = 0; Idx < 60 && GameSave.Instance.GetLevel() < 2; Idx++)
+			{
+				S.KillNearest();
+				S.Do("wait 1");
+			}
+			Pickup Chest = System.Array.Find(Object.FindObjectsOfType<Pickup>(), P => P.name.StartsWith("TreasurechestLarge_Drop"));
+			Assert.Equal(100, Chest.PickupValue);
+			// The large chest is set 5 to the side of the spot.
+			Assert.InRange(Chest.transform.position.x - Game.Instance.LevelUpLootTrans.position.x, 3f, 7f);
+			int Coins = GameSave.Instance.GetCoins();
+			S.Do("wait 6");
+			Assert.False(Chest);
+			Assert.True(GameSave.Instance.GetCoins() >= Coins + 100);
+		}
+	}
 }
