@@ -3,6 +3,17 @@ using Xunit;
 
 public class HudAndItemTests
 {
+	const string AdeptWand = "31078df4-fb32-4266-beac-71c025c81741";
+	const string EmberWand = "15e56cd8-f9b3-4106-baf2-7dde4780a1bb";
+	const string DogBiscuit = "37082888-4d66-4895-9c1e-f44fe9df7f98";
+	const string BiscuitRow = "0. MarketButton - Dog Biscuit";
+
+	static bool Active(string Path)
+	{
+		GameObject Obj = GameObject.Find(Path);
+		return Obj && Obj.activeInHierarchy;
+	}
+
 	[Fact]
 	public void RunningTeleportTappedAgainOpensItsDialogToStopResumeOrPayToSpeedUp()
 	{
@@ -115,6 +126,42 @@ public class HudAndItemTests
 			S.Do("wait 6");
 			Assert.False(Chest);
 			Assert.True(GameSave.Instance.GetCoins() >= Coins + 100);
+		}
+	}
+
+	[Fact]
+	public void UpgradableUnlockableAndCountUpgradeItemsFollowTheirRulesInTheMarketAndTheSave()
+	{
+		using (Session S = new Session())
+		{
+			S.ToMainMenu();
+			GameSave.Instance.AddCoins(1900);
+			S.Do("click ButtonStore", "click Label - Tab1");
+			// The Ember Wand stays locked until the Wand of Mortality and the Adept Wand are both owned.
+			Assert.False(Active("EquipItem5/ButtonBuy"));
+			Assert.Contains("Have Item: Adept Wand", Game.Instance.GetInventoryItem(EmberWand).GetFullItemDesc());
+			// The apprentice wand's next tier is offered; once bought, the equipped wand moves up to it and the tier after is offered.
+			Assert.Contains("EquipItem1/NameLabel  [label: Adept Wand]", S.Do("list"));
+			S.Do("click EquipItem1/ButtonBuy", "click EquipItem3/ButtonBuy");
+			Assert.Equal(AdeptWand, GameSave.Instance.GetEquipSlot(InventoryItem.EquipmentType.MainHand));
+			Assert.Contains("EquipItem1/NameLabel  [label: Master Wand]", S.Do("list"));
+			S.Do("click EquipItem5/ButtonBuy");
+			Assert.Equal(1, GameSave.Instance.GetItemCount(EmberWand));
+
+			// Dog biscuits stop at five until the barrel raises their limit to ten.
+			S.Do("click Label - Tab0");
+			for (int Idx = 0; Idx < 5; Idx++)
+				S.Do("click " + BiscuitRow + "/ButtonBuy");
+			Assert.False(Active(BiscuitRow + "/ButtonBuy"));
+			S.Do("click 6. MarketButton - Biscuit Barrel/ButtonBuy");
+			Assert.Contains(BiscuitRow + "/OwnedLabel  [label: 5 / 10]", S.Do("list"));
+			S.Do("click MenuInv/ButtonClose");
+			Assert.Equal(0, GameSave.Instance.GetCoins());
+
+			S.Restart();
+			S.ToMainMenu();
+			Assert.Equal(10, Game.Instance.GetInventoryItem(DogBiscuit).ItemCountLimit);
+			Assert.Equal(AdeptWand, GameSave.Instance.GetEquipSlot(InventoryItem.EquipmentType.MainHand));
 		}
 	}
 }
