@@ -164,4 +164,31 @@ public class HudAndItemTests
 			Assert.Equal(AdeptWand, GameSave.Instance.GetEquipSlot(InventoryItem.EquipmentType.MainHand));
 		}
 	}
+
+	[Fact]
+	public void EquippedBuffsRaiseManaAndDamageAndSetEnemiesOnFire()
+	{
+		using (Session S = new Session())
+		{
+			S.ToMainMenu();
+			GameSave.Instance.AddCoins(1500);
+			S.Do("click ButtonStore", "click Label - Tab1", "click EquipItem1/ButtonBuy", "click EquipItem3/ButtonBuy");
+			Assert.Equal(120f, Game.Instance.ManaMax);
+			S.Do("click EquipItem5/ButtonBuy", "click EquipItem5/ButtonEquip", "click MenuInv/ButtonClose");
+			Assert.Equal(100f, Game.Instance.ManaMax);
+
+			// The Ember Wand's +10% makes Magic Missile's 20 damage 22.
+			S.ToLevel01FromMenu(Wait: 3);
+			EnemyAI Zombie = S.NearestEnemy();
+			S.KillNearest();
+			S.Do("wait 0.5");
+			Assert.Equal(8, Zombie.Health);
+			for (int Idx = 0; Idx < 60 && !Object.FindObjectOfType<SetOnFire>(); Idx++)
+			{
+				S.KillNearest();
+				S.Do("wait 0.5");
+			}
+			Assert.True(Object.FindObjectOfType<SetOnFire>().transform.parent.GetComponent<EnemyAI>());
+		}
+	}
 }
