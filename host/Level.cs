@@ -29,8 +29,6 @@ static partial class Scenes
 		// The HUD's teleport: once a star is earned it ends the level early.
 		TeleportButton Teleport = Ui<TeleportButton>(Hud.gameObject, "TeleportButton");
 		Teleport.TeleportUI = Button(Teleport.gameObject, "TeleportUI");
-		LevelHudParts(Hud, Teleport);
-		LevelUpLootSpot();
 		// The level's end screen: a button whose message sends GameSave on to the mini game.
 		UIEventListener.Get(Button(Hud.GameOverObj, "MiniGameButton")).onClick = Obj => GameSave.Instance.SendMessage("PlayMiniGame");
 		Hud.BuffPrefab = Load<GameObject>("UI/Buff");
@@ -41,6 +39,8 @@ static partial class Scenes
 			SlotButton.SpellSlotID = Slot;
 			ToBlank.Add(SlotButton);
 		}
+		LevelHudParts(Hud, Teleport);
+		LevelUpLootSpot();
 
 		GameObject CamRig = Root("CameraRig");
 		GameObject CamObj = Child(CamRig, "Main Camera");
