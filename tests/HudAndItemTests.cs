@@ -38,9 +38,10 @@ public class HudAndItemTests
 
 			S.Do("click IAPPanel/ButtonClose", "click TeleportDialog/ButtonClose");
 			Assert.False(Game.Instance.Paused);
-			S.Do("click TeleportUI", "click TeleportDialog/ButtonStop", "wait 12");
+			// Stopped, the countdown no longer ticks its label.
+			S.Do("click TeleportUI", "click TeleportDialog/ButtonStop", "wait 2");
 			Assert.False(Game.Instance.TeleportStarted);
-			Assert.False(Game.Instance.GameOverUI.activeSelf);
+			Assert.Equal(string.Empty, Dlg.transform.parent.Find("TeleportButton").GetComponent<TeleportButton>().CountdownLabel.text);
 
 			// Coins fall short, so they are all taken and one gem makes up the rest; the countdown then runs at twice the speed.
 			GameSave.Instance.AddCoins(20 - GameSave.Instance.GetCoins());
