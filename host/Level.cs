@@ -46,6 +46,8 @@ static partial class Scenes
 			SlotButton.SpellSlotID = Slot;
 			ToBlank.Add(SlotButton);
 		}
+		LevelHudParts(Hud, Teleport);
+		LevelUpLootSpot();
 
 		GameObject CamRig = Root("CameraRig");
 		GameObject CamObj = Child(CamRig, "Main Camera");
