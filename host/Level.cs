@@ -29,8 +29,8 @@ static partial class Scenes
 		// The HUD's teleport: once a star is earned it ends the level early.
 		TeleportButton Teleport = Ui<TeleportButton>(Hud.gameObject, "TeleportButton");
 		Teleport.TeleportUI = Button(Teleport.gameObject, "TeleportUI");
-		// The level's end screen: a button whose message sends GameSave on to the mini game.
-		UIEventListener.Get(Button(Hud.GameOverObj, "MiniGameButton")).onClick = Obj => GameSave.Instance.SendMessage("PlayMiniGame");
+		// The level's end screen: a button whose message sends GameSave on to the mini game, shown with the map button once the result is saved.
+		UIEventListener.Get(Button(Hud.GameOverObj.GetComponent<GameOverUI>().MapButton, "MiniGameButton")).onClick = Obj => GameSave.Instance.SendMessage("PlayMiniGame");
 		Hud.BuffPrefab = Load<GameObject>("UI/Buff");
 		GameObject[] SlotButtons = { Hud.ButtonSpellSlot01, Hud.ButtonSpellSlot02, Hud.ButtonSpellSlot03, Hud.ButtonSpellSlot04 };
 		for (int Slot = 0; Slot < 4; Slot++)

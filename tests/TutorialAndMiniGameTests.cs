@@ -89,12 +89,12 @@ public class TutorialAndMiniGameTests
 		}
 	}
 
-	// Wins level 1 and clicks the end screen's mini game button.
+	// Wins level 1 and, once the end screen has saved the result, clicks its mini game button.
 	static void ToMiniGame(Session S)
 	{
 		S.ToLevel01(Wait: 5);
 		S.ClearLevel();
-		S.Do("click MiniGameButton", "wait 3");
+		S.Do("wait 8", "click MiniGameButton", "wait 3");
 	}
 
 	// The direction marker of the branch that starts the named path.
@@ -111,10 +111,17 @@ public class TutorialAndMiniGameTests
 	{
 		using (Session S = new Session())
 		{
-			ToMiniGame(S);
+			S.ToLevel01(Wait: 5);
+			S.ClearLevel();
+			// At "VICTORY!" the stars are still being counted: the button shows with the map button once the result is saved.
+			S.Do("click MiniGameButton", "wait 1");
+			Assert.Equal("w_sm_level01", Application.loadedLevelName);
+			S.Do("wait 7", "click MiniGameButton", "wait 3");
 			Assert.Equal("MiniGame_Loader", Application.loadedLevelName);
 			Assert.Equal(1f, Time.timeScale);
 			int Coins = GameSave.Instance.GetCoins();
+			GameSettings Settings = Game.Instance.Settings;
+			Assert.True(Coins >= Settings.StarCoins01 + Settings.StarCoins02 + Settings.StarCoins03);
 			S.Do("wait 3", "tap 5,5", "wait 1");
 			MiniGameCaravan Caravan = MiniGame.Instance.Caravan;
 			Assert.Equal("Path01", Caravan.Spline.name);
@@ -131,6 +138,7 @@ public class TutorialAndMiniGameTests
 			Assert.Equal(50, MiniGameSave.Instance.GetTotalCoins());
 			Assert.Equal(2, MiniGameSave.Instance.GetTotalGems());
 			Assert.Equal(Coins + 50, GameSave.Instance.GetCoins());
+			Assert.Equal(3, GameSave.Instance.GetNumStars("SnowForest", 0));
 		}
 	}
 
