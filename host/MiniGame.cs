@@ -25,6 +25,8 @@ static partial class Scenes
 		Caravan.Speed = 10;
 		Caravan.Wrap = WrapMode.Once;
 		Caravan.ChooseDirPrefab = Load<GameObject>("MiniGame/ChooseDir");
+		Caravan.HammerProjPrefab = Load<GameObject>("MiniGame/Hammer");
+		Caravan.TrebProjPrefab = Load<GameObject>("MiniGame/TrebProj");
 		Caravan.gameObject.AddComponent<SphereCollider>();
 		Caravan.gameObject.AddComponent<Rigidbody>().isKinematic = true;
 		Caravan.DangerRing = Child(Caravan.gameObject, "DangerRing", false);

@@ -175,4 +175,36 @@ public class TutorialAndMiniGameTests
 			Assert.True(Caravan.ElapsedTime > 0.4f);
 		}
 	}
+
+	// The live enemy that a tap would pick: the ambush's nearest.
+	static EnemyAI LiveEnemy()
+	{
+		foreach (EnemyAI Enemy in EnemyAI.AllEnemies)
+			if (Enemy.Health > 0)
+				return Enemy;
+		return null;
+	}
+
+	[Fact]
+	public void MiniGameSiegeWeaponsThrowAtTheTargetAndSpendNothingWithoutOne()
+	{
+		using (Session S = new Session())
+		{
+			ToMiniGame(S);
+			// No enemy yet: the hammer has no target, so its meter is not spent.
+			float Meter = MiniGame.Instance.MeterGabe;
+			S.Do("click ButtonGabe02");
+			Assert.True(MiniGame.Instance.MeterGabe >= Meter);
+			S.Do("wait 3");
+			S.Do(TapBranch(S, "PathLeft"), "wait 5");
+			EnemyAI First = LiveEnemy();
+			S.Do("click ButtonGabe02", "wait 1.5");
+			Assert.True(First.Health <= 0);
+			S.Do("wait 2");
+			EnemyAI Second = LiveEnemy();
+			float Health = Second.Health;
+			S.Do(S.Tap(Second), "click ButtonGryph02", "wait 1.5");
+			Assert.Equal(Health - MiniGame.Instance.Settings.GryphExplosionDamage, Second.Health);
+		}
+	}
 }
