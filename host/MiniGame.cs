@@ -1,6 +1,7 @@
-// The mini game, loaded on top of MiniGame_Loader: the caravan drives a path that splits in two (a tap picks the
-// branch); the left branch holds a checkpoint and an ambush of zombies, each branch ends at a reward that drops
-// loot and opens the results. The camera takes taps; the HUD holds the attack buttons, the retry dialog and the results.
+// The mini game, loaded on top of MiniGame_Loader: the caravan drives a path that splits in three (a tap picks the
+// branch); the left branch holds a checkpoint and an ambush of zombies, the left and right branches end at a reward
+// that drops loot and opens the results, the middle one at Lorlanix's castle.
+// The camera takes taps; the HUD holds the attack buttons, the retry dialog and the results.
 using UnityEngine;
 using TouchScript.Layers;
 
@@ -14,8 +15,10 @@ static partial class Scenes
 		Spline Start = Path(Master, "Path01", new Vector3(0, 0, 0), new Vector3(0, 0, 40));
 		Spline Left = Path(Master, "PathLeft", new Vector3(0, 0, 40), new Vector3(-30, 0, 70), new Vector3(-30, 0, 150));
 		Spline Right = Path(Master, "PathRight", new Vector3(0, 0, 40), new Vector3(30, 0, 70), new Vector3(30, 0, 150));
+		Spline ToCastle = Path(Master, "PathCastle", new Vector3(0, 0, 40), new Vector3(0, 0, 120));
 		MiniGamePathSplit Split = Start.gameObject.AddComponent<MiniGamePathSplit>();
-		Split.PathSplits = new[] { new MiniGamePathSplit.SplitDatum() { Path = Left, ChooseDirDist = 10 }, new MiniGamePathSplit.SplitDatum() { Path = Right, ChooseDirDist = 10 } };
+		Split.PathSplits = new[] { new MiniGamePathSplit.SplitDatum() { Path = Left, ChooseDirDist = 10 }, new MiniGamePathSplit.SplitDatum() { Path = Right, ChooseDirDist = 10 },
+			new MiniGamePathSplit.SplitDatum() { Path = ToCastle, ChooseDirDist = 10 } };
 		MiniGameConversation Convo = Start.gameObject.AddComponent<MiniGameConversation>();
 		Convo.DialogList = new System.Collections.Generic.List<MiniGameConversation.TriggerDatum>() { new MiniGameConversation.TriggerDatum() { SplinePos = 0.5f, SoundID = "MiniGameConvo01" } };
 		Mini.CheckPointPath = Start;
@@ -57,6 +60,7 @@ static partial class Scenes
 			Drops.Drops.Add(new LootDatum() { Prefab = Load<GameObject>("Pickups/Gem"), DropCnt = 2 });
 			Reward.Loot.Groups.Add(Drops);
 		}
+		LorlanixCastle(Master, ToCastle);
 
 		GameObject CamObj = Child(Master, "Main Camera");
 		CamObj.tag = "MainCamera";
@@ -88,6 +92,26 @@ static partial class Scenes
 		}
 		UIEventListener.Get(Button(Results.gameObject, "ButtonMainMenu")).onClick = Obj => MiniGameSave.Instance.SendMessage("OpenMainMenu");
 		Hud.ResultsObj = Results.gameObject;
+	}
+
+	// Lorlanix on his castle, and the stop beside it where the castle path ends: he hands out loot and the castle teleports away.
+	static void LorlanixCastle(GameObject Master, Spline ToCastle)
+	{
+		Ui<MiniGameCastle>(Master, "LorlanixCastle");
+		Ui<MiniGameLorlanix>(Master, "Lorlanix");
+		MiniGameLorlanixTrigger Stop = Place<MiniGameLorlanixTrigger>(Master, "LorlanixStop", ToCastle, 50);
+		Stop.CastleTrans = Child(Stop.gameObject, "CastleSpot").transform;
+		Stop.CastleTrans.position = Stop.transform.position + new Vector3(15, 0, 10);
+		Stop.CameraTrans = Child(Stop.gameObject, "CameraSpot").transform;
+		Stop.CameraTrans.position = Stop.transform.position + new Vector3(0, 10, -15);
+		Stop.CameraTrans.rotation = Quaternion.LookRotation(Stop.CastleTrans.position - Stop.CameraTrans.position);
+		Stop.DialogSoundID = "MiniGameLorlanix01";
+		Stop.TeleportCastle = true;
+		Stop.EndOfPath = true;
+		Stop.Loot = Stop.gameObject.AddComponent<LootTable>();
+		LootGroup Drops = new LootGroup();
+		Drops.Drops.Add(new LootDatum() { Prefab = Load<GameObject>("Pickups/Coin"), DropCnt = 30 });
+		Stop.Loot.Groups.Add(Drops);
 	}
 
 	static Spline Path(GameObject Parent, string Name, params Vector3[] Points)

@@ -125,7 +125,7 @@ public class TutorialAndMiniGameTests
 			S.Do("wait 3", "tap 5,5", "wait 1");
 			MiniGameCaravan Caravan = MiniGame.Instance.Caravan;
 			Assert.Equal("Path01", Caravan.Spline.name);
-			Assert.Equal(2, MiniGamePathSelect.AllPathSelect.Count);
+			Assert.Equal(3, MiniGamePathSelect.AllPathSelect.Count);
 			S.Do(TapBranch(S, "PathRight"), "wait 15");
 			Assert.Equal("PathRight", Caravan.Spline.name);
 			Assert.Empty(MiniGamePathSelect.AllPathSelect);
@@ -205,6 +205,30 @@ public class TutorialAndMiniGameTests
 			float Health = Second.Health;
 			S.Do(S.Tap(Second), "click ButtonGryph02", "wait 1.5");
 			Assert.Equal(Health - MiniGame.Instance.Settings.GryphExplosionDamage, Second.Health);
+		}
+	}
+
+	[Fact]
+	public void MiniGameCastlePathStopsAtLorlanixWhoDropsLootThenTheCastleTeleportsAway()
+	{
+		using (Session S = new Session())
+		{
+			ToMiniGame(S);
+			S.Do("wait 3");
+			S.Do(TapBranch(S, "PathCastle"), "wait 6");
+			MiniGame Mini = MiniGame.Instance;
+			float Stopped = Mini.Caravan.ElapsedTime;
+			Assert.Equal("CastleSpot", Mini.Castle.transform.parent.name);
+			Assert.Equal(Mini.Castle.transform, Mini.Lorlanix.transform.parent);
+			Assert.Equal(Quaternion.LookRotation(Mini.Caravan.transform.position - Mini.Lorlanix.transform.position).eulerAngles.y, Mini.Lorlanix.DesiredRotation.eulerAngles.y, 1);
+			// A tap on empty ground picks nothing; the stop waits out the dialog and the teleport.
+			S.Do("tap 5,5", S.Tap(Pickup.FindType("Coin")), "wait 5");
+			Assert.Equal(Stopped, Mini.Caravan.ElapsedTime);
+			Assert.True(Mini.Castle.gameObject.activeSelf && !GameObject.Find("Results"));
+			S.Do("wait 7");
+			Assert.False(Mini.Castle.gameObject.activeSelf);
+			Assert.True(GameObject.Find("Results"));
+			Assert.Equal("30", GameObject.Find("Results/LabelCoins").GetComponent<UILabel>().text);
 		}
 	}
 }
