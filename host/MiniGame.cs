@@ -10,7 +10,6 @@ static partial class Scenes
 	static void MiniGameMaster()
 	{
 		GameObject Master = Root("MiniGame");
-		MiniGame Mini = Ui<MiniGame>(Master, "MiniGame");
 		Ui<MiniGameSave>(Master, "MiniGameSave");
 		Spline Start = Path(Master, "Path01", new Vector3(0, 0, 0), new Vector3(0, 0, 40));
 		Spline Left = Path(Master, "PathLeft", new Vector3(0, 0, 40), new Vector3(-30, 0, 70), new Vector3(-30, 0, 150));
@@ -21,7 +20,6 @@ static partial class Scenes
 			new MiniGamePathSplit.SplitDatum() { Path = ToCastle, ChooseDirDist = 10 } };
 		MiniGameConversation Convo = Start.gameObject.AddComponent<MiniGameConversation>();
 		Convo.DialogList = new System.Collections.Generic.List<MiniGameConversation.TriggerDatum>() { new MiniGameConversation.TriggerDatum() { SplinePos = 0.5f, SoundID = "MiniGameConvo01" } };
-		Mini.CheckPointPath = Start;
 
 		MiniGameCaravan Caravan = Ui<MiniGameCaravan>(Master, "Caravan");
 		Caravan.Spline = Start;

@@ -78,7 +78,6 @@ public class MiniGame : MonoBehaviour
 	
 	void Awake()
 	{
-		s_Inst = this;
 		InitGame();
 	}
 	

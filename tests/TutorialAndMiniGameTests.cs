@@ -222,13 +222,38 @@ public class TutorialAndMiniGameTests
 			Assert.Equal(Mini.Castle.transform, Mini.Lorlanix.transform.parent);
 			Assert.Equal(Quaternion.LookRotation(Mini.Caravan.transform.position - Mini.Lorlanix.transform.position).eulerAngles.y, Mini.Lorlanix.DesiredRotation.eulerAngles.y, 1);
 			// A tap on empty ground picks nothing; the stop waits out the dialog and the teleport.
-			S.Do("tap 5,5", S.Tap(Pickup.FindType("Coin")), "wait 5");
+			S.Do("tap 5,5", "wait 5");
 			Assert.Equal(Stopped, Mini.Caravan.ElapsedTime);
 			Assert.True(Mini.Castle.gameObject.activeSelf && !GameObject.Find("Results"));
 			S.Do("wait 7");
 			Assert.False(Mini.Castle.gameObject.activeSelf);
 			Assert.True(GameObject.Find("Results"));
 			Assert.Equal("30", GameObject.Find("Results/LabelCoins").GetComponent<UILabel>().text);
+		}
+	}
+
+	// The mini game's own instance lives with its scene: while it runs enemies drop no loot, after it they do again.
+	[Fact]
+	public void MiniGameEnemiesDropNoLootAndLevelEnemiesDoAgainAfterIt()
+	{
+		using (Session S = new Session())
+		{
+			ToMiniGame(S);
+			S.Do("wait 3");
+			S.Do(TapBranch(S, "PathLeft"), "wait 5");
+			for (int Idx = 0; Idx < 20 && MiniGame.Instance.CurrentAmbush; Idx++)
+				S.Do("click ButtonGabe02", "wait 1");
+			Assert.Equal(2, Game.Instance.EnemiesKilled);
+			Assert.Empty(Object.FindObjectsOfType<Pickup>());
+			S.Do("wait 15", "click ButtonMainMenu", "wait 2");
+			S.ToLevel01FromMenu(Wait: 5);
+			// Mana comes only from the zombies' own loot here.
+			for (int Idx = 0; Idx < 30 && !Pickup.FindType("Mana"); Idx++)
+			{
+				S.KillNearest(Outright: true);
+				S.Do("wait 0.5");
+			}
+			Assert.True(Pickup.FindType("Mana"));
 		}
 	}
 }
