@@ -89,12 +89,12 @@ public class TutorialAndMiniGameTests
 		}
 	}
 
-	// Wins level 1 and clicks the end screen's mini game button.
+	// Wins level 1 and, once the end screen has saved the result, clicks its mini game button.
 	static void ToMiniGame(Session S)
 	{
 		S.ToLevel01(Wait: 5);
 		S.ClearLevel();
-		S.Do("click MiniGameButton", "wait 3");
+		S.Do("wait 8", "click MiniGameButton", "wait 3");
 	}
 
 	// The direction marker of the branch that starts the named path.
@@ -111,14 +111,21 @@ public class TutorialAndMiniGameTests
 	{
 		using (Session S = new Session())
 		{
-			ToMiniGame(S);
+			S.ToLevel01(Wait: 5);
+			S.ClearLevel();
+			// At "VICTORY!" the stars are still being counted: the button shows with the map button once the result is saved.
+			S.Do("click MiniGameButton", "wait 1");
+			Assert.Equal("w_sm_level01", Application.loadedLevelName);
+			S.Do("wait 7", "click MiniGameButton", "wait 3");
 			Assert.Equal("MiniGame_Loader", Application.loadedLevelName);
 			Assert.Equal(1f, Time.timeScale);
 			int Coins = GameSave.Instance.GetCoins();
+			GameSettings Settings = Game.Instance.Settings;
+			Assert.True(Coins >= Settings.StarCoins01 + Settings.StarCoins02 + Settings.StarCoins03);
 			S.Do("wait 3", "tap 5,5", "wait 1");
 			MiniGameCaravan Caravan = MiniGame.Instance.Caravan;
 			Assert.Equal("Path01", Caravan.Spline.name);
-			Assert.Equal(2, MiniGamePathSelect.AllPathSelect.Count);
+			Assert.Equal(3, MiniGamePathSelect.AllPathSelect.Count);
 			S.Do(TapBranch(S, "PathRight"), "wait 15");
 			Assert.Equal("PathRight", Caravan.Spline.name);
 			Assert.Empty(MiniGamePathSelect.AllPathSelect);
@@ -131,6 +138,7 @@ public class TutorialAndMiniGameTests
 			Assert.Equal(50, MiniGameSave.Instance.GetTotalCoins());
 			Assert.Equal(2, MiniGameSave.Instance.GetTotalGems());
 			Assert.Equal(Coins + 50, GameSave.Instance.GetCoins());
+			Assert.Equal(3, GameSave.Instance.GetNumStars("SnowForest", 0));
 		}
 	}
 
@@ -165,6 +173,87 @@ public class TutorialAndMiniGameTests
 			Assert.Equal(3, MiniGame.Instance.NumLives);
 			S.Do("wait 2");
 			Assert.True(Caravan.ElapsedTime > 0.4f);
+		}
+	}
+
+	// The live enemy that a tap would pick: the ambush's nearest.
+	static EnemyAI LiveEnemy()
+	{
+		foreach (EnemyAI Enemy in EnemyAI.AllEnemies)
+			if (Enemy.Health > 0)
+				return Enemy;
+		return null;
+	}
+
+	[Fact]
+	public void MiniGameSiegeWeaponsThrowAtTheTargetAndSpendNothingWithoutOne()
+	{
+		using (Session S = new Session())
+		{
+			ToMiniGame(S);
+			// No enemy yet: the hammer has no target, so its meter is not spent.
+			float Meter = MiniGame.Instance.MeterGabe;
+			S.Do("click ButtonGabe02");
+			Assert.True(MiniGame.Instance.MeterGabe >= Meter);
+			S.Do("wait 3");
+			S.Do(TapBranch(S, "PathLeft"), "wait 5");
+			EnemyAI First = LiveEnemy();
+			S.Do("click ButtonGabe02", "wait 1.5");
+			Assert.True(First.Health <= 0);
+			S.Do("wait 2");
+			EnemyAI Second = LiveEnemy();
+			float Health = Second.Health;
+			S.Do(S.Tap(Second), "click ButtonGryph02", "wait 1.5");
+			Assert.Equal(Health - MiniGame.Instance.Settings.GryphExplosionDamage, Second.Health);
+		}
+	}
+
+	[Fact]
+	public void MiniGameCastlePathStopsAtLorlanixWhoDropsLootThenTheCastleTeleportsAway()
+	{
+		using (Session S = new Session())
+		{
+			ToMiniGame(S);
+			S.Do("wait 3");
+			S.Do(TapBranch(S, "PathCastle"), "wait 6");
+			MiniGame Mini = MiniGame.Instance;
+			float Stopped = Mini.Caravan.ElapsedTime;
+			Assert.Equal("CastleSpot", Mini.Castle.transform.parent.name);
+			Assert.Equal(Mini.Castle.transform, Mini.Lorlanix.transform.parent);
+			Assert.Equal(Quaternion.LookRotation(Mini.Caravan.transform.position - Mini.Lorlanix.transform.position).eulerAngles.y, Mini.Lorlanix.DesiredRotation.eulerAngles.y, 1);
+			// A tap on empty ground picks nothing; the stop waits out the dialog and the teleport.
+			S.Do("tap 5,5", "wait 5");
+			Assert.Equal(Stopped, Mini.Caravan.ElapsedTime);
+			Assert.True(Mini.Castle.gameObject.activeSelf && !GameObject.Find("Results"));
+			S.Do("wait 7");
+			Assert.False(Mini.Castle.gameObject.activeSelf);
+			Assert.True(GameObject.Find("Results"));
+			Assert.Equal("30", GameObject.Find("Results/LabelCoins").GetComponent<UILabel>().text);
+		}
+	}
+
+	// The mini game's own instance lives with its scene: while it runs enemies drop no loot, after it they do again.
+	[Fact]
+	public void MiniGameEnemiesDropNoLootAndLevelEnemiesDoAgainAfterIt()
+	{
+		using (Session S = new Session())
+		{
+			ToMiniGame(S);
+			S.Do("wait 3");
+			S.Do(TapBranch(S, "PathLeft"), "wait 5");
+			for (int Idx = 0; Idx < 20 && MiniGame.Instance.CurrentAmbush; Idx++)
+				S.Do("click ButtonGabe02", "wait 1");
+			Assert.Equal(2, Game.Instance.EnemiesKilled);
+			Assert.Empty(Object.FindObjectsOfType<Pickup>());
+			S.Do("wait 15", "click ButtonMainMenu", "wait 2");
+			S.ToLevel01FromMenu(Wait: 5);
+			// Mana comes only from the zombies' own loot here.
+			for (int Idx = 0; Idx < 30 && !Pickup.FindType("Mana"); Idx++)
+			{
+				S.KillNearest(Outright: true);
+				S.Do("wait 0.5");
+			}
+			Assert.True(Pickup.FindType("Mana"));
 		}
 	}
 }
