@@ -1,6 +1,6 @@
 // A level's enemy kinds: the HUD's off-screen markers that track spell casters, each map's kinds (Resources/Enemies)
 // added in turn to the levels' second waves (one kind in a formation), a region on the path where an enemy of the
-// second wave calls a third, and a breakable artefact that drops loot.
+// second wave calls a third, timed reinforcements on one level, and a breakable artefact that drops loot.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -21,6 +21,13 @@ static partial class Scenes
 		if (MapName == "SnowForest" && LevelIdx == 2)
 		{
 			Artefact(new Vector3(8, 0, 30));
+		}
+
+		if (MapName == "DarkForest" && LevelIdx == 6)
+		{
+			// Reinforcements on a timetable, beside the waves: two ghouls from the tenth second on.
+			SpawnManager Reinforcements = Root("SpawnManager").AddComponent<SpawnManager>();
+			Reinforcements.SpawnData = new[] { new SpawnManager.SpawnDatum() { Description = "Ghouls", Prefab = Load<GameObject>("Enemies/ZombieGhoul"), Path = Path, StartTime = 10, Delay = 4, Count = 2 } };
 		}
 
 		string[] Kinds = MapKinds[MapName];

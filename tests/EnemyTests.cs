@@ -183,6 +183,19 @@ public class EnemyTests
 	}
 
 	[Fact]
+	public void TheSpawnManagerSendsItsTimedReinforcements()
+	{
+		using (Session S = new Session())
+		{
+			ToLevel(S, "DarkForest", 7);
+			Assert.Empty(Alive(EnemyAI.EnemyType.ZombieGhoul));
+			string Out = S.Do("wait 16");
+			Assert.Contains("Spawn Ghouls at Time", Out);
+			Assert.Equal(2, Alive(EnemyAI.EnemyType.ZombieGhoul).Length);
+		}
+	}
+
+	[Fact]
 	public void OnlyTheFireSpellHurtsASnowBeast()
 	{
 		using (Session S = new Session())
