@@ -108,28 +108,7 @@ static partial class Scenes
 		{
 			DarkWizardLevel(Hud, Path, Zombie);
 		}
-		if (MapName == "SnowForest" && LevelIdx < 2)
-		{
-			Tutorial Tut = Ui<Tutorial>(Root("Tutorial"), "Tutorial");
-			if (LevelIdx == 0)
-			{
-				GameObject Region = TutorialRegion(Tut.gameObject, "Trigger01", new Vector3(0, 0, 40), Wave1.gameObject, "OnTutorial01");
-				// The same enemy drops mana, for the lesson on picking it up.
-				ReplaceLootTrigger Replace = Region.AddComponent<ReplaceLootTrigger>();
-				Replace.TriggerOnSpawnGroup = Wave1.gameObject;
-				Replace.Loot = Region.AddComponent<LootTable>();
-				LootGroup ManaDrop = new LootGroup();
-				ManaDrop.Drops.Add(new LootDatum() { Prefab = Load<GameObject>("Pickups/Mana"), DropPct = 1f });
-				Replace.Loot.Groups.Add(ManaDrop);
-				// The group saves the tutorial as done under its name once the level's last wave is killed, and
-				// turns it (and the Tutorial beside it) off on later loads.
-				Tut.gameObject.name = "TutorialSnowForest01";
-				TutorialGroup TutGroup = Tut.gameObject.AddComponent<TutorialGroup>();
-				TutGroup.FailSafeCondition = TutorialGroup.FailsafeConditions.OnDeath;
-				TutGroup.FailSafeCompletor = Wave2.gameObject;
-				TutGroup.UICleanupObjects = new List<GameObject>();
-			}
-		}
+		LevelTutorial(MapName, LevelIdx, Hud, Spawns, Path, Zombie, Wave1, Wave2);
 		Ui<InControlUpdateMan>(Root("InControl"), "UpdateMan");
 	}
 

@@ -158,6 +158,7 @@ static partial class Scenes
 		Camera Cam = Child(UiRoot, "Camera").AddComponent<Camera>();
 		Cam.orthographic = true;
 		Finger.gameObject.AddComponent<FollowTarget>().Camera2D = Cam;
+		FingerPaths(Finger);
 		Finger.ModalDialog = Ui<UIDialog>(UiRoot, "ModalDialog", false);
 		Finger.ModalDialog.ConfirmButton = Button(Finger.ModalDialog.gameObject, "ConfirmButton");
 		Finger.ModalDialog.CancelButton = Button(Finger.ModalDialog.gameObject, "CancelButton");

@@ -4,7 +4,7 @@ using Xunit;
 public class ItemMarketSpellBookTests
 {
 	const string HealthPotion = "8e3c5a71-2f4b-4c1d-9e6a-7b2d0c9f1a53";
-	const string RobeOfVigor = "5b0f1c2e-8d5a-4d8e-9a57-3c1e6f0a2b41";
+	const string RobeOfVigor = "24ad7f91-6b75-4dcf-b1ce-24a1fa22bef8";
 	const string WandOfMortality = "3e9b1c7a-5d2f-4a8e-b6c1-7f0d2a9e4c58";
 	const string HealthRow = "1. MarketButton - Health Potion";
 

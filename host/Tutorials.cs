@@ -1,0 +1,118 @@
+// The intro levels' tutorial (src/Tutorial.cs): a Tutorial that asks to be played, regions on the path whose first
+// enemy of a group starts a lesson, and the TutorialObjects, by ID, that a lesson looks up. The TutorialGroup beside it
+// saves the level's tutorial as done under its name once the last wave is killed, and turns it off on later loads.
+using System.Collections.Generic;
+using UnityEngine;
+
+static partial class Scenes
+{
+	static void LevelTutorial(string MapName, int LevelIdx, HudUI Hud, GameObject Spawns, Spline Path, GameObject Zombie, SpawnGroup Wave1, SpawnGroup Wave2)
+	{
+		if (MapName != "SnowForest" || LevelIdx > 2)
+		{
+			return;
+		}
+		Tutorial Tut = Ui<Tutorial>(Root("Tutorial"), "Tutorial");
+		Tut.gameObject.name = "TutorialSnowForest0" + (LevelIdx + 1);
+		TutorialGroup TutGroup = Tut.gameObject.AddComponent<TutorialGroup>();
+		TutGroup.FailSafeCondition = TutorialGroup.FailsafeConditions.OnDeath;
+		TutGroup.FailSafeCompletor = Wave2.gameObject;
+		TutGroup.UICleanupObjects = new List<GameObject>();
+		// The spell bar's first two buttons and the spell book's Ice Storm entry, that the lessons point at.
+		Hud.SpellButtonA = Hud.ButtonSpellSlot01.GetComponent<SpellButton>();
+		Hud.SpellButtonB = Hud.ButtonSpellSlot02.GetComponent<SpellButton>();
+		Hud.Spell02 = Hud.MenuSpells.transform.Find("Book/Ice Storm").gameObject;
+		GameObject Catalogue = Load<GameObject>("GameSettings");
+		if (LevelIdx == 0)
+		{
+			GameObject Region = TutorialRegion(Tut.gameObject, "Trigger01", new Vector3(0, 0, 40), Wave1.gameObject, "OnTutorial01");
+			// The same enemy drops mana, for the lesson on picking it up.
+			ReplaceLoot(Region, Wave1.gameObject, Load<GameObject>("Pickups/Mana"));
+		}
+		else if (LevelIdx == 1)
+		{
+			// The Mangy Wizard walks first and drops Ice Storm; the first wave follows once he is dead.
+			SpawnGroup Wizard = Wave(Spawns, "WaveWizard", Path, Zombie, 1, true);
+			AllDeadEnables(Wizard, Wave1);
+			Wave1.gameObject.SetActive(false);
+			TutObject(Tut, "IceStormSpawner", Wizard.gameObject);
+			GameObject Region = TutorialRegion(Tut.gameObject, "Trigger03", new Vector3(0, 0, 40), Wizard.gameObject, "OnTutorial03");
+			Spell IceStorm = Catalogue.transform.Find("Spells/Ice Storm").GetComponent<Spell>();
+			IceStorm.DropPrefab = IceStorm.DropPrefab ?? Load<GameObject>("Pickups/Item");
+			ReplaceLoot(Region, Wizard.gameObject, IceStorm.gameObject);
+			TutorialRegion(Tut.gameObject, "Trigger04", new Vector3(0, 0, 40), Wave1.gameObject, "OnTutorial04");
+			TutorialRegion(Tut.gameObject, "TriggerRune", new Vector3(0, 0, 55), Wave1.gameObject, "OnPlayRuneTutorial");
+			TutorialRegion(Tut.gameObject, "Trigger05", new Vector3(0, 0, 45), Wave2.gameObject, "OnTutorial05");
+			// Once the waves are dead (three stars) the Murder Golem comes, a final beast outside the count, to escape by
+			// teleport; the tutorial is done when he appears.
+			ImmortalGolem Golem = Load<ImmortalGolem>("Enemies/ImmortalGolem");
+			Golem.DecoderItemPrefab = Catalogue.transform.Find("Items/Wand of Mortality").GetComponent<InventoryItem>();
+			SpawnGroup Beast = Wave(Spawns, "WaveGolem", Path, Golem.gameObject, 1, false);
+			Beast.transform.Find("Node").GetComponent<SpawnNode>().IsFinalBeast = true;
+			AllDeadEnables(Wave2, Beast);
+			TutGroup.FailSafeCondition = TutorialGroup.FailsafeConditions.OnSpawn;
+			TutGroup.FailSafeCompletor = Beast.gameObject;
+		}
+		else
+		{
+			// Level 3 unlocks what the dialog locked; its first enemy drops a robe.
+			Tut.AutoPlayTutorial = "TutorialLevel03SetUp";
+			InventoryItem Robe = Catalogue.transform.Find("Items/Robe of Vigor").GetComponent<InventoryItem>();
+			// The robe's drop: a pickup that carries the robe, kept inactive as a prefab would be.
+			GameObject RobeDrop = Object.Instantiate(Load<GameObject>("Pickups/Item")) as GameObject;
+			RobeDrop.name = "Robe";
+			RobeDrop.transform.parent = Child(Tut.transform.parent.gameObject, "Prefabs", false).transform;
+			RobeDrop.GetComponent<Pickup>().ItemPrefab = Robe;
+			Robe.DropPrefab = RobeDrop;
+			TutObject(Tut, "RobeItem", Robe.gameObject);
+			TutorialRegion(Tut.gameObject, "TriggerRobe", new Vector3(0, 0, 57), Wave1.gameObject, "OnTutorialRobe");
+		}
+	}
+
+	static TutorialObject TutObject(Tutorial Tut, string ID, GameObject RefA, GameObject RefB = null)
+	{
+		TutorialObject Obj = Child(Tut.transform.parent.gameObject, ID).AddComponent<TutorialObject>();
+		Obj.ID = ID;
+		Obj.ObjectRefA = RefA;
+		Obj.ObjectRefB = RefB;
+		return Obj;
+	}
+
+	// The first enemy of the group to walk into the region drops the prefab instead of its own loot.
+	static void ReplaceLoot(GameObject Region, GameObject Group, GameObject Prefab)
+	{
+		ReplaceLootTrigger Replace = Region.AddComponent<ReplaceLootTrigger>();
+		Replace.TriggerOnSpawnGroup = Group;
+		Replace.Loot = Region.AddComponent<LootTable>();
+		LootGroup Drop = new LootGroup();
+		Drop.Drops.Add(new LootDatum() { Prefab = Prefab, DropPct = 1f });
+		Replace.Loot.Groups.Add(Drop);
+	}
+
+	// The finger moves its tip along the named paths a lesson shows (a tap, a stroke, hold and drag); the label under it
+	// says what to do.
+	static void FingerPaths(TutorialFinger Finger)
+	{
+		MoveOnSpline Move = Finger.FingerTip.AddComponent<MoveOnSpline>();
+		Move.MoveWhilePaused = true;
+		Finger.TutorialLabel = Child(Finger.gameObject, "TutorialLabel");
+		Finger.TutorialLabel.AddComponent<UILabel>();
+		string[] Names = { "TutSplineTouch", "TutSplineMagicMissile", "TutSplineFrostStrike", "TutSplineTouchHold", "TutSplineTouchHoldMove" };
+		Vector3[] Ends = { new Vector3(0, 30, 0), new Vector3(100, 100, 0), new Vector3(100, 0, 0), new Vector3(0, 1, 0), new Vector3(120, 0, 0) };
+		for (int Idx = 0; Idx < Names.Length; Idx++)
+		{
+			Spline Path = Child(Finger.gameObject, Names[Idx]).AddComponent<Spline>();
+			Path.AddSplineNode().transform.localPosition = Vector3.zero;
+			Path.AddSplineNode().transform.localPosition = Ends[Idx];
+		}
+	}
+
+	static void AllDeadEnables(SpawnGroup Group, SpawnGroup Next)
+	{
+		SpawnGroup.Trigger Trigger = new SpawnGroup.Trigger();
+		Trigger.Type = SpawnGroup.TriggerType.OnPercentDead;
+		Trigger.PctDead = 1.0f;
+		Trigger.EnableGroup = Next;
+		Group.TriggerList.Add(Trigger);
+	}
+}

@@ -1,0 +1,109 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class TutorialTests
+{
+	const string GabeuscusRocks = "b84d1f27-3c6e-4a95-9e0b-52a7c8f1d436";
+	const string IceStormStroke = "stroke 300,300 400,300 500,300 500,400 500,500 600,500 700,500";
+
+	static string Popup()
+	{
+		GameObject Label = GameObject.Find("TutorialPopup/Label");
+		return Label && Label.activeInHierarchy ? Label.GetComponent<UILabel>().text : "";
+	}
+
+	// Plays on, a second at a time (killing the nearest enemy if asked), until the condition holds.
+	static void Until(Session S, Func<bool> Cond, bool Kill = false, int Seconds = 60)
+	{
+		for (int Idx = 0; Idx < Seconds && !Cond(); Idx++)
+		{
+			if (Kill)
+				S.KillNearest();
+			S.Do("wait 1");
+		}
+		Assert.True(Cond());
+	}
+
+	// Taps the pickups where the drop lies until it is taken.
+	static void TapUntilTaken(Session S, Pickup Drop)
+	{
+		string Tap = S.Tap(Drop);
+		for (int Idx = 0; Idx < 5 && Drop; Idx++)
+			S.Do(Tap, "wait 0.5");
+		Assert.False(Drop);
+	}
+
+	static void ToLevel(Session S, int Level)
+	{
+		S.ToMainMenu();
+		GameSave.Instance.SetNumStars("SnowForest", Level - 1, 0);
+		string Name = "Level0" + Level;
+		S.Do("click ButtonPlay", "click SnowForest/" + Name, "click " + Name + "/TeleportButton", "wait 3", "click ConfirmButton");
+	}
+
+	// Level 2: the wizard's stun (Gabeuscus' rocks are the only stun a level has) and the Ice Storm he drops, slotted
+	// in the spell menu; the Ice Storm stroke (a wrong spell doesn't pass); the rune; the teleport at three stars.
+	[Fact]
+	public void SecondLevelLessonsAdvanceOnThePlayersActionsAndAreSaved()
+	{
+		using (Session S = new Session())
+		{
+			S.ToMainMenu();
+			Game.Instance.WarpItems(new System.Collections.Generic.Dictionary<string, int>() { { GabeuscusRocks, 1 } });
+			ToLevel(S, 2);
+			Until(S, () => Popup().StartsWith("Double click on the wizard"));
+			Assert.False(Game.Instance.CanCastSpells);
+			Until(S, () => Popup().StartsWith("Tap the spell"));
+			Assert.True(Game.Instance.Paused);
+			TapUntilTaken(S, Pickup.FindType("Spell"));
+			Assert.Equal("Tap the Spell Bar to open the Spell Menu", Popup());
+			S.Do("click ButtonHudSpells", "wait 0.5");
+			Assert.Equal("Drag the spell Ice Storm into the Spell Bar", Popup());
+			S.Do("click Book/Ice Storm", "wait 0.5");
+			Assert.Equal("Tap the Spell Bar again to exit the Spell Menu", Popup());
+			S.Do("click ButtonHudSpells", "wait 0.5");
+			Assert.False(Game.Instance.Paused || Game.Instance.CanCastSpells);
+
+			Until(S, () => Popup().StartsWith("Swipe your finger in a check mark"));
+			S.Do("stroke 300,300 400,300 500,300 600,300", "wait 1");
+			Assert.StartsWith("Swipe your finger in a check mark", Popup());
+			S.Do(IceStormStroke, "wait 1");
+			Assert.False(Game.Instance.Paused);
+			Assert.True(Game.Instance.CanSelectTargets);
+
+			Until(S, () => Popup() == "Pickup the Rune by clicking on it", Kill: true);
+			S.Do("wait 2");
+			TapUntilTaken(S, Pickup.FindType("Rune"));
+			Assert.True(Game.Instance.EarnedRuneStar);
+			Assert.Equal("Collect all the Rune pieces to unlock a new spell", Popup());
+
+			Until(S, () => Popup().StartsWith("Cast teleport"), Kill: true, Seconds: 120);
+			Assert.True(Game.Instance.Paused);
+			Assert.False(GameSave.Instance.GetTutorialComplete("TutorialSnowForest02"));
+			S.Do("click TeleportUI", "wait 3");
+			Assert.True(Game.Instance.TeleportStarted);
+			Assert.True(GameSave.Instance.GetTutorialComplete("TutorialSnowForest02"));
+		}
+	}
+
+	// Level 3: the dialog's locks come off at once; the first enemy drops a robe, and the lesson ends once it is worn.
+	[Fact]
+	public void ThirdLevelUnlocksAndItsRobeLessonEndsWhenTheRobeIsWorn()
+	{
+		using (Session S = new Session())
+		{
+			ToLevel(S, 3);
+			S.Do("wait 1");
+			Assert.True(Game.Instance.CanCastSpells && Game.Instance.CanSelectTargets && Game.Instance.AllowEnemyInfo);
+			Until(S, () => Popup() == "Tap the robe to collect it", Kill: true);
+			Assert.True(Game.Instance.Paused);
+			TapUntilTaken(S, UnityEngine.Object.FindObjectsOfType<Pickup>().Single(Drop => Drop.ItemPrefab && Drop.ItemPrefab.ItemName == "Robe of Vigor"));
+			Assert.Equal("Tap the robe to collect it", Popup());
+			S.Do("click ButtonHudStore", "click Label - Tab1", "click EquipItem2/ButtonEquip", "click MenuInv/ButtonClose", "wait 0.5");
+			Assert.Equal("Now you can equip an additional spell", Popup());
+			Assert.False(Game.Instance.Paused);
+		}
+	}
+}
