@@ -64,6 +64,7 @@ static partial class Scenes
 		Hint.HintObj = Child(Hint.gameObject, "HintAction1", false);
 		Hint.ShowWhenSelected = true;
 		Hint.CheckSelection = Hint.GetComponent<InControlKeys>();
+		MapTutorials(MenuObj);
 		Ui<InControlUpdateMan>(Root("InControl"), "UpdateMan");
 	}
 
@@ -96,6 +97,7 @@ static partial class Scenes
 		PadPause.AddComponent<PauseButton>().MenuObj = Hud.MenuPause;
 		PadPause.AddComponent<InputFocusStack>();
 		Hud.MenuCredits = Credits(HudObj);
+		TutorialPanelUi(UiRoot);
 		Hud.MenuInv = Market(Hud);
 		Hud.MenuSpells = SpellBook(HudObj);
 		ItemSlots(Hud);

@@ -144,10 +144,6 @@ static partial class Scenes
 	static void TutorialScene()
 	{
 		GameObject UiRoot = Root("Tutorial UI");
-		TutorialInit Init = Ui<TutorialInit>(UiRoot, "TutorialInit");
-		TutorialPanel Panel = Ui<TutorialPanel>(Init.gameObject, "TutorialPanel");
-		Panel.TutorialCharacters = new List<GameObject>();
-		Init.TutorialPanelObject = Panel.gameObject;
 		TutorialFinger Finger = Ui<TutorialFinger>(UiRoot, "TutorialFinger");
 		Finger.FingerTip = Child(Finger.gameObject, "FingerTip");
 		Finger.FingerTip.AddComponent<RotationFixed>();

@@ -38,7 +38,11 @@ static partial class Scenes
 			Ui<IAPItemUI>(Gems, Product).ProductID = "wizards.iap." + Product;
 		}
 
-		MarketUI Items = Ui<MarketUI>(Menu, "Items");
+		MarketUI Items = Ui<MarketUI>(Menu, "SubPageItems");
+		Items.Page = Items.gameObject.AddComponent<PageUI>();
+		Items.Page.NumItemsPerPage = 20;
+		Items.Page.ButtonPrevPage = Child(Menu, "ButtonPrevItems", false);
+		Items.Page.ButtonNextPage = Child(Menu, "ButtonNextItems", false);
 		Items.ShowUseable = Items.ShowUnlocks = true;
 		Items.ItemPrefab = Load<GameObject>("UI/MarketItem");
 		Items.ModalDialog = Dialog(Menu, "ModalDialog");
@@ -100,7 +104,7 @@ static partial class Scenes
 		{
 			Ui<SpellSlotUI>(Menu, "SpellSlot" + Slot).SpellSlotID = Slot;
 		}
-		PageUI Page = Ui<PageUI>(Menu, "Cards");
+		PageUI Page = Ui<PageUI>(Menu, "Spells");
 		Page.NumItemsPerPage = 4;
 		Page.ButtonPrevPage = Button(Menu, "ButtonPrevPage");
 		Page.ButtonNextPage = Button(Menu, "ButtonNextPage");

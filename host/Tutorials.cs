@@ -42,7 +42,7 @@ static partial class Scenes
 			ReplaceLoot(Region, Wizard.gameObject, IceStorm.gameObject);
 			TutorialRegion(Tut.gameObject, "Trigger04", new Vector3(0, 0, 40), Wave1.gameObject, "OnTutorial04");
 			TutorialRegion(Tut.gameObject, "TriggerRune", new Vector3(0, 0, 55), Wave1.gameObject, "OnPlayRuneTutorial");
-			TutorialRegion(Tut.gameObject, "Trigger05", new Vector3(0, 0, 45), Wave2.gameObject, "OnTutorial05");
+			TutorialRegion(Tut.gameObject, "Trigger05", new Vector3(0, 0, 56), Wave2.gameObject, "OnTutorial05");
 			// Once the waves are dead (three stars) the Murder Golem comes, a final beast outside the count, to escape by
 			// teleport; the tutorial is done when he appears.
 			ImmortalGolem Golem = Load<ImmortalGolem>("Enemies/ImmortalGolem");
@@ -114,5 +114,120 @@ static partial class Scenes
 		Trigger.PctDead = 1.0f;
 		Trigger.EnableGroup = Next;
 		Group.TriggerList.Add(Trigger);
+	}
+
+	// The panel of the data-driven tutorial (TutorialGroup, TutorialEvent) on the UI root whose buttons a step holds to
+	// the one it names: the characters, the dialog, the finger, the skip buttons (they stay usable), and the spell slots.
+	static void TutorialPanelUi(GameObject UiRoot)
+	{
+		UiRoot.AddComponent<TutorialInit>();
+		TutorialPanel Panel = Ui<TutorialPanel>(UiRoot, "TutorialPanel");
+		UiRoot.GetComponent<TutorialInit>().TutorialPanelObject = Panel.gameObject;
+		Panel.TutorialCharacters = new List<GameObject>();
+		Panel.gameObject.AddComponent<UIPanel>();
+		Panel.gameObject.AddComponent<PauseWhileEnabled>().enabled = false;
+		Panel.DialogBox = Child(Child(Panel.gameObject, "Dialog"), "DialogBox").AddComponent<UILabel>();
+		Panel.FingerTip = Child(Panel.gameObject, "FingerTip", false);
+		Panel.FingerTip.AddComponent<MoveOnSpline>().MoveWhilePaused = true;
+		Child(Panel.FingerTip, "Arrow").AddComponent<TweenPosition>();
+		Panel.TutorialFinger = Panel.FingerTip;
+		foreach (string Where in new[] { "Top", "Bottom" })
+		{
+			GameObject Skip = Button(Child(Panel.gameObject, "Skip" + Where), "Button - SkipTutorial");
+			Skip.AddComponent<ButtonClickSound>();
+			Skip.AddComponent<AlwaysEnabledButton>();
+			typeof(TutorialPanel).GetField("SkipTutorialButton" + Where).SetValue(Panel, Skip);
+		}
+		for (int Slot = 0; Slot < 4; Slot++)
+		{
+			SpellSlotUI SlotUI = Ui<SpellSlotUI>(Panel.gameObject, "TrySpellSlot" + Slot);
+			SlotUI.SpellSlotID = Slot;
+			typeof(TutorialPanel).GetField("SpellSlot0" + (Slot + 1)).SetValue(Panel, SlotUI);
+		}
+	}
+
+	// A TutorialGroup (its name is its save key) whose children are its steps; Final's completion completes it.
+	static TutorialGroup TutGroup(GameObject Parent, string Name, bool Active = true)
+	{
+		TutorialGroup Group = Child(Parent, Name, Active).AddComponent<TutorialGroup>();
+		Group.UICleanupObjects = new List<GameObject>();
+		return Group;
+	}
+
+	// A step: what the character says, shown once its activation holds; done on the message CompletedMessage (or on
+	// a press of the button it holds the player to), unless told otherwise.
+	static TutorialEvent Step(TutorialGroup Group, string Name, TutorialEvent.TutorialCharacter Who, string Dialog, string Button = "", bool Active = true)
+	{
+		TutorialEvent Ev = Child(Group.gameObject, Name, Active).AddComponent<TutorialEvent>();
+		Ev.Character = Who;
+		Ev.Dialog = Dialog;
+		Ev.ForceUseButtonName = Button;
+		Ev.NameOfUIElementToHighlight = Button;
+		Ev.TutorialArrowPointType = TutorialEvent.ArrowPointType.UIObjectName;
+		Ev.TutorialCompletion = TutorialEvent.CompleteCondition.OnMessage;
+		Ev.ActivateObjectsOnStart = new List<GameObject>();
+		Ev.ActivateObjectsOnComplete = new List<GameObject>();
+		Group.FinalTutorialEvent = Ev;
+		return Ev;
+	}
+
+	// The next step shows once this one is done.
+	static TutorialEvent Then(TutorialEvent Ev, TutorialEvent Next)
+	{
+		Ev.ActivateObjectsOnComplete.Add(Next.gameObject);
+		Next.gameObject.SetActive(false);
+		return Next;
+	}
+
+	// The main menu's map: loaders that bring in a lesson once its level, star and item conditions hold. A button's
+	// press is told to the steps through its ButtonClickSound.
+	static void MapTutorials(GameObject MenuObj)
+	{
+		foreach (string Name in new[] { "ButtonStore", "ButtonSpellBook" })
+		{
+			MenuObj.transform.Find(Name).gameObject.AddComponent<ButtonClickSound>();
+		}
+		// Kept inactive, as a prefab is, until a loader makes one.
+		GameObject Prefabs = Child(MenuObj, "TutorialPrefabs");
+		Transform Catalogue = Load<GameObject>("GameSettings").transform;
+		const TutorialEvent.TutorialCharacter Shop = TutorialEvent.TutorialCharacter.ShopKeeper, Wizard = TutorialEvent.TutorialCharacter.WhiteWizard;
+
+		// After a star in level 1: a Health Potion, free.
+		TutorialGroup Free = TutGroup(Prefabs, "TutorialFreePotion", false);
+		InventoryItem Potion = Catalogue.Find("Items/Health Potion").GetComponent<InventoryItem>();
+		TutorialEvent Open = Step(Free, "OpenStore", Shop, "The market has a gift for you. Open the store!", "ButtonStore");
+		TutorialEvent Buy = Then(Open, Step(Free, "BuyFree", Shop, "Buy a Health Potion: this one is on the house."));
+		Buy.HideInMenus = false;
+		Buy.CompletedMessage = "FreePotionBought";
+		TutorialFreeMarketBuy FreeBuy = Child(Free.gameObject, "FreeBuy", false).AddComponent<TutorialFreeMarketBuy>();
+		FreeBuy.TutorialGroup = Free;
+		FreeBuy.FreeBuy = true;
+		FreeBuy.ItemToBuyFree = Potion;
+		FreeBuy.QuantityToBuyFree = 1;
+		FreeBuy.SendMessageOnItemsBought = Buy.CompletedMessage;
+		FreeBuy.ObjectToSendMessageTo = Buy.gameObject;
+		Buy.ActivateObjectsOnStart.Add(FreeBuy.gameObject);
+		MapLoader(MenuObj, Free, 1);
+
+		// After a star in level 2: the spell book opens at the Ice Storm found there.
+		TutorialGroup Book = TutGroup(Prefabs, "TutorialSpellBook", false);
+		TutorialEvent OpenBook = Step(Book, "OpenBook", Wizard, "Open your spell book to read about the spell you found.", "ButtonSpellBook");
+		TutorialEvent Read = Then(OpenBook, Step(Book, "ReadIceStorm", Wizard, "Ice Storm: a check mark, then hold and drag the ring over the enemies."));
+		Read.HideInMenus = false;
+		Read.TutorialCompletion = TutorialEvent.CompleteCondition.OnDelay;
+		Read.AutoCloseDelay = 4;
+		TutorialFlipSpellBook Flip = Child(Book.gameObject, "FlipBook", false).AddComponent<TutorialFlipSpellBook>();
+		Flip.TutorialGroup = Book;
+		Flip.FlipToSpell = Catalogue.Find("Spells/Ice Storm").GetComponent<Spell>();
+		Read.ActivateObjectsOnStart.Add(Flip.gameObject);
+		MapLoader(MenuObj, Book, 2);
+	}
+
+	static void MapLoader(GameObject MenuObj, TutorialGroup Prefab, int UnlockOnLevel)
+	{
+		TutorialMapLoader Loader = Child(MenuObj, "Loader" + Prefab.name).AddComponent<TutorialMapLoader>();
+		Loader.TutorialPrefab = Prefab.gameObject;
+		Loader.UnlockOnLevel = UnlockOnLevel;
+		Loader.MustHaveOneStar = true;
 	}
 }

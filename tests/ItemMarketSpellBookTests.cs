@@ -119,7 +119,7 @@ public class ItemMarketSpellBookTests
 			S.Do("click Book/Ice Storm");
 			Assert.Equal(2, GameSave.Instance.GetSlotSpellID(1));
 
-			string Card = S.Do("click SpellSlot2", "click Cards/Magic Missile", "list");
+			string Card = S.Do("click SpellSlot2", "click Spells/Magic Missile", "list");
 			Assert.Contains("DescDialog/DialogTitle  [label: Magic Missile]", Card);
 			Assert.Null(SpellSlotUI.ActiveSlot);
 

@@ -26,6 +26,7 @@ public class LevelTests
 			GameSave.Instance.SaveGame();
 			S.Restart();
 			S.ToMainMenu();
+			S.Do("click SkipTop/Button - SkipTutorial");
 			S.Do("click ButtonPlay", "click ToDarkForest", "click DarkForest/Level10", "click Level10/TeleportButton", "wait 3");
 			Assert.Equal("MainMenu", Application.loadedLevelName);
 			Assert.True(GameObject.Find("RequiredMsgBox"));

@@ -29,7 +29,7 @@ public class RuneAndNoticeTests
 
 			S.Restart();
 			S.ToMainMenu();
-			Assert.Contains("Runes/RuneAmountLabel  [label: 1/7]", S.Do("click ButtonPlay", "list"));
+			Assert.Contains("Runes/RuneAmountLabel  [label: 1/7]", S.Do("click SkipTop/Button - SkipTutorial", "click ButtonPlay", "list"));
 			Assert.Equal(3, GameSave.Instance.GetNumStars("SnowForest", 1));
 		}
 	}
@@ -45,9 +45,9 @@ public class RuneAndNoticeTests
 			string First = S.Do("click ButtonSpellBook", "list");
 			string Second = S.Do("click ButtonNextPage", "list");
 			foreach (Spell Sp in Game.Instance.Settings.GetComponentsInChildren<Spell>(true))
-				Assert.Contains("Cards/" + Sp.SpellName + "/SpellName  [label: " + Sp.SpellName + "]", First + Second);
+				Assert.Contains("Spells/" + Sp.SpellName + "/SpellName  [label: " + Sp.SpellName + "]", First + Second);
 			Assert.DoesNotContain("MenuSpells/ButtonNextPage", Second);
-			Assert.DoesNotContain("Cards/Chain Lightning", S.Do("click ButtonPrevPage", "list"));
+			Assert.DoesNotContain("Spells/Chain Lightning", S.Do("click ButtonPrevPage", "list"));
 		}
 	}
 

@@ -106,4 +106,85 @@ public class TutorialTests
 			Assert.False(Game.Instance.Paused);
 		}
 	}
+
+	// The data-driven lessons: the step shown in the tutorial panel, or "" while the panel is off.
+	static string Dialog()
+	{
+		GameObject Panel = Game.Instance.TutorialPanelObject;
+		return Panel && Panel.activeInHierarchy ? Game.Instance.TutorialPanel.DialogBox.text : "";
+	}
+
+	// The main menu after a restart over a save whose levels hold the stars given.
+	static void ToMapWithStars(Session S, params int[] LevelsStarred)
+	{
+		S.ToMainMenu();
+		foreach (int Idx in LevelsStarred)
+			GameSave.Instance.SetNumStars("SnowForest", Idx, 1);
+		GameSave.Instance.SaveGame();
+		S.Restart();
+		S.ToMainMenu();
+		S.Do("wait 1");
+	}
+
+	static bool Clickable(string Name)
+	{
+		return GameObject.Find(Name).GetComponent<Collider>().enabled;
+	}
+
+	// A star in level 1 brings the market lesson to the map: only the store button works, then one potion is free;
+	// the lesson is saved as done and not brought again.
+	[Fact]
+	public void MapLessonHoldsThePlayerToItsButtonGivesAFreePotionAndIsSavedOnce()
+	{
+		using (Session S = new Session())
+		{
+			ToMapWithStars(S, 0);
+			Assert.Equal("The market has a gift for you. Open the store!", Dialog());
+			Assert.True(Clickable("ButtonStore") && Clickable("SkipTop/Button - SkipTutorial"));
+			Assert.False(Clickable("ButtonSpellBook"));
+			S.Do("click ButtonStore", "wait 0.5");
+			Assert.Equal("Buy a Health Potion: this one is on the house.", Dialog());
+			InventoryItem Potion = Game.Instance.Items.Values.Single(Item => Item.ItemName == "Health Potion");
+			int Count = Potion.ItemCount, Coins = GameSave.Instance.GetCoins();
+			S.Do("click 1. MarketButton - Health Potion/ButtonBuy", "wait 0.5");
+			Assert.Equal(Count + 1, Potion.ItemCount);
+			Assert.Equal(Coins, GameSave.Instance.GetCoins());
+			Assert.Equal(100, Potion.ItemCost);
+			Assert.Equal("", Dialog());
+			Assert.True(GameSave.Instance.GetTutorialComplete("TutorialFreePotion"));
+			Assert.True(Clickable("ButtonSpellBook"));
+
+			S.Do("click MenuInv/ButtonClose");
+			S.Restart();
+			S.ToMainMenu();
+			S.Do("wait 1");
+			Assert.Equal("", Dialog());
+			Assert.False(GameObject.Find("TutorialFreePotion"));
+		}
+	}
+
+	// A skipped lesson is not saved and comes back; played, its book step opens the book at the spell and closes by
+	// itself.
+	[Fact]
+	public void SkippedLessonComesBackAndItsBookStepClosesByItself()
+	{
+		using (Session S = new Session())
+		{
+			ToMapWithStars(S, 1);
+			Assert.StartsWith("Open your spell book", Dialog());
+			S.Do("click SkipTop/Button - SkipTutorial", "wait 0.5");
+			Assert.Equal("", Dialog());
+			Assert.True(Clickable("ButtonSpellBook"));
+			Assert.False(GameSave.Instance.GetTutorialComplete("TutorialSpellBook"));
+
+			S.Restart();
+			S.ToMainMenu();
+			S.Do("wait 1", "click ButtonSpellBook", "wait 0.5");
+			Assert.StartsWith("Ice Storm:", Dialog());
+			Assert.Equal("Spells", Game.Instance.ActiveMenuPageUI.name);
+			S.Do("wait 4");
+			Assert.Equal("", Dialog());
+			Assert.True(GameSave.Instance.GetTutorialComplete("TutorialSpellBook"));
+		}
+	}
 }
