@@ -8,6 +8,7 @@ static partial class Scenes
 {
 	static void LevelTutorial(string MapName, int LevelIdx, HudUI Hud, GameObject Spawns, Spline Path, GameObject Zombie, SpawnGroup Wave1, SpawnGroup Wave2)
 	{
+		LevelGroups(MapName, LevelIdx, Hud, Wave1);
 		if (MapName != "SnowForest" || LevelIdx > 2)
 		{
 			return;
@@ -229,5 +230,65 @@ static partial class Scenes
 		Loader.TutorialPrefab = Prefab.gameObject;
 		Loader.UnlockOnLevel = UnlockOnLevel;
 		Loader.MustHaveOneStar = true;
+	}
+
+	// Later levels' data-driven lessons: drinking a potion when hurt (level 5), the gryphon's bomb spot (level 6), and
+	// steering the tornado (from level 5 on, when it is first cast).
+	static void LevelGroups(string MapName, int LevelIdx, HudUI Hud, SpawnGroup Wave1)
+	{
+		if (MapName != "SnowForest" || LevelIdx < 4)
+		{
+			return;
+		}
+		GameObject Root = Scenes.Root("LevelTutorials");
+		Transform Catalogue = Load<GameObject>("GameSettings").transform;
+		Hud.ItemButtonA.gameObject.AddComponent<ButtonClickSound>();
+		if (LevelIdx == 4)
+		{
+			TutorialGroup Potions = TutGroup(Root, "TutorialUsePotions");
+			TutorialEvent Drink = Step(Potions, "DrinkPotion", TutorialEvent.TutorialCharacter.WhiteWizard, "You are hurt! Drink a Health Potion from your item slot.", "ItemButton0");
+			Drink.TutorialActivation = TutorialEvent.ActivateCondition.OnSpawn;
+			Drink.TutorialActivator = Wave1.gameObject;
+			Drink.CompletedMessageUseForceButtonName = false;
+			Drink.CompletedMessage = "PotionUsed";
+			TutorialSetHealthMana Hurt = Child(Potions.gameObject, "Hurt", false).AddComponent<TutorialSetHealthMana>();
+			Hurt.HealthPercent = 0.5f;
+			TutorialUseItems Use = Child(Potions.gameObject, "UsePotion", false).AddComponent<TutorialUseItems>();
+			Use.InventoryItem = Catalogue.Find("Items/Health Potion").GetComponent<InventoryItem>();
+			Use.IsHealth = true;
+			Use.CountToUse = 1;
+			Use.MessageReceiver = Drink.gameObject;
+			Use.SendMessageOnComplete = Drink.CompletedMessage;
+			Drink.ActivateObjectsOnStart.Add(Hurt.gameObject);
+			Drink.ActivateObjectsOnStart.Add(Use.gameObject);
+		}
+		else if (LevelIdx == 5)
+		{
+			TutorialGroup Bomb = TutGroup(Root, "TutorialBombSlot");
+			TutorialEvent Spot = Step(Bomb, "BombSpot", TutorialEvent.TutorialCharacter.Gryphon, "Use a Dog Biscuit from your item slot, then tap the marked spot: I will drop it there.");
+			Spot.TutorialActivation = TutorialEvent.ActivateCondition.OnSpawn;
+			Spot.TutorialActivator = Wave1.gameObject;
+			Spot.TutorialArrowPointType = TutorialEvent.ArrowPointType.WorldObject;
+			TutorialFindOpenBombSlot Finder = Child(Bomb.gameObject, "OpenBombSlot", false).AddComponent<TutorialFindOpenBombSlot>();
+			Spot.WorldObjectToHighlight = Finder.gameObject;
+			Spot.ActivateObjectsOnStart.Add(Finder.gameObject);
+			TutorialEvent Planted = Step(Bomb, "BombPlanted", TutorialEvent.TutorialCharacter.Gryphon, "Bomb planted! Tap it when the enemies walk by.", "", false);
+			Planted.TutorialCompletion = TutorialEvent.CompleteCondition.OnDelay;
+			Planted.AutoCloseDelay = 4;
+			foreach (string Name in new[] { "ActivateObjectsOnFound", "DeactivateObjectsOnFound", "ActivateObjectsOnNotFound", "DeactivateObjectsOnNotFound",
+				"DeactivateObjectsOnPlanting", "ActivateObjectsOnPlanting", "DeactivateObjectsOnPlanted" })
+			{
+				typeof(TutorialFindOpenBombSlot).GetField(Name).SetValue(Finder, new List<GameObject>());
+			}
+			Finder.ActivateObjectsOnPlanted = new List<GameObject>() { Planted.gameObject };
+		}
+		TutorialGroup Tornado = TutGroup(Root, "TutorialTornado");
+		TutorialEvent Steer = Step(Tornado, "SteerTornado", TutorialEvent.TutorialCharacter.Lorlanix, "Keep your finger down and move it to steer the tornado!");
+		Steer.TutorialActivation = TutorialEvent.ActivateCondition.OnSpellCast;
+		Steer.ActivationSpellId = 4;
+		Steer.CompletedMessage = "TornadoMoved";
+		TutorialCheckTornadoMovement Check = Child(Tornado.gameObject, "CheckTornado").AddComponent<TutorialCheckTornadoMovement>();
+		Check.TutorialToSendMessageTo = Steer;
+		Check.CompletedMessage = Steer.CompletedMessage;
 	}
 }

@@ -187,4 +187,53 @@ public class TutorialTests
 			Assert.True(GameSave.Instance.GetTutorialComplete("TutorialSpellBook"));
 		}
 	}
+
+	// From the main menu, with the item put in item slot 0, to the SnowForest level given (opened for the test).
+	static void ToLevelWithItemInSlot(Session S, int Level, string ItemRow)
+	{
+		S.ToMainMenu();
+		S.Do("click ButtonStore", "click ItemSlot0", "click " + ItemRow, "click MenuInv/ButtonClose");
+		GameSave.Instance.SetNumStars("SnowForest", Level - 1, 0);
+		string Name = "Level0" + Level;
+		S.Do("click ButtonPlay", "click SnowForest/" + Name, "click " + Name + "/TeleportButton", "wait 4");
+	}
+
+	// Level 5: the first wave hurts the player by half; drinking the potion from the slot the step holds ends it.
+	[Fact]
+	public void PotionLessonHurtsThePlayerAndEndsWhenAPotionIsDrunk()
+	{
+		using (Session S = new Session())
+		{
+			ToLevelWithItemInSlot(S, 5, "1. MarketButton - Health Potion");
+			Assert.Equal("You are hurt! Drink a Health Potion from your item slot.", Dialog());
+			Assert.Equal(Game.Instance.HealthMax / 2, Game.Instance.Health);
+			Assert.False(Clickable("ButtonHudStore"));
+			S.Do("click ItemButton0", "wait 0.5");
+			Assert.Equal(Game.Instance.HealthMax, Game.Instance.Health);
+			Assert.Equal("", Dialog());
+			Assert.True(GameSave.Instance.GetTutorialComplete("TutorialUsePotions"));
+			Assert.True(Clickable("ButtonHudStore"));
+		}
+	}
+
+	// Level 6: the step marks the open bomb spot; once the gryphon has planted the biscuit there the next step shows.
+	[Fact]
+	public void BombSlotLessonMarksAnOpenSpotAndGoesOnWhenTheBombIsPlanted()
+	{
+		using (Session S = new Session())
+		{
+			S.ToMainMenu();
+			Game.Instance.WarpItems(new System.Collections.Generic.Dictionary<string, int>() { { "37082888-4d66-4895-9c1e-f44fe9df7f98", 1 } });
+			ToLevelWithItemInSlot(S, 6, "0. MarketButton - Dog Biscuit");
+			Assert.StartsWith("Use a Dog Biscuit", Dialog());
+			BiscuitBombLoc Loc = Game.Instance.FindOpenBombLocation();
+			Assert.Equal(Loc.transform.position, GameObject.Find("OpenBombSlot").transform.position);
+			S.Do("click ItemButton0", S.Tap(Loc));
+			Until(S, () => Loc.Bomb, Seconds: 15);
+			S.Do("wait 0.5");
+			Assert.Equal("Bomb planted! Tap it when the enemies walk by.", Dialog());
+			S.Do("wait 4");
+			Assert.True(GameSave.Instance.GetTutorialComplete("TutorialBombSlot"));
+		}
+	}
 }
