@@ -222,6 +222,41 @@ static partial class Scenes
 		Flip.FlipToSpell = Catalogue.Find("Spells/Ice Storm").GetComponent<Spell>();
 		Read.ActivateObjectsOnStart.Add(Flip.gameObject);
 		MapLoader(MenuObj, Book, 2);
+		CastleTutorial(MenuObj, MenuObj.transform.parent.Find("Hud").GetComponent<HudUI>());
+	}
+
+	// The main menu's lesson on the castle upgrades (Tutorial.PlayTutorialCastle): the menu bar's tabs, the market's
+	// tab bar with its castle page, and the TutorialObjects that name them.
+	static void CastleTutorial(GameObject MenuObj, HudUI Hud)
+	{
+		GameObject Bar = Child(MenuObj, "MenuBar");
+		HudUI.MenuType[] Menus = { HudUI.MenuType.None, HudUI.MenuType.Map, HudUI.MenuType.Inventory, HudUI.MenuType.Spells, HudUI.MenuType.Pause };
+		string[] Names = { "Main", "Map", "Store", "Info", "Options" };
+		for (int Idx = 0; Idx < Names.Length; Idx++)
+		{
+			UICheckbox Check = Button(Bar, "Button - " + Names[Idx]).AddComponent<UICheckbox>();
+			Check.radioButtonRoot = Bar.transform;
+			Check.startsChecked = Idx == 0;
+			Check.gameObject.AddComponent<OpenHudCheckboxUI>().MenuType = Menus[Idx];
+		}
+		GameObject ShopBar = Child(Hud.MenuInv, "ShopBar");
+		foreach (string Name in new[] { "Items", "Equip", "Upgrades", "Castle" })
+		{
+			UICheckbox Check = Button(ShopBar, "Button - " + Name).AddComponent<UICheckbox>();
+			Check.radioButtonRoot = ShopBar.transform;
+			Check.startsChecked = Name == "Items";
+		}
+		// The castle tab shows the page of castle items.
+		MarketUI CastlePage = Ui<MarketUI>(Hud.MenuInv, "CastlePage");
+		CastlePage.ShowTypes.Add(InventoryItem.ItemType.Castle);
+		CastlePage.ItemPrefab = Load<GameObject>("UI/MarketItem");
+		CastlePage.ModalDialog = Hud.MenuInv.transform.Find("ModalDialog").GetComponent<UIDialog>();
+		ShopBar.transform.Find("Button - Castle").GetComponent<UICheckbox>().onStateChange = State => CastlePage.gameObject.SetActive(State);
+		ShopBar.transform.Find("Button - Items").GetComponent<UICheckbox>().onStateChange = State => CastlePage.gameObject.SetActive(!State);
+
+		Tutorial Tut = Ui<Tutorial>(Root("Tutorial"), "Tutorial");
+		TutObject(Tut, "CastleStore", Bar.transform.Find("Button - Store").gameObject, ShopBar.transform.Find("Button - Castle").gameObject);
+		TutObject(Tut, "CastleItems", CastlePage.gameObject, Hud.MenuInv);
 	}
 
 	static void MapLoader(GameObject MenuObj, TutorialGroup Prefab, int UnlockOnLevel)

@@ -15,15 +15,15 @@ public class TutorialTests
 	}
 
 	// Plays on, a second at a time (killing the nearest enemy if asked), until the condition holds.
-	static void Until(Session S, Func<bool> Cond, bool Kill = false, int Seconds = 60)
+	static void Until(Session S, Func<bool> Cond, bool Kill = false, int Seconds = 60, bool Outright = false)
 	{
 		for (int Idx = 0; Idx < Seconds && !Cond(); Idx++)
 		{
 			if (Kill)
-				S.KillNearest();
+				S.KillNearest(Outright);
 			S.Do("wait 1");
 		}
-		Assert.True(Cond());
+		Assert.True(Cond(), "popup: " + Popup() + " stars: " + Game.Instance.StarsEarned + " enemies: " + string.Join(",", UnityEngine.Object.FindObjectsOfType<EnemyAI>().Select(E => E.SpawnGroup.name + " " + E.Health + " z" + E.transform.position.z)));
 	}
 
 	// Taps the pickups where the drop lies until it is taken.
@@ -79,7 +79,7 @@ public class TutorialTests
 			Assert.True(Game.Instance.EarnedRuneStar);
 			Assert.Equal("Collect all the Rune pieces to unlock a new spell", Popup());
 
-			Until(S, () => Popup().StartsWith("Cast teleport"), Kill: true, Seconds: 120);
+			Until(S, () => Popup().StartsWith("Cast teleport"), Kill: true, Outright: true);
 			Assert.True(Game.Instance.Paused);
 			Assert.False(GameSave.Instance.GetTutorialComplete("TutorialSnowForest02"));
 			S.Do("click TeleportUI", "wait 3");
@@ -120,6 +120,7 @@ public class TutorialTests
 		S.ToMainMenu();
 		foreach (int Idx in LevelsStarred)
 			GameSave.Instance.SetNumStars("SnowForest", Idx, 1);
+		GameSave.Instance.SetNumStars("SnowForest", LevelsStarred.Max() + 1, 0);
 		GameSave.Instance.SaveGame();
 		S.Restart();
 		S.ToMainMenu();
@@ -234,6 +235,30 @@ public class TutorialTests
 			Assert.Equal("Bomb planted! Tap it when the enemies walk by.", Dialog());
 			S.Do("wait 4");
 			Assert.True(GameSave.Instance.GetTutorialComplete("TutorialBombSlot"));
+		}
+	}
+
+	// Back on the main menu with level 4 open and not played: the menu bar's other tabs are held until the stone castle
+	// is bought on the market's castle tab, its price topped up.
+	[Fact]
+	public void CastleLessonLeadsThroughTheTabsToTheStoneCastle()
+	{
+		using (Session S = new Session())
+		{
+			ToMapWithStars(S, 0, 1, 2);
+			Assert.StartsWith("There are some new upgrades in the store.", Popup());
+			S.Do("click SkipTop/Button - SkipTutorial");
+			Assert.False(GameObject.Find("Button - Map").GetComponent<UICheckbox>().enabled);
+			S.Do("click Button - Store", "wait 0.5");
+			Assert.StartsWith("We are interested in castle upgrades", Popup());
+			S.Do("click Button - Castle", "wait 0.5");
+			Assert.Equal("Now, lets buy the stone castle upgrade.", Popup());
+			Assert.Equal(300, GameSave.Instance.GetCoins());
+			S.Do("click CastlePage/0. MarketButton - Thorns/ButtonBuy", "click CastlePage/0. MarketButton - Stone Castle/ButtonBuy", "click MenuInv/ButtonClose", "wait 0.5");
+			Assert.Equal("", Popup());
+			Assert.Equal(0, GameSave.Instance.GetCoins());
+			Assert.Equal(1, GameSave.Instance.GetItemCount(Game.Instance.GetInventoryItem("7cc8549b-5cbe-437a-954b-435d052ea67e")));
+			Assert.True(GameObject.Find("Button - Map").GetComponent<UICheckbox>().enabled);
 		}
 	}
 }
