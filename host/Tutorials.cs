@@ -9,7 +9,7 @@ static partial class Scenes
 	static void LevelTutorial(string MapName, int LevelIdx, HudUI Hud, GameObject Spawns, Spline Path, GameObject Zombie, SpawnGroup Wave1, SpawnGroup Wave2)
 	{
 		LevelGroups(MapName, LevelIdx, Hud, Wave1);
-		if (MapName != "SnowForest" || LevelIdx > 2)
+		if (MapName != "SnowForest" || LevelIdx > 3)
 		{
 			return;
 		}
@@ -23,6 +23,7 @@ static partial class Scenes
 		Hud.SpellButtonA = Hud.ButtonSpellSlot01.GetComponent<SpellButton>();
 		Hud.SpellButtonB = Hud.ButtonSpellSlot02.GetComponent<SpellButton>();
 		Hud.Spell02 = Hud.MenuSpells.transform.Find("Book/Ice Storm").gameObject;
+		Hud.ButtonHudTeleport = Hud.transform.Find("TeleportButton/TeleportUI").gameObject;
 		GameObject Catalogue = Load<GameObject>("GameSettings");
 		if (LevelIdx == 0)
 		{
@@ -54,6 +55,26 @@ static partial class Scenes
 			TutGroup.FailSafeCondition = TutorialGroup.FailsafeConditions.OnSpawn;
 			TutGroup.FailSafeCompletor = Beast.gameObject;
 		}
+		else if (LevelIdx == 3)
+		{
+			// Level 4 plays its lessons in a row once the dialog is confirmed: the market and mana potions, the artifacts
+			// (one drops a gem, the other the level's rune), the Dog Biscuit bomb on the middle spot, the teleport.
+			Tut.AutoPlayTutorial = "PlayTutorial20";
+			Hud.ButtonHudItems.AddComponent<OpenHudUI>().MenuType = HudUI.MenuType.Inventory;
+			GameObject[] Spots = { Roots.Find(R => R.name == "BombLoc0"), Roots.Find(R => R.name == "BombLoc1"), Roots.Find(R => R.name == "BombLoc2") };
+			for (int Idx = 0; Idx < 3; Idx++)
+			{
+				TutObject(Tut, "BombLoc" + Idx, Spots[Idx]).transform.position = Spots[Idx].transform.position;
+			}
+			// Once the bomb is on the middle spot, an enemy walking by it asks for the tap that sets it off.
+			GameObject Near = TutorialRegion(Tut.gameObject, "TriggerBomb", Spots[1].transform.position, null, "OnEnableBombTouch");
+			Near.GetComponent<TutorialTrigger>().TriggerOnPrefabType = Zombie;
+			TutObject(Tut, "BombLoc", Near, Spots[2]).transform.position = Spots[1].transform.position;
+			Tut.LootTables.Add(NamedLoot(Tut, "GemLootTable", Load<GameObject>("Pickups/Gem")));
+			Tut.LootTables.Add(NamedLoot(Tut, "RuneLootTable", Load<GameObject>("Pickups/Rune")));
+			Artifact(Tut, "ArtifactGem", new Vector3(-12, 1, 40));
+			Artifact(Tut, "ArtifactRune", new Vector3(12, 1, 46));
+		}
 		else
 		{
 			// Level 3 unlocks what the dialog locked; its first enemy drops a robe.
@@ -68,6 +89,28 @@ static partial class Scenes
 			TutObject(Tut, "RobeItem", Robe.gameObject);
 			TutorialRegion(Tut.gameObject, "TriggerRobe", new Vector3(0, 0, 57), Wave1.gameObject, "OnTutorialRobe");
 		}
+	}
+
+	static Tutorial.NamedLootTable NamedLoot(Tutorial Tut, string Name, GameObject Drop)
+	{
+		LootTable Table = Child(Tut.transform.parent.gameObject, Name).AddComponent<LootTable>();
+		LootGroup All = new LootGroup();
+		All.DropMethod = LootGroup.LootMethod.DropAll;
+		All.Drops.Add(new LootDatum() { Prefab = Drop, DropPct = 1f });
+		Table.Groups.Add(All);
+		return new Tutorial.NamedLootTable() { Name = Name, Table = Table };
+	}
+
+	// A breakable artifact that a lesson points at: a spell breaks it and it drops its loot.
+	static void Artifact(Tutorial Tut, string ID, Vector3 Pos)
+	{
+		GameObject Obj = TutObject(Tut, ID, null).gameObject;
+		Obj.transform.position = Pos;
+		Obj.AddComponent<MeshFilter>();
+		Obj.AddComponent<MeshRenderer>();
+		Obj.AddComponent<BoxCollider>().size = new Vector3(2, 2, 2);
+		Obj.transform.localScale = new Vector3(2, 2, 2);
+		Obj.AddComponent<Destructable>();
 	}
 
 	static TutorialObject TutObject(Tutorial Tut, string ID, GameObject RefA, GameObject RefB = null)

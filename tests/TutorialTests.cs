@@ -88,6 +88,57 @@ public class TutorialTests
 		}
 	}
 
+	// Buys with the market's buy button, paying the in-level shipping fee first when asked.
+	static void Buy(Session S, string Row)
+	{
+		S.Do("click " + Row + "/ButtonBuy", "wait 0.2");
+		if (GameObject.Find("Shipping/ButtonBuy"))
+			S.Do("click Shipping/ButtonBuy", "click " + Row + "/ButtonBuy", "wait 0.2");
+	}
+
+	// Level 4 plays its lessons in a row: five mana potions bought with the coins given, two drunk; the gem artifact
+	// broken; a Dog Biscuit bought and used, with only the middle spot left to choose. (God mode: the waves reach the
+	// castle while the lessons hold the spells.)
+	[Fact]
+	public void FourthLevelPlaysTheMarketArtifactAndBombLessonsInARow()
+	{
+		using (Session S = new Session())
+		{
+			S.ToMainMenu();
+			Game.Instance.AddXp(1000);
+			GameSave.Instance.AddGems(10);
+			ToLevel(S, 4);
+			Game.Instance.GodMode = true;
+			S.Do("wait 1");
+			Assert.Equal("Tap to enter the inventory screen", Popup());
+			Assert.Equal(500, GameSave.Instance.GetCoins());
+			S.Do("click ButtonHudItems", "wait 0.5");
+			Assert.Equal("Buy 5 mana potions", Popup());
+			string Mana = "1. MarketButton - Mana Potion", Biscuit = "0. MarketButton - Dog Biscuit";
+			Buy(S, Biscuit);
+			Assert.Equal(0, GameSave.Instance.GetItemCount(Game.Instance.GetInventoryItem("37082888-4d66-4895-9c1e-f44fe9df7f98")));
+			for (int Idx = 0; Idx < 5 && Popup() == "Buy 5 mana potions"; Idx++)
+				Buy(S, Mana);
+			Assert.StartsWith("Equip the mana potion", Popup());
+			S.Do("click ItemSlot0", "click " + Mana, "wait 0.5", "click MenuInv/ButtonClose", "wait 0.5");
+			Assert.Equal("Use 2 mana potions", Popup());
+			S.Do("click ItemButton0", "wait 11", "click ItemButton0", "wait 1");
+			Assert.Equal("Select the artifact and destroy it with a spell", Popup());
+
+			S.Do(S.Tap(GameObject.Find("ArtifactGem")), "stroke 300,300 400,300 500,300 600,300", "wait 1");
+			Assert.True(GameObject.Find("ArtifactGem").GetComponent<Destructable>().ShowDamageModel);
+			Until(S, () => Popup() == "Tap to enter the inventory screen", Seconds: 5);
+			S.Do("click ButtonHudItems", "wait 0.5");
+			Assert.Equal("Buy a Dog Biscuit from the items menu", Popup());
+			Buy(S, Biscuit);
+			S.Do("click ItemSlot0", "click " + Biscuit, "wait 0.5", "click MenuInv/ButtonClose", "wait 0.5", "click ItemButton0", "wait 0.5");
+			Assert.Equal("Select the bomb location", Popup());
+			Assert.True(Game.Instance.BombLocSelectionMode);
+			Assert.False(Game.Instance.BombLocations.Find(Loc => Loc.name == "BombLoc0").gameObject.activeSelf);
+			Assert.True(Game.Instance.BombLocations.Find(Loc => Loc.name == "BombLoc1").gameObject.activeSelf);
+		}
+	}
+
 	// Level 3: the dialog's locks come off at once; the first enemy drops a robe, and the lesson ends once it is worn.
 	[Fact]
 	public void ThirdLevelUnlocksAndItsRobeLessonEndsWhenTheRobeIsWorn()
