@@ -161,7 +161,7 @@ static partial class Scenes
 	}
 
 	// The panel of the data-driven tutorial (TutorialGroup, TutorialEvent) on the UI root whose buttons a step holds to
-	// the one it names: the characters, the dialog, the finger, the skip buttons (they stay usable), and the spell slots.
+	// the one it names: the characters, the dialog, the finger, and the skip buttons (they stay usable).
 	static void TutorialPanelUi(GameObject UiRoot)
 	{
 		UiRoot.AddComponent<TutorialInit>();
@@ -181,12 +181,6 @@ static partial class Scenes
 			Skip.AddComponent<ButtonClickSound>();
 			Skip.AddComponent<AlwaysEnabledButton>();
 			typeof(TutorialPanel).GetField("SkipTutorialButton" + Where).SetValue(Panel, Skip);
-		}
-		for (int Slot = 0; Slot < 4; Slot++)
-		{
-			SpellSlotUI SlotUI = Ui<SpellSlotUI>(Panel.gameObject, "TrySpellSlot" + Slot);
-			SlotUI.SpellSlotID = Slot;
-			typeof(TutorialPanel).GetField("SpellSlot0" + (Slot + 1)).SetValue(Panel, SlotUI);
 		}
 	}
 
