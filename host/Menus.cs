@@ -65,6 +65,7 @@ static partial class Scenes
 		Hint.HintObj = Child(Hint.gameObject, "HintAction1", false);
 		Hint.ShowWhenSelected = true;
 		Hint.CheckSelection = Hint.GetComponent<InControlKeys>();
+		MapTutorials(MenuObj);
 		Ui<InControlUpdateMan>(Root("InControl"), "UpdateMan");
 	}
 
@@ -97,6 +98,7 @@ static partial class Scenes
 		PadPause.AddComponent<PauseButton>().MenuObj = Hud.MenuPause;
 		PadPause.AddComponent<InputFocusStack>();
 		Hud.MenuCredits = Credits(HudObj);
+		TutorialPanelUi(UiRoot);
 		Hud.MenuInv = Market(Hud);
 		Hud.MenuSpells = SpellBook(HudObj);
 		ItemSlots(Hud);

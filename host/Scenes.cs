@@ -144,10 +144,6 @@ static partial class Scenes
 	static void TutorialScene()
 	{
 		GameObject UiRoot = Root("Tutorial UI");
-		TutorialInit Init = Ui<TutorialInit>(UiRoot, "TutorialInit");
-		TutorialPanel Panel = Ui<TutorialPanel>(Init.gameObject, "TutorialPanel");
-		Panel.TutorialCharacters = new List<GameObject>();
-		Init.TutorialPanelObject = Panel.gameObject;
 		TutorialFinger Finger = Ui<TutorialFinger>(UiRoot, "TutorialFinger");
 		Finger.FingerTip = Child(Finger.gameObject, "FingerTip");
 		Finger.FingerTip.AddComponent<RotationFixed>();
@@ -158,6 +154,7 @@ static partial class Scenes
 		Camera Cam = Child(UiRoot, "Camera").AddComponent<Camera>();
 		Cam.orthographic = true;
 		Finger.gameObject.AddComponent<FollowTarget>().Camera2D = Cam;
+		FingerPaths(Finger);
 		Finger.ModalDialog = Ui<UIDialog>(UiRoot, "ModalDialog", false);
 		Finger.ModalDialog.ConfirmButton = Button(Finger.ModalDialog.gameObject, "ConfirmButton");
 		Finger.ModalDialog.CancelButton = Button(Finger.ModalDialog.gameObject, "CancelButton");

@@ -26,6 +26,7 @@ public class LevelTests
 			GameSave.Instance.SaveGame();
 			S.Restart();
 			S.ToMainMenu();
+			S.Do("click SkipTop/Button - SkipTutorial");
 			Assert.DoesNotContain("Exception", S.Do("click ButtonPlay", "click SnowForest/Level03"));
 			Assert.True(GameObject.Find("Level03/TeleportButton"));
 			S.Do("click ToDarkForest", "click DarkForest/Level10", "click Level10/TeleportButton", "wait 3");

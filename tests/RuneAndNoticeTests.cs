@@ -29,7 +29,7 @@ public class RuneAndNoticeTests
 
 			S.Restart();
 			S.ToMainMenu();
-			Assert.Contains("Runes/RuneAmountLabel  [label: 1/7]", S.Do("click ButtonPlay", "list"));
+			Assert.Contains("Runes/RuneAmountLabel  [label: 1/7]", S.Do("click SkipTop/Button - SkipTutorial", "click ButtonPlay", "list"));
 			Assert.Equal(3, GameSave.Instance.GetNumStars("SnowForest", 1));
 		}
 	}
@@ -46,9 +46,9 @@ public class RuneAndNoticeTests
 			string Second = S.Do("click ButtonNextPage", "list");
 			string Third = S.Do("click ButtonNextPage", "list");
 			foreach (Spell Sp in Game.Instance.Settings.GetComponentsInChildren<Spell>(true))
-				Assert.Contains("Cards/" + Sp.SpellName + "/SpellName  [label: " + Sp.SpellName + "]", First + Second + Third);
+				Assert.Contains("Spells/" + Sp.SpellName + "/SpellName  [label: " + Sp.SpellName + "]", First + Second + Third);
 			Assert.DoesNotContain("MenuSpells/ButtonNextPage", Third);
-			Assert.DoesNotContain("Cards/Chain Lightning", S.Do("click ButtonPrevPage", "list"));
+			Assert.DoesNotContain("Spells/Chain Lightning", S.Do("click ButtonPrevPage", "list"));
 		}
 	}
 

@@ -245,7 +245,7 @@ public class TutorialAndMiniGameTests
 				S.Do("click ButtonGabe02", "wait 1");
 			Assert.Equal(2, Game.Instance.EnemiesKilled);
 			Assert.Empty(Object.FindObjectsOfType<Pickup>());
-			S.Do("wait 15", "click ButtonMainMenu", "wait 2");
+			S.Do("wait 15", "click ButtonMainMenu", "wait 2", "click SkipTop/Button - SkipTutorial");
 			S.ToLevel01FromMenu(Wait: 5);
 			// Mana comes only from the zombies' own loot here.
 			for (int Idx = 0; Idx < 30 && !Pickup.FindType("Mana"); Idx++)
