@@ -8,12 +8,6 @@ public class HudAndItemTests
 	const string DogBiscuit = "37082888-4d66-4895-9c1e-f44fe9df7f98";
 	const string BiscuitRow = "0. MarketButton - Dog Biscuit";
 
-	static bool Active(string Path)
-	{
-		GameObject Obj = GameObject.Find(Path);
-		return Obj && Obj.activeInHierarchy;
-	}
-
 	[Fact]
 	public void RunningTeleportTappedAgainOpensItsDialogToStopResumeOrPayToSpeedUp()
 	{
@@ -139,7 +133,7 @@ public class HudAndItemTests
 			GameSave.Instance.AddCoins(1900);
 			S.Do("click ButtonStore", "click Label - Tab1");
 			// The Ember Wand stays locked until the Wand of Mortality and the Adept Wand are both owned.
-			Assert.False(Active("EquipItem5/ButtonBuy"));
+			Assert.False(Session.Active("EquipItem5/ButtonBuy"));
 			Assert.Contains("Have Item: Adept Wand", Game.Instance.GetInventoryItem(EmberWand).GetFullItemDesc());
 			// The apprentice wand's next tier is offered; once bought, the equipped wand moves up to it and the tier after is offered.
 			Assert.Contains("EquipItem1/NameLabel  [label: Adept Wand]", S.Do("list"));
@@ -153,7 +147,7 @@ public class HudAndItemTests
 			S.Do("click Label - Tab0");
 			for (int Idx = 0; Idx < 5; Idx++)
 				S.Do("click " + BiscuitRow + "/ButtonBuy");
-			Assert.False(Active(BiscuitRow + "/ButtonBuy"));
+			Assert.False(Session.Active(BiscuitRow + "/ButtonBuy"));
 			S.Do("click 6. MarketButton - Biscuit Barrel/ButtonBuy");
 			Assert.Contains(BiscuitRow + "/OwnedLabel  [label: 5 / 10]", S.Do("list"));
 			S.Do("click MenuInv/ButtonClose");

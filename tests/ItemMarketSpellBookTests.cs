@@ -8,12 +8,6 @@ public class ItemMarketSpellBookTests
 	const string WandOfMortality = "3e9b1c7a-5d2f-4a8e-b6c1-7f0d2a9e4c58";
 	const string HealthRow = "1. MarketButton - Health Potion";
 
-	static bool Active(string Path)
-	{
-		GameObject Obj = GameObject.Find(Path);
-		return Obj && Obj.activeInHierarchy;
-	}
-
 	[Fact]
 	public void PotionFromItemSlotHealsOnceThenOpensTheMarket()
 	{
@@ -73,7 +67,7 @@ public class ItemMarketSpellBookTests
 			Assert.Contains("You need 50 more coins", Refused);
 			Assert.Equal(50, GameSave.Instance.GetCoins());
 			S.Do("click ModalDialog/ConfirmButton");
-			Assert.True(Active("Gems"));
+			Assert.True(Session.Active("Gems"));
 			Assert.Contains("GoogleIAB: purchase of wizards.iap.pileofgems not paid", S.Do("click pileofgems/ButtonBuy"));
 			Assert.Equal(0, GameSave.Instance.GetGems());
 			S.Do("click MenuInv/ButtonClose");
@@ -94,7 +88,7 @@ public class ItemMarketSpellBookTests
 			S.Do("click ButtonHudStore", "click " + HealthRow + "/ButtonBuy");
 			Assert.True(Game.Instance.Hud.ShippingObj.activeSelf);
 			S.Do("click Shipping/ButtonBuy");
-			Assert.True(Active("Gems"));
+			Assert.True(Session.Active("Gems"));
 			Assert.Equal(100, GameSave.Instance.GetCoins());
 
 			GameSave.Instance.AddGems(1);
@@ -114,7 +108,7 @@ public class ItemMarketSpellBookTests
 			Transform Catalogue = (Resources.Load("GameSettings") as GameObject).transform;
 			Game.Instance.UnlockSpell(Catalogue.Find("Spells/Ice Storm").GetComponent<Spell>(), true);
 			S.Do("click ButtonSpellBook");
-			Assert.False(Active("MenuSpells/Book/Tornado"));
+			Assert.False(Session.Active("MenuSpells/Book/Tornado"));
 			Assert.False(Game.Instance.TryPlaceSpellInSlot(Catalogue.Find("Spells/Tornado").GetComponent<Spell>()));
 			S.Do("click Book/Ice Storm");
 			Assert.Equal(2, GameSave.Instance.GetSlotSpellID(1));

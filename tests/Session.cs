@@ -80,6 +80,13 @@ public class Session : IDisposable
 		return Do(Lines.ToArray());
 	}
 
+	// Whether the object at the path is shown.
+	public static bool Active(string Path)
+	{
+		GameObject Obj = GameObject.Find(Path);
+		return Obj && Obj.activeInHierarchy;
+	}
+
 	// The typed line that taps the screen where the camera sees the point, or the object's collider.
 	public string Tap(Vector3 World)
 	{
