@@ -355,7 +355,7 @@ static partial class Scenes
 			Finder.ActivateObjectsOnPlanted = new List<GameObject>() { Planted.gameObject };
 		}
 		TutorialGroup Tornado = TutGroup(Root, "TutorialTornado");
-		TutorialEvent Steer = Step(Tornado, "SteerTornado", TutorialEvent.TutorialCharacter.Lorlanix, "Keep your finger down and move it to steer the tornado!");
+		TutorialEvent Steer = Step(Tornado, "SteerTornado", TutorialEvent.TutorialCharacter.Lorlanix, "Tilt your device to steer the tornado!");
 		Steer.TutorialActivation = TutorialEvent.ActivateCondition.OnSpellCast;
 		Steer.ActivationSpellId = 4;
 		Steer.CompletedMessage = "TornadoMoved";

@@ -268,6 +268,29 @@ public class TutorialTests
 		}
 	}
 
+	// Level 7: the first tornado starts the steering lesson; it ends once the tilt has moved the tornado far enough.
+	[Fact]
+	public void TornadoLessonStartsOnTheFirstTornadoAndEndsOnceItIsSteered()
+	{
+		using (Session S = new Session())
+		{
+			S.ToMainMenu();
+			GameSave.Instance.SetNumStars("SnowForest", 6, 0);
+			S.Do("click ButtonPlay", "click SnowForest/Level07", "click Level07/TeleportButton", "wait 5");
+			Game.Instance.UnlockSpell(Game.Instance.Settings.GetComponentsInChildren<Spell>(true).First(Sp => Sp.SpellID == 4), true);
+			Game.Instance.SetSpellSlot(0, Game.Instance.GetSpell(4));
+			EnemyAI Enemy = S.NearestEnemy();
+			S.Do(S.Tap(Enemy), "wait 1");
+			foreach (InfoCardUI Card in UnityEngine.Object.FindObjectsOfType<InfoCardUI>())
+				S.Do("click " + Card.name + "/ButtonClose");
+			S.Do("stroke 300,300 400,300 400,200 300,200 300,300", S.Tap(Enemy), "wait 3");
+			Assert.Equal("Tilt your device to steer the tornado!", Dialog());
+			Assert.False(GameSave.Instance.GetTutorialComplete("TutorialTornado"));
+			S.Do("tilt 1,0,-0.5", "wait 3");
+			Assert.True(GameSave.Instance.GetTutorialComplete("TutorialTornado"));
+		}
+	}
+
 	// Level 6: the step marks the open bomb spot; once the gryphon has planted the biscuit there the next step shows.
 	[Fact]
 	public void BombSlotLessonMarksAnOpenSpotAndGoesOnWhenTheBombIsPlanted()
