@@ -227,8 +227,7 @@ public class EnemyTests
 		{
 			S.ToLevel01(Wait: 5);
 			EnemyAI Zombie = EnemyAI.AllEnemies.First(E => E.Health > 0);
-			Game.Instance.UnlockSpell(Game.Instance.Settings.GetComponentsInChildren<Spell>(true).First(Sp => Sp.SpellID == 2), true);
-			Game.Instance.SetSpellSlot(0, Game.Instance.GetSpell(2));
+			Session.UnlockInSlot(2);
 			Assert.Contains("Matched Spell Ice Storm", Cast(S, Zombie, "stroke 300,300 400,300 400,400 500,400"));
 			S.Do(S.Tap(Zombie), "wait 0.6");
 			Assert.True(Object.FindObjectOfType<IceStormSphere>());

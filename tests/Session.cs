@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -85,6 +86,14 @@ public class Session : IDisposable
 	{
 		GameObject Obj = GameObject.Find(Path);
 		return Obj && Obj.activeInHierarchy;
+	}
+
+	// The spell of the data unlocked and put into the first slot.
+	public static Spell UnlockInSlot(int SpellID)
+	{
+		Game.Instance.UnlockSpell(Game.Instance.Settings.GetComponentsInChildren<Spell>(true).First(Sp => Sp.SpellID == SpellID), true);
+		Game.Instance.SetSpellSlot(0, Game.Instance.GetSpell(SpellID));
+		return Game.Instance.GetSpell(SpellID);
 	}
 
 	// The typed line that taps the screen where the camera sees the point, or the object's collider.

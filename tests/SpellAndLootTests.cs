@@ -18,13 +18,6 @@ public class SpellAndLootTests
 		return Object.FindObjectsOfType<EnemyAI>().First(E => E.Health > 0);
 	}
 
-	static Spell UnlockInSlot(int SpellID)
-	{
-		Game.Instance.UnlockSpell(Game.Instance.Settings.GetComponentsInChildren<Spell>(true).First(Sp => Sp.SpellID == SpellID), true);
-		Game.Instance.SetSpellSlot(0, Game.Instance.GetSpell(SpellID));
-		return Game.Instance.GetSpell(SpellID);
-	}
-
 	[Fact]
 	public void StrokeCastsMagicMissileOnTheSelectedZombie()
 	{
@@ -85,8 +78,8 @@ public class SpellAndLootTests
 		{
 			S.ToLevel01(Wait: 5);
 			SeeZombieCard(S);
-			Assert.NotNull(UnlockInSlot(Game.SpellType.Holy).GetComponent<SpellShieldBreaker>());
-			Assert.NotNull(UnlockInSlot(Game.SpellType.NightShield).GetComponent<SpellNightShield>());
+			Assert.NotNull(Session.UnlockInSlot(Game.SpellType.Holy).GetComponent<SpellShieldBreaker>());
+			Assert.NotNull(Session.UnlockInSlot(Game.SpellType.NightShield).GetComponent<SpellNightShield>());
 			string[] Strokes = {
 				"2", "stroke 300,300 400,300 400,400 500,400",
 				"3", "stroke 300,300 300,400 300,500 300,600",
@@ -97,7 +90,7 @@ public class SpellAndLootTests
 			};
 			for (int Idx = 0; Idx < Strokes.Length; Idx += 2)
 			{
-				Spell Sp = UnlockInSlot(int.Parse(Strokes[Idx]));
+				Spell Sp = Session.UnlockInSlot(int.Parse(Strokes[Idx]));
 				foreach (Pickup Drop in Object.FindObjectsOfType<Pickup>())
 					Object.Destroy(Drop.gameObject);
 				S.Do("wait 0.1");
@@ -112,7 +105,7 @@ public class SpellAndLootTests
 				Assert.True(Enemy.Health < Before, Sp.SpellName + " did no damage");
 			}
 
-			UnlockInSlot(Game.SpellType.NightShield);
+			Session.UnlockInSlot(Game.SpellType.NightShield);
 			Assert.Contains("Matched Spell Night Shield", S.Do("stroke 300,300 300,200 400,200 400,100", "wait 1"));
 			Assert.Equal(50, Game.Instance.Shield);
 		}
@@ -125,7 +118,7 @@ public class SpellAndLootTests
 		{
 			S.ToLevel01(Wait: 5);
 			SeeZombieCard(S);
-			UnlockInSlot(4);
+			Session.UnlockInSlot(4);
 			EnemyAI Enemy = Zombie();
 			S.Do(S.Tap(Enemy), "stroke 300,300 400,300 400,200 300,200 300,300", S.Tap(Enemy), "wait 0.2");
 			Transform Tornado = Object.FindObjectOfType<TornadoMovement>().transform;

@@ -277,8 +277,7 @@ public class TutorialTests
 			S.ToMainMenu();
 			GameSave.Instance.SetNumStars("SnowForest", 6, 0);
 			S.Do("click ButtonPlay", "click SnowForest/Level07", "click Level07/TeleportButton", "wait 5");
-			Game.Instance.UnlockSpell(Game.Instance.Settings.GetComponentsInChildren<Spell>(true).First(Sp => Sp.SpellID == 4), true);
-			Game.Instance.SetSpellSlot(0, Game.Instance.GetSpell(4));
+			Session.UnlockInSlot(4);
 			EnemyAI Enemy = S.NearestEnemy();
 			S.Do(S.Tap(Enemy), "wait 1");
 			foreach (InfoCardUI Card in UnityEngine.Object.FindObjectsOfType<InfoCardUI>())
