@@ -4,7 +4,7 @@ using UnityEngine;
 
 static partial class Scenes
 {
-	static void DarkWizardLevel(HudUI Hud, Spline Path, GameObject Zombie)
+	static void DarkWizardLevel(Spline Path, GameObject Zombie)
 	{
 		GameObject Tower = Root("DarkTower");
 		ImmortalGolem Golem = Load<ImmortalGolem>("Enemies/ImmortalGolem");
@@ -19,7 +19,5 @@ static partial class Scenes
 		GameObject Wizard = Object.Instantiate(Load<GameObject>("Enemies/DarkWizard")) as GameObject;
 		Wizard.name = "DarkWizard";
 		Wizard.transform.parent = Child(Tower, "DarkCastle").transform;
-
-		Hud.transform.parent.Find("SpellManager").GetComponent<SpellManager>().FloatingWizardTextUI = Load<GameObject>("UI/FloatingName");
 	}
 }

@@ -1,5 +1,6 @@
 // The level HUD's parts beside its menus: the teleport's speed-up dialog with its gem shop, the near-death overlay,
-// the checkbox that opens and closes the HUD's menu, and the coin and gem counters; and where level-up loot drops.
+// the checkbox that opens and closes the HUD's menu, and the coin and gem counters; the spell manager's banners; and
+// where level-up loot drops.
 using UnityEngine;
 
 static partial class Scenes
@@ -44,6 +45,19 @@ static partial class Scenes
 		Counters.CoinLabel = Child(Counters.CoinObject, "CoinLabel").AddComponent<UILabel>();
 		Counters.GemObject = Child(Counters.gameObject, "Gems");
 		Counters.GemLabel = Child(Counters.GemObject, "GemLabel").AddComponent<UILabel>();
+	}
+
+	// The spell manager's banners: a header, and the label that flies to the HUD (the kills, the weapon's name, the slot).
+	static void Banners(SpellManager Spells)
+	{
+		foreach (string[] Banner in new[] { new[] { "UnlockKillstreak", "Killstreak!", "Label - Kills" },
+			new[] { "UnlockWeapon", "New Weapon!", "Label - Weapon" }, new[] { "UnlockSpellSlot", "New Spell Slot!", "Label - Slot" } })
+		{
+			GameObject Obj = Child(Spells.gameObject, Banner[0], false);
+			Child(Obj, "Label - Header").AddComponent<UILabel>().text = Banner[1];
+			Child(Obj, Banner[2]).AddComponent<UILabel>();
+			typeof(SpellManager).GetField(Banner[0]).SetValue(Spells, Obj);
+		}
 	}
 
 	// Where the rewards of a level-up drop: in front of the castle.

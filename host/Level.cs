@@ -116,7 +116,7 @@ static partial class Scenes
 
 		if (WizardLevel)
 		{
-			DarkWizardLevel(Hud, Path, Zombie);
+			DarkWizardLevel(Path, Zombie);
 		}
 		LevelTutorial(MapName, LevelIdx, Hud, Spawns, Path, Zombie, Wave1, Wave2);
 		Ui<InControlUpdateMan>(Root("InControl"), "UpdateMan");

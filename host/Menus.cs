@@ -84,11 +84,12 @@ static partial class Scenes
 		Hud.MainMenuDisableList.Add(Hud.ButtonHudPause);
 		Hud.MainMenuDisableList.Add(Hud.ButtonHudSpells);
 		Hud.MainMenuDisableList.Add(Hud.ButtonHudStore);
-		// The buttons a tutorial step locks and unlocks by their colliders.
+		// The buttons a tutorial step locks and unlocks by their colliders; the spell slots stand in their grid.
+		Hud.SpellSlotsGrid = Child(HudObj, "SpellSlots").AddComponent<UIGrid>();
 		foreach (string Name in new[] { "ButtonHudMenu", "ButtonHudItemsTab", "ButtonHudUpgrades", "ButtonHudCoins", "ButtonHudGems", "ButtonHudItems",
 			"ButtonHudItemA", "ButtonHudItemB", "ButtonSpellSlot01", "ButtonSpellSlot02", "ButtonSpellSlot03", "ButtonSpellSlot04" })
 		{
-			typeof(HudUI).GetField(Name).SetValue(Hud, Button(HudObj, Name));
+			typeof(HudUI).GetField(Name).SetValue(Hud, Button(Name.StartsWith("ButtonSpellSlot") ? Hud.SpellSlotsGrid.gameObject : HudObj, Name));
 		}
 
 		Hud.MenuMap = Map(HudObj);
@@ -131,16 +132,41 @@ static partial class Scenes
 		SpellManager Spells = Ui<SpellManager>(UiRoot, "SpellManager");
 		Spells.SpellGlyph = Child(Spells.gameObject, "SpellGlyph", false).AddComponent<UISprite>();
 		Spells.FloatingNameUI = Load<GameObject>("UI/FloatingName");
-		Spells.FloatTextUI = Spells.FloatingNameUI;
+		Spells.FloatTextUI = Spells.FloatingWizardTextUI = Spells.FloatingNameUI;
+		Banners(Spells);
 		Spells.SpellGlyph.gameObject.AddComponent<TweenScale>();
 		Spells.SpellGlyph.gameObject.AddComponent<TweenAlpha>();
 		Hud.EnemiesUI = Spells.EnemiesUI = Child(HudObj, "EnemiesUI", false);
+		string[] CardText = {
+			"Zombie", "Shambles down the path to claw at the castle.",
+			"Zombie Hulk", "Slow and huge: its blows shake the castle.",
+			"Kamikaze Zombie", "Runs at the castle and bursts, hurting all around it.",
+			"Lightning Necromancer", "Casts chain lightning at the castle.",
+			"Fire Necromancer", "Hurls lava bombs at the castle.",
+			"Ice Necromancer", "Casts an ice nova at the castle.",
+			"Shield Necromancer", "Shields the dead around it; Night Shield breaks through.",
+			"Tornado Necromancer", "Sends tornadoes at the castle.",
+			"Dark Beast", "A great beast of the dark forest.",
+			"Snow Beast", "A great beast of the snow: only fire hurts it.",
+			"Dark Wizard", "The Wizard of Darkness, who sends the dead at you.",
+			"Skeleton", "A hit only crumbles it, unless it is stunned.",
+			"Ghoul", "A fast, hungry zombie.",
+			"Rock Golem", "Brings a storm of rocks down on the castle." };
 		foreach (EnemyAI.EnemyType Type in System.Enum.GetValues(typeof(EnemyAI.EnemyType)))
 		{
 			InfoCardUI Card = Ui<InfoCardUI>(Hud.EnemiesUI, Type == EnemyAI.EnemyType.None ? "SpellCard" : Type + "Card", false);
 			Card.EnemyType = Type;
 			Card.IsSpellInfo = Type == EnemyAI.EnemyType.None;
 			Card.ButtonClose = Button(Card.gameObject, "ButtonClose");
+			if (!Card.IsSpellInfo)
+			{
+				// The card's text, blank until the enemy is seen.
+				Card.DescObj = Child(Card.gameObject, "Desc");
+				Card.LabelName = Child(Card.DescObj, "LabelName").AddComponent<UILabel>();
+				Card.LabelName.text = CardText[(int)Type * 2 - 2];
+				Card.LabelDesc = Child(Card.DescObj, "LabelDesc").AddComponent<UILabel>();
+				Card.LabelDesc.text = CardText[(int)Type * 2 - 1];
+			}
 		}
 		foreach (GameObject Menu in new[] { Hud.MenuMap, Hud.MenuPause, Hud.MenuCredits, Hud.MenuInv, Hud.MenuSpells })
 		{

@@ -186,4 +186,23 @@ public class HudAndItemTests
 			Assert.True(Object.FindObjectOfType<SetOnFire>().transform.parent.GetComponent<EnemyAI>());
 		}
 	}
+
+	[Fact]
+	public void Level2NamesTheZombieOnItsCardAndTheMurderGolemOnItsPlate()
+	{
+		using (Session S = new Session())
+		{
+			S.ToMainMenu();
+			GameSave.Instance.SetNumStars("SnowForest", 1, 0);
+			S.Do("click ButtonPlay", "click SnowForest/Level02", "click Level02/TeleportButton", "wait 3", "click CancelButton", "wait 4");
+			Assert.Contains("ZombieCard/Desc/LabelName  [label: Zombie]", S.Do(S.Tap(S.NearestEnemy()), "wait 1", "list"));
+			S.Do("click ZombieCard/ButtonClose");
+			for (int Idx = 0; Idx < 60 && !Object.FindObjectOfType<ImmortalGolem>(); Idx++)
+			{
+				S.KillNearest(Outright: true);
+				S.Do("wait 1");
+			}
+			Assert.Contains("FloatingName(Clone)/Label  [label: Xk'thar Ulm]", S.Do("wait 1", "list"));
+		}
+	}
 }
