@@ -1,6 +1,7 @@
 // A level's enemy kinds: the HUD's off-screen markers that track spell casters, each map's kinds (Resources/Enemies)
 // added in turn to the levels' second waves (one kind in a formation), a region on the path where an enemy of the
-// second wave calls a third, timed reinforcements on one level, and a breakable artefact that drops loot.
+// second wave calls a third, timed reinforcements on one level, a breakable artefact that drops loot, and the spell
+// that a level's second wave drops.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -13,8 +14,28 @@ static partial class Scenes
 		{ "DarkForest", new[] { "ZombieGhoul", "NecroFireWall", "NecroTornado", "BeastDark", "RockGolem", "BeastSnow" } },
 	};
 
+	// The spell that the first zombie of a level's second wave drops until it is learnt (Ice Storm drops in level 2's
+	// lesson); the runes' spells, Ice Nova and Fire Wall, drop too, for a player who misses a rune.
+	static readonly Dictionary<string, string[]> MapSpells = new Dictionary<string, string[]>()
+	{
+		{ "SnowForest", new[] { null, null, "Shield Breaker", null, "Tornado", "Chain Lightning", "Night Shield" } },
+		{ "DarkForest", new[] { null, "Fire Explosion", null, "Ice Nova", null, null, null, null, "Fire Wall" } },
+	};
+
 	static void EnemyKinds(HudUI Hud, string MapName, int LevelIdx, Spline Path, SpawnGroup Wave2)
 	{
+		string[] Spells = MapSpells[MapName];
+		if (LevelIdx < Spells.Length && Spells[LevelIdx] != null)
+		{
+			GameObject Drop = Child(Wave2.transform.parent.gameObject, "SpellDrop");
+			Drop.transform.position = new Vector3(0, 0, 56);
+			BoxCollider DropBox = Drop.AddComponent<BoxCollider>();
+			DropBox.isTrigger = true;
+			DropBox.size = new Vector3(40, 4, 4);
+			Drop.AddComponent<Rigidbody>().isKinematic = true;
+			ReplaceLoot(Drop, Wave2.gameObject, Load<GameObject>("GameSettings").transform.Find("Spells/" + Spells[LevelIdx]).gameObject);
+			Drop.GetComponent<ReplaceLootTrigger>().TriggerOnPrefabType = Load<GameObject>("Enemies/Zombie");
+		}
 		OffscreenEnemyManagerUI Markers = Ui<OffscreenEnemyManagerUI>(Hud.gameObject, "OffscreenEnemies");
 		Markers.OffscreenArrowGroup = Ui<OffscreenEnemyUI>(Markers.gameObject, "OffscreenArrowGroup", false).gameObject;
 

@@ -40,7 +40,6 @@ static partial class Scenes
 			TutObject(Tut, "IceStormSpawner", Wizard.gameObject);
 			GameObject Region = TutorialRegion(Tut.gameObject, "Trigger03", new Vector3(0, 0, 40), Wizard.gameObject, "OnTutorial03");
 			Spell IceStorm = Catalogue.transform.Find("Spells/Ice Storm").GetComponent<Spell>();
-			IceStorm.DropPrefab = IceStorm.DropPrefab ?? Load<GameObject>("Pickups/Item");
 			ReplaceLoot(Region, Wizard.gameObject, IceStorm.gameObject);
 			TutorialRegion(Tut.gameObject, "Trigger04", new Vector3(0, 0, 40), Wave1.gameObject, "OnTutorial04");
 			TutorialRegion(Tut.gameObject, "TriggerRune", new Vector3(0, 0, 55), Wave1.gameObject, "OnPlayRuneTutorial");

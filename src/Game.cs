@@ -1146,7 +1146,11 @@ public class Game : MonoBehaviour
 		}
 		else if (Drop.RunePrefab)
 		{
-			GameSave.Instance.UnlockRune(MapName, Drop.RunePrefab.RuneID - 1);
+			// The map's seventh rune piece unlocks its rune spell.
+			if (GameSave.Instance.UnlockRune(MapName, Drop.RunePrefab.RuneID - 1) && GameSave.Instance.GetNumRunes(MapName) == 7)
+			{
+				UnlockSpell(MapName == "DarkForest" ? Settings.DarkRuneSpell : Settings.SnowRuneSpell, false);
+			}
 		}
 		else if (Drop.ItemPrefab)
 		{

@@ -203,4 +203,34 @@ public class SpellAndLootTests
 			Assert.False(Game.Instance.PickupItem(Heal));
 		}
 	}
+
+	[Fact]
+	public void LevelDropTeachesItsSpellAndTheSeventhSnowRuneTheRuneSpell()
+	{
+		using (Session S = new Session())
+		{
+			S.ToMainMenu();
+			GameSave.Instance.SetNumStars("SnowForest", 4, 0);
+			foreach (int Idx in new[] { 0, 1, 2, 4, 5, 6 })
+				GameSave.Instance.UnlockRune("SnowForest", Idx);
+			S.Do("click ButtonPlay", "click SnowForest/Level05", "click Level05/TeleportButton", "wait 3", "click Button - SkipTutorial", "wait 1");
+			Game.Instance.TutorialSetStarDropPct(0f);
+			S.KillNearest(Outright: true);
+			S.Do("wait 2");
+			Spell RuneSpell = Game.Instance.Settings.SnowRuneSpell;
+			Assert.Null(Game.Instance.GetSpell(RuneSpell.SpellID));
+			S.Do(S.Tap(Object.FindObjectsOfType<Pickup>().Single(P => P.RunePrefab)), "wait 0.1");
+			Assert.Equal(RuneSpell.SpellName, Game.Instance.GetSpell(RuneSpell.SpellID).SpellName);
+
+			// The second wave's first zombie drops the level's spell, Tornado; it is learnt once picked up.
+			for (int Idx = 0; Idx < 60 && !Object.FindObjectsOfType<Pickup>().Any(P => P.SpellPrefab); Idx++)
+			{
+				S.KillNearest(Outright: true);
+				S.Do("wait 1");
+			}
+			Assert.Null(Game.Instance.GetSpell(4));
+			S.Do("wait 6");
+			Assert.Equal("Tornado", Game.Instance.GetSpell(4).SpellName);
+		}
+	}
 }
