@@ -49,6 +49,9 @@ static partial class Scenes
 		MoveOnSplineTrigger Halt = Place<MoveOnSplineTrigger>(Master, "AmbushHalt", Group.Path, 19);
 		Halt.PauseTime = -1;
 		Halt.PrefabList = new System.Collections.Generic.List<GameObject>() { Load<GameObject>("Enemies/Zombie") };
+		// Besides coins and gems, a reward may hold the wand, and holds one of the treasures, each as likely (one already found
+		// drops nothing).
+		MiniGameSettings Finds = Load<GameObject>("MiniGameSettings").GetComponent<MiniGameSettings>();
 		foreach (Spline Branch in new[] { Left, Right })
 		{
 			MiniGameReward Reward = Place<MiniGameReward>(Master, "Reward" + Branch.name.Substring(4), Branch, 110);
@@ -56,7 +59,14 @@ static partial class Scenes
 			LootGroup Drops = new LootGroup();
 			Drops.Drops.Add(new LootDatum() { Prefab = Load<GameObject>("Pickups/Coin"), DropCnt = 50 });
 			Drops.Drops.Add(new LootDatum() { Prefab = Load<GameObject>("Pickups/Gem"), DropCnt = 2 });
+			Drops.Drops.Add(new LootDatum() { Prefab = Finds.WandItem.gameObject, DropPct = 0.2f });
 			Reward.Loot.Groups.Add(Drops);
+			LootGroup Treasures = new LootGroup() { DropMethod = LootGroup.LootMethod.ChanceSingle };
+			foreach (InventoryItem Treasure in Finds.TreasureItems)
+			{
+				Treasures.Drops.Add(new LootDatum() { Prefab = Treasure.gameObject, DropPct = 1f / Finds.TreasureItems.Length });
+			}
+			Reward.Loot.Groups.Add(Treasures);
 		}
 		LorlanixCastle(Master, ToCastle);
 
@@ -79,6 +89,11 @@ static partial class Scenes
 		MiniGameResultsUI Results = Ui<MiniGameResultsUI>(Hud.gameObject, "Results", false);
 		Results.gameObject.AddComponent<PauseWhileEnabled>();
 		Results.TreasureFX = new GameObject[0];
+		Results.TreasureGrid = Child(Results.gameObject, "TreasureGrid").AddComponent<UIGrid>();
+		for (int Idx = 0; Idx < Finds.TreasureItems.Length; Idx++)
+		{
+			Child(Results.TreasureGrid.gameObject, "Treasure" + Idx, false);
+		}
 		Results.DialogPanel = Child(Results.gameObject, "DialogPanel").AddComponent<UIPanel>();
 		TweenAlpha Fade = Results.DialogPanel.gameObject.AddComponent<TweenAlpha>();
 		Fade.from = 0f;

@@ -79,6 +79,19 @@ public class ItemMarketSpellBookTests
 	}
 
 	[Fact]
+	public void ChestOfCoinsBoughtWithAGemGivesItsCoins()
+	{
+		using (Session S = new Session())
+		{
+			S.ToMainMenu();
+			GameSave.Instance.AddGems(1);
+			S.Do("click ButtonStore", "click 0. MarketButton - Chest of Coins/ButtonBuy");
+			Assert.Equal(0, GameSave.Instance.GetGems());
+			Assert.Equal(3000, GameSave.Instance.GetCoins());
+		}
+	}
+
+	[Fact]
 	public void InLevelTheShippingFeeInGemsComesBeforeAnyPurchase()
 	{
 		using (Session S = new Session())

@@ -142,6 +142,21 @@ public class TutorialAndMiniGameTests
 		}
 	}
 
+	// The reward's treasure is picked up before the results, which count it among the five.
+	[Fact]
+	public void MiniGameTreasureFoundInARunShowsOnTheResults()
+	{
+		using (Session S = new Session())
+		{
+			ToMiniGame(S);
+			S.Do("wait 3");
+			S.Do(TapBranch(S, "PathRight"), "wait 17");
+			Assert.Equal(1, MiniGame.Instance.GetTreasureCount());
+			Assert.Equal("1 / 5", GameObject.Find("Results/LabelTreasureFound").GetComponent<UILabel>().text);
+			Assert.True(Session.Active("TreasureGrid/Treasure0") && !Session.Active("TreasureGrid/Treasure1"));
+		}
+	}
+
 	[Fact]
 	public void MiniGameAmbushFailsOnItsCountdownAndTheCheckpointRestoresProgress()
 	{
