@@ -283,13 +283,14 @@ static partial class Scenes
 			Check.radioButtonRoot = ShopBar.transform;
 			Check.startsChecked = Name == "Items";
 		}
-		// The castle tab shows the page of castle items.
+		// The castle tab shows the page of castle items. The Items tab, told checked as the market first opens, hides it once it
+		// has laid out its rows (the castle lesson looks them up as the store opens).
 		MarketUI CastlePage = Ui<MarketUI>(Hud.MenuInv, "CastlePage");
 		CastlePage.ShowTypes.Add(InventoryItem.ItemType.Castle);
 		CastlePage.ItemPrefab = Load<GameObject>("UI/MarketItem");
 		CastlePage.ModalDialog = Hud.MenuInv.transform.Find("ModalDialog").GetComponent<UIDialog>();
 		ShopBar.transform.Find("Button - Castle").GetComponent<UICheckbox>().onStateChange = State => CastlePage.gameObject.SetActive(State);
-		ShopBar.transform.Find("Button - Items").GetComponent<UICheckbox>().onStateChange = State => CastlePage.gameObject.SetActive(!State);
+		ShopBar.transform.Find("Button - Items").GetComponent<UICheckbox>().onStateChange = State => { if (State) CastlePage.gameObject.SetActive(false); };
 
 		Tutorial Tut = Ui<Tutorial>(Root("Tutorial"), "Tutorial");
 		TutObject(Tut, "CastleStore", Bar.transform.Find("Button - Store").gameObject, ShopBar.transform.Find("Button - Castle").gameObject);

@@ -21,12 +21,14 @@ public class UICheckbox : MonoBehaviour
 		set { mStarted = true; Set(value); }
 	}
 
+	// As NGUI's, the starting state is told to the receivers.
 	void Start()
 	{
 		if (!mStarted)
 		{
 			mStarted = true;
-			mChecked = startsChecked;
+			mChecked = !startsChecked;
+			Set(startsChecked);
 		}
 	}
 
