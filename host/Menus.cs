@@ -6,8 +6,9 @@ static partial class Scenes
 	static void MainMenu()
 	{
 		GameObject UiRoot = UiCamera("UI Root");
-		HudUI Hud = HudMenus(UiRoot);
+		// The menu starts before the HUD, and waits for it (ProcessPanelRequest) until every tab has told its start state.
 		MainMenuUI Menu = Ui<MainMenuUI>(UiRoot, "MainMenu");
+		HudUI Hud = HudMenus(UiRoot);
 		GameObject MenuObj = Menu.gameObject;
 		Menu.MenuMap = Hud.MenuMap;
 		Button(MenuObj, "ButtonPlay").AddComponent<OpenHudUI>().MenuType = HudUI.MenuType.Map;
@@ -234,6 +235,9 @@ static partial class Scenes
 		Options.gameObject.AddComponent<PauseWhileEnabled>();
 		Options.MenuObj = Child(Options.gameObject, "MenuOptions");
 		Options.GameObj = Child(Options.gameObject, "GameOptions");
+		// In a level: back to the map, or the level again (GameSave's own messages).
+		UIEventListener.Get(Button(Options.GameObj, "ButtonQuit")).onClick = Obj => GameSave.Instance.SendMessage("OpenMapMenu");
+		UIEventListener.Get(Button(Options.GameObj, "ButtonRestart")).onClick = Obj => GameSave.Instance.SendMessage("ReplayLevel");
 		foreach (string Category in new[] { "Music", "SFX", "Dialog" })
 		{
 			AudioSliderUI Slider = Ui<AudioSliderUI>(Options.MenuObj, "Slider" + Category);

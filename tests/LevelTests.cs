@@ -17,7 +17,10 @@ public class LevelTests
 			S.Do("click ButtonHudPause", "click MenuPause/ButtonClose", "click ButtonHudPause", "click ButtonClose");
 			Assert.Equal("w_sm_level01", Application.loadedLevelName);
 
-			S.Do("click ButtonHudPause", "click ButtonQuit");
+			// Quit goes back to the main menu, open on the level's map.
+			S.Do("click ButtonHudPause", "click ButtonQuit", "wait 2");
+			Assert.Equal("MainMenu", Application.loadedLevelName);
+			Assert.True(Game.Instance.Hud.IsMenuOpen(HudUI.MenuType.Map));
 			foreach (string Map in new[] { "SnowForest", "DarkForest" })
 				for (int Idx = 0; Idx < 10; Idx++)
 					GameSave.Instance.SetNumStars(Map, Idx, 1);
