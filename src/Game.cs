@@ -173,6 +173,8 @@ public class Game : MonoBehaviour
 	public int ShieldMax;
 	public float GlobalCooldown;
 	public float GlobalCooldownDuration = 1f;
+	public float WandStunDuration = 3f;
+	public float WandDoubleTapTime = 0.5f;
 	public float NoCooldownDuration;
 	public float DoubleDamageDuration;
 	public float FireDamageMod = 1f;
@@ -223,6 +225,7 @@ public class Game : MonoBehaviour
 	bool WeaponEquipped;
 	int ResurrectCount;
 	int ShippingFeesPaid;
+	float LastTouchTime;
 	InventoryItem PendingBombItem;
 	KillstreakManager KillstreakManagerRef;
 	PlayerWeaponManager WeaponManagerRef;
@@ -883,6 +886,10 @@ public class Game : MonoBehaviour
 			return;
 		}
 
+		// The second tap of a double tap on the selected enemy stuns it with the wand.
+		bool DoubleTap = Touched && Target == SelectedTarget && Time.realtimeSinceStartup - LastTouchTime < WandDoubleTapTime;
+		if (Touched)
+			LastTouchTime = Time.realtimeSinceStartup;
 		SelectedTarget = Target;
 		EnemyAI Enemy = SelectedEnemy = Target.GetComponent<EnemyAI>();
 		if (SelectionObject)
@@ -894,6 +901,10 @@ public class Game : MonoBehaviour
 
 		if (Enemy)
 		{
+			if (DoubleTap)
+			{
+				Enemy.OnStunned(WandStunDuration);
+			}
 			if (InstaKill && Touched)
 			{
 				Target.SendMessage("TakeDamage", MakeDamageInfo(9999999, this, DeathType.Fall), SendMessageOptions.DontRequireReceiver);

@@ -730,8 +730,9 @@ public class Tutorial : MonoBehaviour {
 		AudioController.Play("Wizard01Wand");
 
 		// Spells stay off until the wand stun lands, so the only way to progress is the double-tap
-		// stun.
+		// stun on the selected wizard.
 		Game.Instance.CanCastSpells = false;
+		Game.Instance.CanSelectTargets = true;
 		// StunTimer above zero is the sign the stun happened. A missing or destroyed enemy skips
 		// ahead.
 		while (Enemy && Enemy.StunTimer <= 0) {

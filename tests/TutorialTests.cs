@@ -5,7 +5,6 @@ using Xunit;
 
 public class TutorialTests
 {
-	const string GabeuscusRocks = "b84d1f27-3c6e-4a95-9e0b-52a7c8f1d436";
 	const string IceStormStroke = "stroke 300,300 400,300 500,300 500,400 500,500 600,500 700,500";
 
 	static string Popup()
@@ -43,19 +42,24 @@ public class TutorialTests
 		S.Do("click ButtonPlay", "click SnowForest/" + Name, "click " + Name + "/TeleportButton", "wait 3", "click ConfirmButton");
 	}
 
-	// Level 2: the wizard's stun (Gabeuscus' rocks are the only stun a level has) and the Ice Storm he drops, slotted
-	// in the spell menu; the Ice Storm stroke (a wrong spell doesn't pass); the rune; the teleport at three stars.
+	// Level 2: the wizard stunned by a double tap (a single tap doesn't) and the Ice Storm he drops, slotted in the
+	// spell menu; the Ice Storm stroke (a wrong spell doesn't pass); the rune; the teleport at three stars.
 	[Fact]
 	public void SecondLevelLessonsAdvanceOnThePlayersActionsAndAreSaved()
 	{
 		using (Session S = new Session())
 		{
-			S.ToMainMenu();
-			Game.Instance.WarpItems(new System.Collections.Generic.Dictionary<string, int>() { { GabeuscusRocks, 1 } });
 			ToLevel(S, 2);
 			Until(S, () => Popup().StartsWith("Double click on the wizard"));
 			Assert.False(Game.Instance.CanCastSpells);
-			Until(S, () => Popup().StartsWith("Tap the spell"));
+			EnemyAI Wizard = S.NearestEnemy();
+			S.Do(S.Tap(Wizard), "wait 1");
+			S.Do(S.Tap(Wizard), "wait 0.2");
+			Assert.Equal(0, Wizard.StunTimer);
+			S.Do(S.Tap(Wizard), "wait 0.2");
+			Assert.True(Wizard.StunTimer > 0);
+			Assert.True(Game.Instance.CanCastSpells);
+			Until(S, () => Popup().StartsWith("Tap the spell"), Kill: true);
 			Assert.True(Game.Instance.Paused);
 			TapUntilTaken(S, Pickup.FindType("Spell"));
 			Assert.Equal("Tap the Spell Bar to open the Spell Menu", Popup());
