@@ -86,6 +86,8 @@ static partial class Scenes
 
 		// The level's own loot, added to each enemy of the waves: gems and a potion now and then.
 		GameObject Catalogue = Load<GameObject>("GameSettings");
+		// The wizard page, dropped once until found.
+		Init.ArtifactItemDrop = Catalogue.transform.Find("Items/Wizard Page").GetComponent<InventoryItem>();
 		LootTable LevelLoot = Root("LevelLoot").AddComponent<LootTable>();
 		LootGroup Group = new LootGroup();
 		Group.Drops.Add(new LootDatum() { Prefab = Load<GameObject>("Pickups/Gem"), DropPct = 0.3f });

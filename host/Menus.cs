@@ -222,7 +222,8 @@ static partial class Scenes
 		return Options.gameObject;
 	}
 
-	// The journal page of the spell book: the cutscenes, each replayable once seen.
+	// The journal page of the spell book: the cutscenes, each replayable once seen, and the wizard page's card, whose
+	// description shows once the page is found.
 	static GameObject Journal(GameObject SpellsObj)
 	{
 		GameObject JournalObj = Child(SpellsObj, "Journal");
@@ -233,6 +234,10 @@ static partial class Scenes
 			CutScene.LockObj = Child(CutScene.gameObject, "Lock");
 			CutScene.PreviewObj = Child(CutScene.gameObject, "Preview");
 		}
+		InfoCardUI Page = Ui<InfoCardUI>(JournalObj, "WizardPageCard");
+		Page.InvItem = Load<GameObject>("GameSettings").transform.Find("Items/Wizard Page").GetComponent<InventoryItem>();
+		Page.DescObj = Child(Page.gameObject, "Desc", false);
+		Page.DescObj.AddComponent<UILabel>().text = Page.InvItem.ItemDesc;
 		return JournalObj;
 	}
 

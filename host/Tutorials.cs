@@ -24,6 +24,7 @@ static partial class Scenes
 		Hud.SpellButtonB = Hud.ButtonSpellSlot02.GetComponent<SpellButton>();
 		Hud.Spell02 = Hud.MenuSpells.transform.Find("Book/Ice Storm").gameObject;
 		Hud.ButtonHudTeleport = Hud.transform.Find("TeleportButton/TeleportUI").gameObject;
+		Hud.ButtonHudItems.AddComponent<OpenHudUI>().MenuType = HudUI.MenuType.Inventory;
 		GameObject Catalogue = Load<GameObject>("GameSettings");
 		if (LevelIdx == 0)
 		{
@@ -45,6 +46,9 @@ static partial class Scenes
 			TutorialRegion(Tut.gameObject, "Trigger04", new Vector3(0, 0, 40), Wave1.gameObject, "OnTutorial04");
 			TutorialRegion(Tut.gameObject, "TriggerRune", new Vector3(0, 0, 55), Wave1.gameObject, "OnPlayRuneTutorial");
 			TutorialRegion(Tut.gameObject, "Trigger05", new Vector3(0, 0, 56), Wave2.gameObject, "OnTutorial05");
+			// The first of the second wave drops the Double Damage potion, for the lesson on slotting and drinking it.
+			Tut.LootTables.Add(NamedLoot(Tut, "PotionXXLootTable", Catalogue.transform.Find("Items/Double Damage Potion").gameObject));
+			TutorialRegion(Tut.gameObject, "TriggerPotion", new Vector3(0, 0, 57), Wave2.gameObject, "PlayTutorial25");
 			// Once the waves are dead (three stars) the Murder Golem comes, a final beast outside the count, to escape by
 			// teleport; the tutorial is done when he appears.
 			ImmortalGolem Golem = Load<ImmortalGolem>("Enemies/ImmortalGolem");
@@ -58,9 +62,8 @@ static partial class Scenes
 		else if (LevelIdx == 3)
 		{
 			// Level 4 plays its lessons in a row once the dialog is confirmed: the market and mana potions, the artifacts
-			// (one drops a gem, the other the level's rune), the Dog Biscuit bomb on the middle spot, the teleport.
+			// (one drops a gem, the other the wizard page), the Dog Biscuit bomb on the middle spot, the teleport.
 			Tut.AutoPlayTutorial = "PlayTutorial20";
-			Hud.ButtonHudItems.AddComponent<OpenHudUI>().MenuType = HudUI.MenuType.Inventory;
 			GameObject[] Spots = { Roots.Find(R => R.name == "BombLoc0"), Roots.Find(R => R.name == "BombLoc1"), Roots.Find(R => R.name == "BombLoc2") };
 			for (int Idx = 0; Idx < 3; Idx++)
 			{
@@ -71,7 +74,7 @@ static partial class Scenes
 			Near.GetComponent<TutorialTrigger>().TriggerOnPrefabType = Zombie;
 			TutObject(Tut, "BombLoc", Near, Spots[2]).transform.position = Spots[1].transform.position;
 			Tut.LootTables.Add(NamedLoot(Tut, "GemLootTable", Load<GameObject>("Pickups/Gem")));
-			Tut.LootTables.Add(NamedLoot(Tut, "RuneLootTable", Load<GameObject>("Pickups/Rune")));
+			Tut.LootTables.Add(NamedLoot(Tut, "RuneLootTable", Catalogue.transform.Find("Items/Wizard Page").gameObject));
 			Artifact(Tut, "ArtifactGem", new Vector3(-12, 1, 40));
 			Artifact(Tut, "ArtifactRune", new Vector3(12, 1, 46));
 		}
@@ -88,6 +91,9 @@ static partial class Scenes
 			Robe.DropPrefab = RobeDrop;
 			TutObject(Tut, "RobeItem", Robe.gameObject);
 			TutorialRegion(Tut.gameObject, "TriggerRobe", new Vector3(0, 0, 57), Wave1.gameObject, "OnTutorialRobe");
+			// Once the first of the second wave is dead, a Protein Shake is bought with gems and drunk; then the gryphon's
+			// teleport at the first star.
+			TutorialRegion(Tut.gameObject, "TriggerShake", new Vector3(0, 0, 57), Wave2.gameObject, "PlayTutorial26");
 		}
 	}
 

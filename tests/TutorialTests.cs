@@ -25,6 +25,14 @@ public class TutorialTests
 		Assert.True(Cond(), "popup: " + Popup() + " stars: " + Game.Instance.StarsEarned + " enemies: " + string.Join(",", UnityEngine.Object.FindObjectsOfType<EnemyAI>().Select(E => E.SpawnGroup.name + " " + E.Health + " z" + E.transform.position.z)));
 	}
 
+	// Closes the enemy info cards shown (a new enemy's card pauses the game half a second after its first tap).
+	static void CloseCards(Session S)
+	{
+		S.Do("wait 0.5");
+		foreach (InfoCardUI Card in UnityEngine.Object.FindObjectsOfType<InfoCardUI>())
+			S.Do("click " + Card.name + "/ButtonClose");
+	}
+
 	// Taps the pickups where the drop lies until it is taken.
 	static void TapUntilTaken(Session S, Pickup Drop)
 	{
@@ -43,7 +51,8 @@ public class TutorialTests
 	}
 
 	// Level 2: the wizard stunned by a double tap (a single tap doesn't) and the Ice Storm he drops, slotted in the
-	// spell menu; the Ice Storm stroke (a wrong spell doesn't pass); the rune; the teleport at three stars.
+	// spell menu; the Ice Storm stroke (a wrong spell doesn't pass); the rune; the Double Damage potion the second wave's
+	// first enemy drops, slotted and drunk; the teleport at three stars.
 	[Fact]
 	public void SecondLevelLessonsAdvanceOnThePlayersActionsAndAreSaved()
 	{
@@ -83,6 +92,19 @@ public class TutorialTests
 			Assert.True(Game.Instance.EarnedRuneStar);
 			Assert.Equal("Collect all the Rune pieces to unlock a new spell", Popup());
 
+			Until(S, () => Pickup.FindType("PotionXX"), Kill: true, Outright: true);
+			CloseCards(S);
+			S.Do("wait 2");
+			Assert.Equal("Tap the Double Damage potion bottle to add it to your inventory", Popup());
+			TapUntilTaken(S, Pickup.FindType("PotionXX"));
+			S.Do("wait 0.5", "click ButtonHudItems", "wait 0.5");
+			Assert.StartsWith("Equip the Double Damage potion", Popup());
+			S.Do("click ItemSlot0", "click 0. MarketButton - Double Damage Potion", "wait 0.5", "click MenuInv/ButtonClose", "wait 0.5");
+			Assert.Equal("Tap here to use the Double Damage potion", Popup());
+			S.Do("click ItemButton0", "wait 0.5");
+			Assert.Equal(1, Game.Instance.GetStatValue(BuffStat.DamagePct));
+			Assert.Equal("", Popup());
+
 			Until(S, () => Popup().StartsWith("Cast teleport"), Kill: true, Outright: true);
 			Assert.True(Game.Instance.Paused);
 			Assert.False(GameSave.Instance.GetTutorialComplete("TutorialSnowForest02"));
@@ -101,10 +123,10 @@ public class TutorialTests
 	}
 
 	// Level 4 plays its lessons in a row: five mana potions bought with the coins given, two drunk; the gem artifact
-	// broken; a Dog Biscuit bought and used, with only the middle spot left to choose. (God mode: the waves reach the
-	// castle while the lessons hold the spells.)
+	// broken; a Dog Biscuit bought and used, with only the middle spot left to choose; the bomb set off; the wizard page.
+	// (God mode: the waves reach the castle while the lessons hold the spells.)
 	[Fact]
-	public void FourthLevelPlaysTheMarketArtifactAndBombLessonsInARow()
+	public void FourthLevelPlaysTheMarketArtifactBombAndWizardPageLessonsInARow()
 	{
 		using (Session S = new Session())
 		{
@@ -139,13 +161,37 @@ public class TutorialTests
 			Assert.Equal("Select the bomb location", Popup());
 			Assert.True(Game.Instance.BombLocSelectionMode);
 			Assert.False(Game.Instance.BombLocations.Find(Loc => Loc.name == "BombLoc0").gameObject.activeSelf);
-			Assert.True(Game.Instance.BombLocations.Find(Loc => Loc.name == "BombLoc1").gameObject.activeSelf);
+			BiscuitBombLoc Spot = Game.Instance.BombLocations.Find(Loc => Loc.name == "BombLoc1");
+			Assert.True(Spot.gameObject.activeSelf);
+
+			// The bomb set off as an enemy walks by; then the rune artifact drops the wizard page, whose journal card shows.
+			// (The first wave, once at the castle, is killed first: an enemy walking by before the bomb lands holds the
+			// gryphon; the page's own drop at a share of kills is held back, so the artifact's lesson plays.)
+			Game.Instance.RandomizeArtifactDrop(false);
+			Until(S, () => UnityEngine.Object.FindObjectsOfType<EnemyAI>().All(Enemy => Enemy.transform.position.z < 9), Seconds: 40);
+			foreach (EnemyAI Enemy in UnityEngine.Object.FindObjectsOfType<EnemyAI>())
+				Game.Instance.KillTarget(Enemy.gameObject, Game.Instance);
+			S.Do("wait 0.5", S.Tap(Spot));
+			Until(S, () => Spot.Bomb, Seconds: 20);
+			Until(S, () => Popup() == "Tap on the bomb to detonate it", Seconds: 30);
+			S.Do(S.Tap(Spot.Bomb), "wait 3");
+			Assert.Equal("Tap to select the artifact then destroy it with a spell", Popup());
+			S.Do(S.Tap(GameObject.Find("ArtifactRune")), "stroke 300,300 400,300 500,300 600,300", "wait 1");
+			Assert.Equal("Tap the wizard page to collect it", Popup());
+			Transform Desc = Game.Instance.Hud.InfoUI.JournalPageObj.transform.Find("WizardPageCard/Desc");
+			Assert.False(Desc.gameObject.activeSelf);
+			TapUntilTaken(S, UnityEngine.Object.FindObjectsOfType<Pickup>().Single(Drop => Drop.ItemPrefab && Drop.ItemPrefab.ItemName == "Wizard Page"));
+			S.Do("wait 1");
+			Assert.Equal("", Popup());
+			Assert.True(Desc.gameObject.activeSelf);
+			Assert.Equal("A page torn from a wizard's journal.", Desc.GetComponent<UILabel>().text);
 		}
 	}
 
-	// Level 3: the dialog's locks come off at once; the first enemy drops a robe, and the lesson ends once it is worn.
+	// Level 3: the dialog's locks come off at once; the first enemy drops a robe, and the lesson ends once it is worn;
+	// after the second wave's first enemy, a Protein Shake bought with gems and drunk; the gryphon's teleport.
 	[Fact]
-	public void ThirdLevelUnlocksAndItsRobeLessonEndsWhenTheRobeIsWorn()
+	public void ThirdLevelLessonsEndOnTheRobeWornAndTheShakeDrunkThenTheGryphonTeleports()
 	{
 		using (Session S = new Session())
 		{
@@ -159,6 +205,17 @@ public class TutorialTests
 			S.Do("click ButtonHudStore", "click Label - Tab1", "click EquipItem2/ButtonEquip", "click MenuInv/ButtonClose", "wait 0.5");
 			Assert.Equal("Now you can equip an additional spell", Popup());
 			Assert.False(Game.Instance.Paused);
+
+			Until(S, () => Popup() == "Tap to enter the inventory screen", Kill: true);
+			CloseCards(S);
+			S.Do("click ButtonHudItems", "wait 0.5");
+			Assert.Equal("Buy 1 Protein Shake", Popup());
+			Buy(S, "0. MarketButton - Protein Shake");
+			Assert.StartsWith("Equip the Protein Shake", Popup());
+			S.Do("click ItemSlot0", "click 0. MarketButton - Protein Shake", "wait 0.5", "click MenuInv/ButtonClose", "wait 0.5", "click ItemButton0", "wait 0.5");
+			Assert.Equal(0.5f, Game.Instance.GetStatValue(BuffStat.DamagePct));
+			Until(S, () => Game.Instance.TeleportStarted, Kill: true);
+			Assert.Equal("Oops... I pressed the Teleport button again", Popup());
 		}
 	}
 
