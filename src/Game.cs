@@ -1203,8 +1203,12 @@ public class Game : MonoBehaviour
 		}
 		else if (IsPickupType(Drop, "PotionXX"))
 		{
-			PotionXxPickups++;
 			DoubleDamageDuration = Mathf.Max(DoubleDamageDuration, Value);
+		}
+		// A double damage potion counts whether it is drunk at once or carries the item to the inventory.
+		if (IsPickupType(Drop, "PotionXX"))
+		{
+			PotionXxPickups++;
 		}
 
 		if (StarDropPrefab && GameObjectInstance.CheckRefID(Drop.gameObject, StarDropPrefab))

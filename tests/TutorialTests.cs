@@ -97,6 +97,7 @@ public class TutorialTests
 			S.Do("wait 2");
 			Assert.Equal("Tap the Double Damage potion bottle to add it to your inventory", Popup());
 			TapUntilTaken(S, Pickup.FindType("PotionXX"));
+			Assert.Equal(1, Game.Instance.PotionXxPickups);
 			S.Do("wait 0.5", "click ButtonHudItems", "wait 0.5");
 			Assert.StartsWith("Equip the Double Damage potion", Popup());
 			S.Do("click ItemSlot0", "click 0. MarketButton - Double Damage Potion", "wait 0.5", "click MenuInv/ButtonClose", "wait 0.5");
