@@ -268,6 +268,8 @@ static partial class Scenes
 		Page.InvItem = Load<GameObject>("GameSettings").transform.Find("Items/Wizard Page").GetComponent<InventoryItem>();
 		Page.DescObj = Child(Page.gameObject, "Desc", false);
 		Page.DescObj.AddComponent<UILabel>().text = Page.InvItem.ItemDesc;
+		// Once the page is owned, its info button shows the description again.
+		Page.ButtonInfo = Button(Page.gameObject, "ButtonInfo");
 		return JournalObj;
 	}
 
