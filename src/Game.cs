@@ -373,7 +373,9 @@ public class Game : MonoBehaviour
 		FireWallSpell = null;
 		PendingBombItem = null;
 		TutorialSetStarDropPct(UnityEngine.Random.Range(Settings.RuneDropKillPctMin, Settings.RuneDropKillPctMax));
-		RandomizeArtifactDrop(true);
+		// A tutorial that will play sets up the artifact drops itself (declined, Tutorial.OnCancel restores the random one).
+		Tutorial Tut = FindObjectOfType<Tutorial>();
+		RandomizeArtifactDrop(!Tut || GameSave.Instance.GetSkipTutorial(LevelName));
 		ResetCastleAllies();
 
 		RefreshBuffs();
