@@ -1541,11 +1541,6 @@ public class Tutorial : MonoBehaviour {
 				ShowPopup(false);
 				Finger.SetActive(false);
 				
-				TutorialObject BombObj = FindTutorialObject("BombLoc");
-				if (BombObj && BombObj.ObjectRefA) {
-					BombObj.ObjectRefA.SetActive(true);
-				}
-				
 				// The bomb object can appear after the count drops, so it is polled each frame.
 				BombComp = GetPlacedBomb();
 				while (!BombComp) {

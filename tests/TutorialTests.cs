@@ -166,8 +166,7 @@ public class TutorialTests
 			Assert.True(Spot.gameObject.activeSelf);
 
 			// The bomb set off as an enemy walks by; then the rune artifact drops the wizard page, whose journal card shows.
-			// (The first wave, once at the castle, is killed first: an enemy walking by before the bomb lands holds the
-			// gryphon.)
+			// (The first wave, once at the castle, stands on the spot and is killed first.)
 			Until(S, () => UnityEngine.Object.FindObjectsOfType<EnemyAI>().All(Enemy => Enemy.transform.position.z < 9), Seconds: 40);
 			foreach (EnemyAI Enemy in UnityEngine.Object.FindObjectsOfType<EnemyAI>())
 				Game.Instance.KillTarget(Enemy.gameObject, Game.Instance);
