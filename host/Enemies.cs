@@ -27,7 +27,7 @@ static partial class Scenes
 		string[] Spells = MapSpells[MapName];
 		if (LevelIdx < Spells.Length && Spells[LevelIdx] != null)
 		{
-			GameObject Drop = PathRegion(Wave2, "SpellDrop", 56);
+			GameObject Drop = PathRegion(Wave2.transform.parent.gameObject, "SpellDrop", new Vector3(0, 0, 56));
 			ReplaceLoot(Drop, Wave2.gameObject, Load<GameObject>("GameSettings").transform.Find("Spells/" + Spells[LevelIdx]).gameObject);
 			Drop.GetComponent<ReplaceLootTrigger>().TriggerOnPrefabType = Load<GameObject>("Enemies/Zombie");
 		}
@@ -70,23 +70,11 @@ static partial class Scenes
 		if (Kind == "ZombieGhoul")
 		{
 			// The first of the second wave to walk into the region sends a third wave.
-			GameObject Region = PathRegion(Wave2, "CallWave03", 30);
+			GameObject Region = PathRegion(Wave2.transform.parent.gameObject, "CallWave03", new Vector3(0, 0, 30));
 			PrefabTrigger Trigger = Region.AddComponent<PrefabTrigger>();
 			Trigger.TriggerOnSpawnGroup = Wave2.gameObject;
 			Trigger.Target = Wave(Wave2.transform.parent.gameObject, "Wave03", Path, Load<GameObject>("Enemies/Zombie"), 3, false).gameObject;
 		}
-	}
-
-	// A region across the path, at Z, that the wave's enemies walk into.
-	static GameObject PathRegion(SpawnGroup Wave, string Name, float Z)
-	{
-		GameObject Region = Child(Wave.transform.parent.gameObject, Name);
-		Region.transform.position = new Vector3(0, 0, Z);
-		BoxCollider Box = Region.AddComponent<BoxCollider>();
-		Box.isTrigger = true;
-		Box.size = new Vector3(40, 4, 4);
-		Region.AddComponent<Rigidbody>().isKinematic = true;
-		return Region;
 	}
 
 	// A statue beside the path: a tap selects it, a spell breaks it into its damaged model, and it drops coins and a gem.

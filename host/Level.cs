@@ -124,15 +124,22 @@ static partial class Scenes
 		Ui<InControlUpdateMan>(Root("InControl"), "UpdateMan");
 	}
 
-	// A region on the path: the first enemy of the group to walk into it starts a tutorial step.
-	static GameObject TutorialRegion(GameObject Tut, string Name, Vector3 Pos, GameObject Group, string Function)
+	// A region across the path that enemies walking by enter.
+	static GameObject PathRegion(GameObject Parent, string Name, Vector3 Pos)
 	{
-		GameObject Region = Child(Tut.transform.parent.gameObject, Name);
+		GameObject Region = Child(Parent, Name);
 		Region.transform.position = Pos;
 		BoxCollider Box = Region.AddComponent<BoxCollider>();
 		Box.isTrigger = true;
 		Box.size = new Vector3(40, 4, 4);
 		Region.AddComponent<Rigidbody>().isKinematic = true;
+		return Region;
+	}
+
+	// A region on the path: the first enemy of the group to walk into it starts a tutorial step.
+	static GameObject TutorialRegion(GameObject Tut, string Name, Vector3 Pos, GameObject Group, string Function)
+	{
+		GameObject Region = PathRegion(Tut.transform.parent.gameObject, Name, Pos);
 		TutorialTrigger Trigger = Region.AddComponent<TutorialTrigger>();
 		Trigger.TriggerOnSpawnGroup = Group;
 		Trigger.TutorialObject = Tut;

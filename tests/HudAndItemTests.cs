@@ -192,9 +192,8 @@ public class HudAndItemTests
 	{
 		using (Session S = new Session())
 		{
-			S.ToMainMenu();
-			GameSave.Instance.SetNumStars("SnowForest", 1, 0);
-			S.Do("click ButtonPlay", "click SnowForest/Level02", "click Level02/TeleportButton", "wait 3", "click CancelButton", "wait 4");
+			EnemyTests.ToLevel(S, "SnowForest", 2);
+			S.Do("wait 4");
 			Assert.Contains("ZombieCard/Desc/LabelName  [label: Zombie]", S.Do(S.Tap(S.NearestEnemy()), "wait 1", "list"));
 			S.Do("click ZombieCard/ButtonClose");
 			for (int Idx = 0; Idx < 60 && !Object.FindObjectOfType<ImmortalGolem>(); Idx++)
