@@ -220,8 +220,7 @@ public class SpellAndLootTests
 			Spell RuneSpell = Game.Instance.Settings.SnowRuneSpell;
 			Assert.Null(Game.Instance.GetSpell(RuneSpell.SpellID));
 			// The level's loot may lie on the same spot: each tap picks up one.
-			for (int Idx = 0; Idx < 5 && Object.FindObjectsOfType<Pickup>().Any(P => P.RunePrefab); Idx++)
-				S.Do(S.Tap(Object.FindObjectsOfType<Pickup>().Single(P => P.RunePrefab)), "wait 0.1");
+			TutorialTests.TapUntilTaken(S, Object.FindObjectsOfType<Pickup>().Single(P => P.RunePrefab));
 			Assert.Equal(RuneSpell.SpellName, Game.Instance.GetSpell(RuneSpell.SpellID).SpellName);
 
 			// The second wave's first zombie drops the level's spell, Tornado; it is learnt once picked up.

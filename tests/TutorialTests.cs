@@ -34,7 +34,7 @@ public class TutorialTests
 	}
 
 	// Taps the pickups where the drop lies until it is taken.
-	static void TapUntilTaken(Session S, Pickup Drop)
+	internal static void TapUntilTaken(Session S, Pickup Drop)
 	{
 		string Tap = S.Tap(Drop);
 		for (int Idx = 0; Idx < 5 && Drop; Idx++)
