@@ -55,6 +55,7 @@ static partial class Scenes
 		EquipUI Equip = Ui<EquipUI>(Menu, "Equipment");
 		Equip.ShowTypes.Add(InventoryItem.EquipmentType.Chest);
 		Equip.ShowTypes.Add(InventoryItem.EquipmentType.MainHand);
+		Equip.ShowTypes.Add(InventoryItem.EquipmentType.Outfit);
 		Equip.CardPrefab = Load<GameObject>("UI/EquipItem");
 		Equip.ModalDialog = Items.ModalDialog;
 		Equip.IAPPanel = Gems;

@@ -6,6 +6,7 @@ public class ItemMarketSpellBookTests
 	const string HealthPotion = "8e3c5a71-2f4b-4c1d-9e6a-7b2d0c9f1a53";
 	const string RobeOfVigor = "24ad7f91-6b75-4dcf-b1ce-24a1fa22bef8";
 	const string WandOfMortality = "3e9b1c7a-5d2f-4a8e-b6c1-7f0d2a9e4c58";
+	const string WizardOutfit = "3cfc95c2-bc85-4431-8526-b304bb9c5487";
 	const string HealthRow = "1. MarketButton - Health Potion";
 
 	[Fact]
@@ -49,6 +50,27 @@ public class ItemMarketSpellBookTests
 			Game.Instance.SelectedTarget = Object.FindObjectOfType<EnemyAI>().gameObject;
 			string Out = S.Do("stroke 300,300 400,300 500,300 600,300", "wait 0.5");
 			Assert.Contains("Not Immortal : Zombie", Out);
+		}
+	}
+
+	[Fact]
+	public void BoughtOutfitIsEquippedThenUnequippedWhileTheRobeAndWandStayWorn()
+	{
+		using (Session S = new Session())
+		{
+			S.ToMainMenu();
+			GameSave.Instance.AddCoins(700);
+			S.Do("click ButtonStore", "click Label - Tab1");
+			Assert.Contains("EquipItem9/NameLabel  [label: Wizard Outfit]", S.Do("list"));
+			S.Do("click EquipItem9/ButtonBuy");
+			Assert.Equal(0, GameSave.Instance.GetCoins());
+			S.Do("click EquipItem9/ButtonEquip");
+			Assert.Equal(WizardOutfit, GameSave.Instance.GetEquipSlot(InventoryItem.EquipmentType.Outfit));
+			Assert.Contains("EquipItem9/ButtonEquip/EquipLabel  [label: Unequip]", S.Do("list"));
+			S.Do("click EquipItem9/ButtonEquip");
+			Assert.Equal(string.Empty, GameSave.Instance.GetEquipSlot(InventoryItem.EquipmentType.Outfit));
+			Assert.Equal(GameSave.Instance.Settings.DefaultRobe.UID, GameSave.Instance.GetEquipSlot(InventoryItem.EquipmentType.Chest));
+			Assert.Equal(GameSave.Instance.Settings.DefaultWeapon.UID, GameSave.Instance.GetEquipSlot(InventoryItem.EquipmentType.MainHand));
 		}
 	}
 
