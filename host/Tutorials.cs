@@ -1,6 +1,6 @@
 // The intro levels' tutorial (src/Tutorial.cs): a Tutorial that asks to be played, regions on the path whose first
 // enemy of a group starts a lesson, and the TutorialObjects, by ID, that a lesson looks up. The TutorialGroup beside it
-// saves the level's tutorial as done under its name once the last wave is killed, and turns it off on later loads.
+// saves the level's tutorial as done under its name once it has played to its end, and turns it off on later loads.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -26,6 +26,14 @@ static partial class Scenes
 		Hud.ButtonHudTeleport = Hud.transform.Find("TeleportButton/TeleportUI").gameObject;
 		Hud.ButtonHudItems.AddComponent<OpenHudUI>().MenuType = HudUI.MenuType.Inventory;
 		GameObject Catalogue = Load<GameObject>("GameSettings");
+		if (LevelIdx >= 2)
+		{
+			// Levels 3 and 4 end by the lesson's own teleport, before the second wave is dead: their tutorial is done once
+			// the end screen's map button is pressed.
+			TutGroup.FailSafeCondition = TutorialGroup.FailsafeConditions.OnMessage;
+			TutGroup.FailsafeMessage = "MapButton";
+			Hud.GameOverObj.GetComponent<GameOverUI>().MapButton.AddComponent<ButtonClickSound>();
+		}
 		if (LevelIdx == 0)
 		{
 			GameObject Region = TutorialRegion(Tut.gameObject, "Trigger01", new Vector3(0, 0, 40), Wave1.gameObject, "OnTutorial01");
@@ -71,6 +79,9 @@ static partial class Scenes
 			// Once the bomb is on the middle spot, an enemy walking by it asks for the tap that sets it off.
 			GameObject Near = TutorialRegion(Tut.gameObject, "TriggerBomb", Spots[1].transform.position, null, "OnEnableBombTouch");
 			Near.GetComponent<TutorialTrigger>().TriggerOnPrefabType = Zombie;
+			// The region is switched off as the lessons start and on once the bomb is down; the first wave waits with it, so
+			// its enemies walk by the bomb however late the spot is chosen.
+			Near.AddComponent<EnableOther>().Other = Wave1.gameObject;
 			TutObject(Tut, "BombLoc", Near, Spots[2]).transform.position = Spots[1].transform.position;
 			Tut.LootTables.Add(NamedLoot(Tut, "GemLootTable", Load<GameObject>("Pickups/Gem")));
 			Tut.LootTables.Add(NamedLoot(Tut, "RuneLootTable", Catalogue.transform.Find("Items/Wizard Page").gameObject));

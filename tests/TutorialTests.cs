@@ -123,54 +123,58 @@ public class TutorialTests
 			S.Do("click Shipping/ButtonBuy", "click " + Row + "/ButtonBuy", "wait 0.2");
 	}
 
+	// Level 4's lessons in a row, up to the bomb spot to choose: five mana potions bought with the coins given, two
+	// drunk; the gem artifact broken; a Dog Biscuit bought and used.
+	static void ToFourthLevelBombSpot(Session S)
+	{
+		S.ToMainMenu();
+		Game.Instance.AddXp(1000);
+		GameSave.Instance.AddGems(10);
+		ToLevel(S, 4);
+		S.Do("wait 1");
+		Assert.Equal("Tap to enter the inventory screen", Popup());
+		Assert.Equal(500, GameSave.Instance.GetCoins());
+		S.Do("click ButtonHudItems", "wait 0.5");
+		Assert.Equal("Buy 5 mana potions", Popup());
+		string Mana = "1. MarketButton - Mana Potion", Biscuit = "0. MarketButton - Dog Biscuit";
+		Buy(S, Biscuit);
+		Assert.Equal(0, GameSave.Instance.GetItemCount(Game.Instance.GetInventoryItem("37082888-4d66-4895-9c1e-f44fe9df7f98")));
+		for (int Idx = 0; Idx < 5 && Popup() == "Buy 5 mana potions"; Idx++)
+			Buy(S, Mana);
+		Assert.StartsWith("Equip the mana potion", Popup());
+		S.Do("click ItemSlot0", "click " + Mana, "wait 0.5", "click MenuInv/ButtonClose", "wait 0.5");
+		Assert.Equal("Use 2 mana potions", Popup());
+		S.Do("click ItemButton0", "wait 11", "click ItemButton0", "wait 1");
+		Assert.Equal("Select the artifact and destroy it with a spell", Popup());
+
+		S.Do(S.Tap(GameObject.Find("ArtifactGem")), "stroke 300,300 400,300 500,300 600,300", "wait 1");
+		Assert.True(GameObject.Find("ArtifactGem").GetComponent<Destructable>().ShowDamageModel);
+		Until(S, () => Popup() == "Tap to enter the inventory screen", Seconds: 5);
+		S.Do("click ButtonHudItems", "wait 0.5");
+		Assert.Equal("Buy a Dog Biscuit from the items menu", Popup());
+		Buy(S, Biscuit);
+		S.Do("click ItemSlot0", "click " + Biscuit, "wait 0.5", "click MenuInv/ButtonClose", "wait 0.5", "click ItemButton0", "wait 0.5");
+		Assert.Equal("Select the bomb location", Popup());
+		Assert.True(Game.Instance.BombLocSelectionMode);
+	}
+
 	// Level 4 plays its lessons in a row: five mana potions bought with the coins given, two drunk; the gem artifact
-	// broken; a Dog Biscuit bought and used, with only the middle spot left to choose; the bomb set off; the wizard page.
-	// (God mode: the waves reach the castle while the lessons hold the spells.)
+	// broken; a Dog Biscuit bought and used, with only the middle spot left to choose; the bomb set off; the wizard page;
+	// the first star's lines and the gryphon's teleport. (God mode: the waves reach the castle while the lessons hold the
+	// spells.)
 	[Fact]
 	public void FourthLevelPlaysTheMarketArtifactBombAndWizardPageLessonsInARow()
 	{
 		using (Session S = new Session())
 		{
-			S.ToMainMenu();
-			Game.Instance.AddXp(1000);
-			GameSave.Instance.AddGems(10);
-			ToLevel(S, 4);
+			ToFourthLevelBombSpot(S);
 			Game.Instance.GodMode = true;
-			S.Do("wait 1");
-			Assert.Equal("Tap to enter the inventory screen", Popup());
-			Assert.Equal(500, GameSave.Instance.GetCoins());
-			S.Do("click ButtonHudItems", "wait 0.5");
-			Assert.Equal("Buy 5 mana potions", Popup());
-			string Mana = "1. MarketButton - Mana Potion", Biscuit = "0. MarketButton - Dog Biscuit";
-			Buy(S, Biscuit);
-			Assert.Equal(0, GameSave.Instance.GetItemCount(Game.Instance.GetInventoryItem("37082888-4d66-4895-9c1e-f44fe9df7f98")));
-			for (int Idx = 0; Idx < 5 && Popup() == "Buy 5 mana potions"; Idx++)
-				Buy(S, Mana);
-			Assert.StartsWith("Equip the mana potion", Popup());
-			S.Do("click ItemSlot0", "click " + Mana, "wait 0.5", "click MenuInv/ButtonClose", "wait 0.5");
-			Assert.Equal("Use 2 mana potions", Popup());
-			S.Do("click ItemButton0", "wait 11", "click ItemButton0", "wait 1");
-			Assert.Equal("Select the artifact and destroy it with a spell", Popup());
-
-			S.Do(S.Tap(GameObject.Find("ArtifactGem")), "stroke 300,300 400,300 500,300 600,300", "wait 1");
-			Assert.True(GameObject.Find("ArtifactGem").GetComponent<Destructable>().ShowDamageModel);
-			Until(S, () => Popup() == "Tap to enter the inventory screen", Seconds: 5);
-			S.Do("click ButtonHudItems", "wait 0.5");
-			Assert.Equal("Buy a Dog Biscuit from the items menu", Popup());
-			Buy(S, Biscuit);
-			S.Do("click ItemSlot0", "click " + Biscuit, "wait 0.5", "click MenuInv/ButtonClose", "wait 0.5", "click ItemButton0", "wait 0.5");
-			Assert.Equal("Select the bomb location", Popup());
-			Assert.True(Game.Instance.BombLocSelectionMode);
 			Assert.False(Game.Instance.BombLocations.Find(Loc => Loc.name == "BombLoc0").gameObject.activeSelf);
 			BiscuitBombLoc Spot = Game.Instance.BombLocations.Find(Loc => Loc.name == "BombLoc1");
 			Assert.True(Spot.gameObject.activeSelf);
 
 			// The bomb set off as an enemy walks by; then the rune artifact drops the wizard page, whose journal card shows.
-			// (The first wave, once at the castle, stands on the spot and is killed first.)
-			Until(S, () => UnityEngine.Object.FindObjectsOfType<EnemyAI>().All(Enemy => Enemy.transform.position.z < 9), Seconds: 40);
-			foreach (EnemyAI Enemy in UnityEngine.Object.FindObjectsOfType<EnemyAI>())
-				Game.Instance.KillTarget(Enemy.gameObject, Game.Instance);
-			S.Do("wait 0.5", S.Tap(Spot));
+			S.Do(S.Tap(Spot));
 			Until(S, () => Spot.Bomb, Seconds: 20);
 			Until(S, () => Popup() == "Tap on the bomb to detonate it", Seconds: 30);
 			S.Do(S.Tap(Spot.Bomb), "wait 3");
@@ -184,11 +188,31 @@ public class TutorialTests
 			Assert.Equal("", Popup());
 			Assert.True(Desc.gameObject.activeSelf);
 			Assert.Equal("A page torn from a wizard's journal.", Desc.GetComponent<UILabel>().text);
+
+			// The first star's lines, then the gryphon's teleport.
+			Until(S, () => Popup().Length > 0, Kill: true);
+			Until(S, () => Game.Instance.TeleportStarted, Seconds: 15);
+			BackToMapTheTutorialIsDone(S, 4);
+		}
+	}
+
+	// Level 4's bomb spot chosen 15 s late: an enemy still walks by the bomb and the lesson asks for the tap, while the
+	// castle stands.
+	[Fact]
+	public void FourthLevelBombPlacedLateStillHasAnEnemyWalkByIt()
+	{
+		using (Session S = new Session())
+		{
+			ToFourthLevelBombSpot(S);
+			S.Do("wait 15", S.Tap(GameObject.Find("BombLoc1")));
+			Until(S, () => Popup() == "Tap on the bomb to detonate it", Seconds: 40);
+			Assert.True(Game.Instance.Health > 0);
 		}
 	}
 
 	// Level 3: the dialog's locks come off at once; the first enemy drops a robe, and the lesson ends once it is worn;
-	// after the second wave's first enemy, a Protein Shake bought with gems and drunk; the gryphon's teleport.
+	// after the second wave's first enemy, a Protein Shake bought with gems and drunk; the gryphon's teleport, and the
+	// level won.
 	[Fact]
 	public void ThirdLevelLessonsEndOnTheRobeWornAndTheShakeDrunkThenTheGryphonTeleports()
 	{
@@ -215,7 +239,21 @@ public class TutorialTests
 			Assert.Equal(0.5f, Game.Instance.GetStatValue(BuffStat.DamagePct));
 			Until(S, () => Game.Instance.TeleportStarted, Kill: true);
 			Assert.Equal("Oops... I pressed the Teleport button again", Popup());
+			BackToMapTheTutorialIsDone(S, 3);
 		}
+	}
+
+	// Once the level is won, the end screen's map button saves the level's tutorial as done: entered again, the level
+	// asks no more.
+	static void BackToMapTheTutorialIsDone(Session S, int Level)
+	{
+		Until(S, () => Session.Active("GameOver/MapButton"), Seconds: 30);
+		Assert.Equal("VICTORY!", Game.Instance.Hud.GameOverObj.GetComponent<GameOverUI>().ResultLabel.text);
+		S.Do("click GameOver/MapButton", "wait 2");
+		Assert.True(GameSave.Instance.GetTutorialComplete("TutorialSnowForest0" + Level));
+		string Name = "Level0" + Level;
+		S.Do("click SnowForest/" + Name, "click " + Name + "/TeleportButton", "wait 3");
+		Assert.False(Session.Active("ConfirmButton"));
 	}
 
 	// The data-driven lessons: the step shown in the tutorial panel, or "" while the panel is off.
