@@ -1153,6 +1153,7 @@ public class Game : MonoBehaviour
 		}
 
 		int Value = Drop.PickupValue;
+		bool PotionXX = IsPickupType(Drop, "PotionXX");
 		if (Drop.SpellPrefab)
 		{
 			UnlockSpell(Drop.SpellPrefab, false);
@@ -1203,12 +1204,12 @@ public class Game : MonoBehaviour
 		{
 			PlayerHealDamage(Value);
 		}
-		else if (IsPickupType(Drop, "PotionXX"))
+		else if (PotionXX)
 		{
 			DoubleDamageDuration = Mathf.Max(DoubleDamageDuration, Value);
 		}
 		// A double damage potion counts whether it is drunk at once or carries the item to the inventory.
-		if (IsPickupType(Drop, "PotionXX"))
+		if (PotionXX)
 		{
 			PotionXxPickups++;
 		}
