@@ -141,14 +141,18 @@ public class AttackChainLightning : MonoBehaviour
 		bool CanHitTarget = ArcSphere.ChainLen < MaxChainLength && OtherObj.GetComponent<CastleSpire>();
 		// All spheres in a chain share the root's HitTargets, so each spire is struck at most once
 		// per cast.
-		LightningSphere RootSphere = ArcSphere.ParentSphere ?? ArcSphere;
+		LightningSphere RootSphere = ArcSphere;
+		while( RootSphere.ParentSphere )
+		{
+			RootSphere = RootSphere.ParentSphere;
+		}
 
 		if( CanHitTarget && !RootSphere.HitTargets.Contains( OtherObj ) )
 		{
 			RootSphere.HitTargets.Add( OtherObj );
 
 			SpawnBolt( ArcSphere.transform, OtherObj.transform, ArcSphere.transform );
-			SpawnArcSphere( OtherObj, RootSphere );
+			SpawnArcSphere( OtherObj, ArcSphere );
 		}
 	}
 }
