@@ -59,7 +59,7 @@ public class AttackNightShield : MonoBehaviour
 		}
 		else
 		{
-			if( Time.time > ManaDrainStartTime )
+			if( !ManaDrainActive && Time.time > ManaDrainStartTime )
 			{
 				ManaDrainActive = true;
 				StartCoroutine( ManaDrain() );
