@@ -117,7 +117,7 @@ public class Cannon : MonoBehaviour
 				FireEffect.SetActive(true);
 			}
 			
-			if (CannonBallPrefab)
+			if (CannonBallPrefab && Enemy)
 			{
 				Vector3 SpawnPos = AimTransform.position + AimTransform.forward.normalized;
 				GameObject Spawned = Instantiate(CannonBallPrefab, SpawnPos, Quaternion.identity) as GameObject;
