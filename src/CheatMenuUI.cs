@@ -269,9 +269,9 @@ public class CheatMenuUI : MonoBehaviour
         // one AddXp call crosses it exactly.
         GameSave.Instance.SetXP(0);
 
-        // For example, if the next level needs 250.7 XP, the floor is 250; with XP at 0 the grant
-        // is 250.
-        int amountToLevelUp = Mathf.FloorToInt(Game.Instance.Settings.GetLevelXP(GameSave.Instance.GetLevel()+1)) - GameSave.Instance.GetXp();
+        // For example, if the next level needs 250.7 XP, the ceiling is 251; with XP at 0 the grant
+        // is 251.
+        int amountToLevelUp = Mathf.CeilToInt(Game.Instance.Settings.GetLevelXP(GameSave.Instance.GetLevel()+1)) - GameSave.Instance.GetXp();
 
         Game.Instance.AddXp(amountToLevelUp);
     }
