@@ -8,17 +8,20 @@ public class DamageText : MonoBehaviour
 {
     public GUIText myGUItext;
     public int guiTime = 2;
+    private bool shown;
    
     void Start()
     {
-        // Every instance first shows this fixed text, and DisplayDamage restarts the timer when
-        // called.
-        DisplayDamage("Test Message");
+        // An instance shows this fixed text only if DisplayDamage was not already called, and
+        // DisplayDamage restarts the timer when called.
+        if (!shown)
+            DisplayDamage("Test Message");
     }
 
     public void DisplayDamage(string damageMessage)
     {
         Debug.Log("damage message should be " + damageMessage);
+        shown = true;
           myGUItext.text = damageMessage;
 
         StartCoroutine(GuiDisplayTimer());
