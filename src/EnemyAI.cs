@@ -1308,7 +1308,7 @@ public class EnemyAI : MoveOnSpline
 
         // A rock-storm enemy that has reached the castle destroys itself after its shield ends,
         // which triggers its rock storm at the castle.
-        if (ReachedEnd)
+        if (ReachedEnd && !TurtleShielding)
         {
             TakeDamage(Game.MakeDamageInfo(987654321, this, Game.DeathType.Fall));
         }

@@ -127,4 +127,29 @@ public class CastleAndHazardsTests
 			Assert.True(Object.FindObjectsOfType<RockExplosion>().Length == 0, "the explosions fade away");
 		}
 	}
+
+	// At the castle a hit raises the golem's shield, a second hit while it stands is blocked, and once it fades the golem
+	// destroys itself into a storm at the castle.
+	[Fact]
+	public void ARockGolemAtTheCastleHitTwiceKeepsItsShieldThenBreaksIntoAStormAtTheCastle()
+	{
+		using (Session S = new Session())
+		{
+			EnemyTests.ToLevel(S, "DarkForest", 5);
+			Game.Instance.GodMode = true;
+			EnemyAI Golem = EnemyTests.KillUntil(S, EnemyAI.EnemyType.RockGolem);
+			for (int Sec = 0; Sec < 90 && Golem.IsMoving; Sec++)
+				S.Do("wait 1");
+			Assert.False(Golem.IsMoving);
+			Golem.TakeDamage(Game.MakeDamageInfo(1, Game.Instance, Game.DeathType.Fall));
+			S.Do("wait 1");
+			Assert.True(Golem.TurtleShielding);
+			int Health = Golem.Health;
+			Golem.TakeDamage(Game.MakeDamageInfo(1, Game.Instance, Game.DeathType.Fall));
+			Assert.Equal(Health, Golem.Health);
+			S.Do("wait 25");
+			Assert.True(Golem.Health <= 0);
+			Assert.Equal(10, Object.FindObjectOfType<RockStormManager>().Radius);
+		}
+	}
 }
