@@ -26,6 +26,8 @@ public class EquipModels : MonoBehaviour {
     /// </summary>
     private Dictionary<InventoryItem.EquipmentType, string> PreviewSlots = new Dictionary<InventoryItem.EquipmentType, string>();
 
+    private Coroutine SwapRoutine;
+
 	private void Start(){
 		Game.Instance.OnItemPickup += OnItemPickup;
         UpdatePreview(false);
@@ -154,10 +156,16 @@ public class EquipModels : MonoBehaviour {
             }
         }
 
+        if (SwapRoutine != null)
+        {
+            StopCoroutine(SwapRoutine);
+            SwapRoutine = null;
+        }
+
         // No coroutine starts when nothing changes.
         if (AddModels.Count > 0 || DisableModels.Count > 0)
         {
-            StartCoroutine(SwapModels(AddModels, DisableModels, ModelDelay, ShowEffect));
+            SwapRoutine = StartCoroutine(SwapModels(AddModels, DisableModels, ModelDelay, ShowEffect));
         }
     }
 

@@ -189,6 +189,7 @@ namespace UnityEngine
 			co.Resume();
 			return co;
 		}
+		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
 		public void StopAllCoroutines() { Engine.StopCoroutines(this); }
 	}
 
