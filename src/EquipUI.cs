@@ -191,9 +191,9 @@ public class EquipUI : MonoBehaviour
 
 	void AppendEquippedItemName ( InventoryItem.EquipmentType EquipSlot )
 	{
-		// The worn item is read from the preview model's slots, not from Game; an unknown or empty
-		// UID gives no item and blanks the label.
-		string UID = ModelPreview.GetEquipSlot( EquipSlot );
+		// The worn item is read from the preview model's slots when there is one, else from Game;
+		// an unknown or empty UID gives no item and blanks the label.
+		string UID = ModelPreview ? ModelPreview.GetEquipSlot( EquipSlot ) : Game.Instance.GetEquipSlot( EquipSlot );
 		InventoryItem Equipped = Game.Instance.GetInventoryItem( UID );
 		UILabel TextBox = null;
 		switch ( EquipSlot )
