@@ -34,6 +34,10 @@ public class FollowTarget : MonoBehaviour
 	{
 		if ( Target )
 		{
+			if ( UseCamera3D && !Camera3D )
+			{
+				Camera3D = Camera.main;
+			}
 			Camera TargetCamera = UseCamera3D ? Camera3D : Camera2D;
 			if ( TargetCamera )
 			{
@@ -47,6 +51,10 @@ public class FollowTarget : MonoBehaviour
 				// Converts to the parent's space because localPosition is set below; the object
 				// needs a parent.
 				TargetPos = transform.parent.worldToLocalMatrix.MultiplyPoint3x4( TargetPos );
+				if ( 0.0f == ScreenScale )
+				{
+					ScreenScale = Screen.height/768.0f;
+				}
 				TargetPos += Offset * ScreenScale;
 				transform.localPosition = TargetPos;
 				if ( EnableCamDistScale )
