@@ -105,7 +105,7 @@ public class GameOver : MonoBehaviour
 		else
 		{
 			SkipAnims = true;
-			NextButton.SetActive( false );
+			NextButton.SetActive( true );
 			NextLabel.text = "Next";
 
 			Game.Instance.StopAllParticles( StarCoins01 );
