@@ -90,6 +90,11 @@ public class IceStormSphere : MonoBehaviour
         int Idx = HitEnemies.Count - 1;
         while (Idx >= 0)
         {
+            if (Idx >= HitEnemies.Count)
+            {
+                Idx = HitEnemies.Count - 1;
+                continue;
+            }
             EnemyAI Enemy = HitEnemies[Idx].Enemy;
             if ( Enemy && Enemy.Health > 0)
             {
