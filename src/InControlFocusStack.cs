@@ -559,6 +559,11 @@ public class InControlFocusStack : MonoBehaviour
       return true;
     }
 
+    if (Page.PageItems.Count == 0)
+    {
+      return false;
+    }
+
     int PageIdx = Page.PageItems.IndexOf(Selected ? Selected.gameObject : null);
 
     // Each page is two rows of NumItemsPerPage/2, laid out as one wide strip of columns. With 8
@@ -567,7 +572,7 @@ public class InControlFocusStack : MonoBehaviour
     int RowWidth = (Page.NumItemsPerPage >> 1);
     int TotalPages = Mathf.CeilToInt((float)Page.PageItems.Count / Page.NumItemsPerPage);
     int ColMax = (TotalPages) * RowWidth;
-    int RowMax = (Page.PageItems.Count - PageIdx / Page.NumItemsPerPage > RowWidth ? 2 : 1);
+    int RowMax = (Page.PageItems.Count - (PageIdx / Page.NumItemsPerPage) * Page.NumItemsPerPage > RowWidth ? 2 : 1);
 
     int OldCol = PageIdx % RowWidth + ((PageIdx / Page.NumItemsPerPage) * RowWidth);
     int OldRow = (PageIdx % Page.NumItemsPerPage) / RowWidth;
@@ -790,7 +795,8 @@ public class InControlFocusStack : MonoBehaviour
 
     foreach (GameObject PageItem in Page.PageItems)
     {
-      InControlKeys Keys = PageItem.GetComponent<InControlKeys>() ?? PageItem.AddComponent<InControlKeys>();
+      InControlKeys Keys = PageItem.GetComponent<InControlKeys>();
+      if (!Keys) Keys = PageItem.AddComponent<InControlKeys>();
 
       if (!Keys)
       {
@@ -814,7 +820,8 @@ public class InControlFocusStack : MonoBehaviour
       }
 
       GameObject TabObj = Tab.Label.gameObject;
-      InControlKeys Keys = TabObj.GetComponent<InControlKeys>() ?? TabObj.AddComponent<InControlKeys>();
+      InControlKeys Keys = TabObj.GetComponent<InControlKeys>();
+      if (!Keys) Keys = TabObj.AddComponent<InControlKeys>();
 
       if (!Keys)
       {
@@ -884,6 +891,11 @@ public class InControlFocusStack : MonoBehaviour
     if (Stack && Contains(Stack))
     {
       // Popping a stack that is not on top makes its Previous the new top.
+      if (Current)
+      {
+        Current.StopAllCoroutines();
+      }
+
       Current = Stack.Previous;
 
       Stack.StopAllCoroutines();
