@@ -25,7 +25,7 @@ public class InControlKeys : MonoBehaviour
   void Awake()
   {
     // Without a set target, the shortcut selects this key itself.
-    ShortCutTarget = ShortCutTarget ?? this;
+    ShortCutTarget = ShortCutTarget ? ShortCutTarget : this;
 
     AddKeyMapping(InputControlType.DPadUp, SelectOnUp);
     AddKeyMapping(InputControlType.DPadDown, SelectOnDown);
