@@ -21,6 +21,15 @@ public class InventoryItemUI : MonoBehaviour
 		StartCoroutine(UpdateCooldown());
     }
 
+	private void OnDestroy()
+	{
+		if ( Game.Instance != null )
+		{
+			Game.Instance.OnItemUsed -= new Action<InventoryItem>(OnItemUsed);
+			Game.Instance.OnItemPickup -= new Action<InventoryItem>(OnItemPickup);
+		}
+	}
+
 	private void OnItemUsed(InventoryItem Item)
 	{
 		if ( Item == InvItem )
