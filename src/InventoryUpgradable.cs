@@ -28,7 +28,7 @@ public class InventoryUpgradable : MonoBehaviour
 
     /// <summary>
     /// Returns the item the player should buy next: the base item if none is owned, otherwise the
-    /// first tier that has a prefab.
+    /// first tier that has a prefab and is not owned yet.
     /// </summary>
     public InventoryItem GetNextItemUpgrade()
     {
@@ -39,10 +39,10 @@ public class InventoryUpgradable : MonoBehaviour
             //We dont have any of this item yet. Need to buy the weakest before upgrading.
             return UpgradedItem;
         }
-        //Return the first upgrade that has a prefab.
+        //Return the first upgrade that has a prefab and is not owned yet.
         for (int i = 0; i < Datums.Count; i++)
         {
-            if (Datums[i].Prefab)
+            if (Datums[i].Prefab && GameSave.Instance.GetItemCount(Datums[i].Prefab) == 0)
             {
                 return Game.Instance.GetInventoryItem(Datums[i].Prefab.UID);
             }
@@ -100,8 +100,8 @@ public class InventoryUpgradable : MonoBehaviour
 		if(currentVersion.UID == thisItem.UID) return false;
 		foreach(Datum D in Datums)
 		{
-			// Tiers are expected to have a prefab here; unlike the other methods, this loop does
-			// not skip empty ones.
+			// Tiers without a prefab are skipped, as in the other methods.
+			if (!D.Prefab) continue;
 			if(D.Prefab.UID == currentVersion.UID)
 			{
 				continue;
