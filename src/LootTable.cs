@@ -127,11 +127,15 @@ public class LootTable : MonoBehaviour
 					}
 					
 					// Manually setup pickup
-					Pickup DropObjPickup = DropObj.GetComponent<Pickup>() ?? DropObj.AddComponent<Pickup>();
+					Pickup DropObjPickup = DropObj.GetComponent<Pickup>();
+					if (!DropObjPickup)
+					{
+						DropObjPickup = DropObj.AddComponent<Pickup>();
+					}
 					// Keeps the prefab's own setting when this drop resolved none.
-					DropObjPickup.SpellPrefab = DropSpell ?? DropObjPickup.SpellPrefab;
-					DropObjPickup.RunePrefab = DropRune ?? DropObjPickup.RunePrefab;
-					DropObjPickup.ItemPrefab = DropItem ?? DropObjPickup.ItemPrefab;
+					DropObjPickup.SpellPrefab = DropSpell ? DropSpell : DropObjPickup.SpellPrefab;
+					DropObjPickup.RunePrefab = DropRune ? DropRune : DropObjPickup.RunePrefab;
+					DropObjPickup.ItemPrefab = DropItem ? DropItem : DropObjPickup.ItemPrefab;
 					DropObjPickup.PickupValue = Datum.DropCnt;
 					
 					// Add this to the drop list
