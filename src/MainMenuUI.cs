@@ -827,27 +827,41 @@ public class MainMenuUI : MonoBehaviour
 		{
 			// Check username against server.
 			string Name = ParseUser.CurrentUser.Email;
-			ParseUser.Query.WhereEqualTo("username", Name).FirstOrDefaultAsync().ContinueWith(t =>
-			{
-				bool ShowRegisterButton = (t.Result != null);
-				if (!ShowRegisterButton)
-				{
-					ParseUser.LogOut();
-				}
-
-				// Show register button.
-				if (RegisterButton)
-				{
-					RegisterButton.SetActive(ShowRegisterButton);
-				}
-
-				LogParseUser(ParseUser.CurrentUser);
-			});
+			StartCoroutine(CheckRegisterUser(Name));
 		}
 		else if (RegisterButton)
 		{
 			RegisterButton.SetActive(true);
 		}
+	}
+
+	private IEnumerator CheckRegisterUser(string Name)
+	{
+		var FindTask = ParseUser.Query.WhereEqualTo("username", Name).FirstOrDefaultAsync();
+		while (!FindTask.IsCompleted)
+		{
+			yield return null;
+		}
+
+		if (FindTask.IsFaulted || FindTask.IsCanceled)
+		{
+			LogParseTask(FindTask, "FindTask");
+			yield break;
+		}
+
+		bool ShowRegisterButton = (FindTask.Result != null);
+		if (!ShowRegisterButton)
+		{
+			ParseUser.LogOut();
+		}
+
+		// Show register button.
+		if (RegisterButton)
+		{
+			RegisterButton.SetActive(ShowRegisterButton);
+		}
+
+		LogParseUser(ParseUser.CurrentUser);
 	}
 
 	void LogParseTask(Task Task, string TaskName = "")
