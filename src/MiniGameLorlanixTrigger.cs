@@ -106,9 +106,12 @@ public class MiniGameLorlanixTrigger : MonoBehaviour
 			{
 				// Every trigger with a castle point reparents the castle, so when a spline has
 				// several, the last one in the list decides where it ends up.
-				if (Triggers[Index] && Triggers[Index].CastleTrans)
+				if (Triggers[Index])
 				{
 					Triggers[Index].gameObject.SetActive(true);
+				}
+				if (Triggers[Index] && Triggers[Index].CastleTrans)
+				{
 					Transform CastleTrans = MiniGame.Instance.Castle.transform;
 					CastleTrans.parent = Triggers[Index].CastleTrans;
 					CastleTrans.localPosition = Vector3.zero;
