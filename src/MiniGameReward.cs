@@ -73,6 +73,13 @@ public class MiniGameReward : MonoBehaviour
 		}
 
 		// Pass shuffled list back to the rewards list
+		List<Vector3> SlotPositions = new List<Vector3>();
+		List<Quaternion> SlotRotations = new List<Quaternion>();
+		foreach (MiniGameReward Reward in AllRewards)
+		{
+			SlotPositions.Add(Reward.transform.position);
+			SlotRotations.Add(Reward.transform.rotation);
+		}
 		int Idx = 0;
 		// Shuffled rewards go back only into slots of shufflable rewards, so fixed rewards keep
 		// their slots.
@@ -81,6 +88,8 @@ public class MiniGameReward : MonoBehaviour
 			if (ShuffleList.Count > 0 && AllRewards[Idx].AllowShuffle)
 			{
 				AllRewards[Idx] = ShuffleList[0];
+				ShuffleList[0].transform.position = SlotPositions[Idx];
+				ShuffleList[0].transform.rotation = SlotRotations[Idx];
 				ShuffleList.RemoveAt(0);
 			}
 			++Idx;
