@@ -70,6 +70,7 @@ public class NewInfoUI : MonoBehaviour
             while ( Idx < LockedItems.Count )
             {
                 yield return null;
+                if ( Idx >= LockedItems.Count ) break;
                 InventoryItem Item = LockedItems[Idx];
                 if ( Item )
                 {
