@@ -39,7 +39,8 @@ public class RotateToward : MonoBehaviour {
 	{
 		if(GameObj) 
 		{
-			RotateToward RotationComponenet = GameObj.GetComponent<RotateToward>() ?? GameObj.AddComponent<RotateToward>();
+			RotateToward RotationComponenet = GameObj.GetComponent<RotateToward>();
+			if(!RotationComponenet) RotationComponenet = GameObj.AddComponent<RotateToward>();
 			
 			if(RotationComponenet)
 			{
@@ -57,7 +58,8 @@ public class RotateToward : MonoBehaviour {
 	{
 		if(GameObj) 
 		{
-			RotateToward RotationComponenet = GameObj.GetComponent<RotateToward>() ?? GameObj.AddComponent<RotateToward>();
+			RotateToward RotationComponenet = GameObj.GetComponent<RotateToward>();
+			if(!RotationComponenet) RotationComponenet = GameObj.AddComponent<RotateToward>();
 			
 			if(RotationComponenet)
 			{
