@@ -36,7 +36,7 @@ public class RotationFixed : MonoBehaviour {
 		if(GameObj)
 		{
 			RotationFixed FixedComponent = GameObj.GetComponent<RotationFixed>();
-			return FixedComponent ?? GameObj.AddComponent<RotationFixed>();
+			return FixedComponent ? FixedComponent : GameObj.AddComponent<RotationFixed>();
 		}
 
 		return null;
