@@ -371,7 +371,7 @@ public class SpawnGroup : MonoBehaviour {
         SpawnGroup ParentGroup = this;
         // Climbs parents while each one still has a SpawnGroup; stops at the first ancestor
         // without one, so a group higher above a plain object is not reached.
-        for (Transform T = transform; T && ParentGroup; ParentGroup = T.GetComponent<SpawnGroup>(), T = T.parent) {
+        for (Transform T = transform; T && ParentGroup; T = T.parent, ParentGroup = T ? T.GetComponent<SpawnGroup>() : null) {
             TopGroup = ParentGroup;
         }
         return TopGroup;
@@ -490,7 +490,7 @@ public class SpawnGroup : MonoBehaviour {
                 if (Delay > 0) {
                     yield return StartCoroutine(GameWaitForSeconds(Delay));
                 }
-                LastDelay = Delay;
+                LastDelay += Mathf.Max(Delay, 0f);
                 SpawnPrefab(Node, Offsets[Idx].y, Idx);
             }
         }
