@@ -118,9 +118,8 @@ public class Spell : MonoBehaviour {
 	
 	void Update () {
 		if(CooldownTimer > 0.0f) {
-			// The clamp uses the unbuffed CooldownDuration, so a buffed timer longer than that is
-			// cut down to CooldownDuration on the first frame.
-			CooldownTimer = Mathf.Clamp(CooldownTimer - Time.deltaTime, 0.0f, CooldownDuration);
+			// The timer counts down to zero from the buffed duration set by TriggerCooldown.
+			CooldownTimer = Mathf.Max(CooldownTimer - Time.deltaTime, 0.0f);
 		}
 
         if(InterruptTimer > 0.0f) {
