@@ -31,6 +31,9 @@ public class SpellChainLightning : MonoBehaviour {
     IEnumerator SpawnLightning(GameObject Target) {
         // Delay before the bolts appear after the cast.
         yield return new WaitForSeconds(1.125f);
+        if(!Target) {
+            yield break;
+        }
 
         Transform Trans = Game.Instance.PlayerObject.transform;
         // Bolts start from the player's wrist bones by name; if they are missing the lookup
