@@ -65,7 +65,9 @@ public class TimedDestroy : MonoBehaviour
 	{
 		if (GameObj)
 		{
-			var Td = GameObj.GetComponent<TimedDestroy>() ?? GameObj.AddComponent<TimedDestroy>();
+			var Td = GameObj.GetComponent<TimedDestroy>();
+			if (!Td)
+				Td = GameObj.AddComponent<TimedDestroy>();
 			if (Td)
 			{
 				Td.Delay = InDelay;
