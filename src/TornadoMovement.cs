@@ -146,7 +146,7 @@ public class TornadoMovement : MonoBehaviour
 		// Enemies that are thrown drop out, and the rest are averaged into AttractForce.
 		for (int i = HitList.Count-1; i >= 0; --i)
 		{
-			if (CheckThrowEnemy(HitList[i].Value))
+			if (!HitList[i].Value || CheckThrowEnemy(HitList[i].Value))
 			{
 				HitList.RemoveAt(i);
 			}
