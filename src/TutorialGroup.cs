@@ -304,7 +304,8 @@ public class TutorialGroup : MonoBehaviour
 			NGUITools.Destroy(GObj);
 		
 		//UI
-		TutorialInit.UIColliderList = new List<Collider>(Game.Instance.TutorialPanel.gameObject.transform.parent.GetComponentsInChildren<Collider>(true));
+		if(Game.Instance.TutorialPanel != null)
+			TutorialInit.UIColliderList = new List<Collider>(Game.Instance.TutorialPanel.gameObject.transform.parent.GetComponentsInChildren<Collider>(true));
 		
 		// renable all UI colliders
 		foreach(Collider Col in TutorialInit.UIColliderList)
