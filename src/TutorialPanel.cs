@@ -59,11 +59,11 @@ public class TutorialPanel : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Reset runs only when the stored time is more than one second past the current time.
+	/// Reset runs only when more than one second has passed since the stored time.
 	/// </summary>
 	void OnEnable()
 	{
-		if (LastTimeActivated > Time.realtimeSinceStartup + 1)
+		if (Time.realtimeSinceStartup > LastTimeActivated + 1)
 		{
 			ResetTweens(true);
 		}
