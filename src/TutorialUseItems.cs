@@ -26,10 +26,12 @@ public class TutorialUseItems : MonoBehaviour
 		while(!Game.HasInstance) // wait until game is initialised
 			yield return null;
 		
-		// This loop does not yield, so it keeps retrying inside one frame until the item exists.
+		// This loop yields each frame, retrying until the item exists.
 		while(!InvItem)
 		{
 			InvItem = Game.Instance.GetInventoryItem(InventoryItem.UID); // wait until items are initialised
+			if(!InvItem)
+				yield return null;
 		}		
 		var InvItemStartCount = InvItem.ItemCount;
 
