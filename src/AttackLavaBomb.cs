@@ -124,14 +124,18 @@ public class AttackLavaBomb : MonoBehaviour
 		// See if we should be allowed to hit the target...
 		bool CanHitTarget = ArcSphere.ChainLen < MaxChainLength && OtherObj.GetComponent<CastleSpire>();
 		// Hits are recorded on the root so the same spire is not arced to twice.
-		LightningSphere RootSphere = ArcSphere.ParentSphere ?? ArcSphere;
+		LightningSphere RootSphere = ArcSphere;
+		while( RootSphere.ParentSphere )
+		{
+			RootSphere = RootSphere.ParentSphere;
+		}
 
 		if( CanHitTarget && !RootSphere.HitTargets.Contains( OtherObj ) )
 		{
 			RootSphere.HitTargets.Add( OtherObj );
 
 			SpawnBolt( ArcSphere.transform, OtherObj.transform, ArcSphere.transform );
-			SpawnArcSphere( OtherObj, RootSphere );
+			SpawnArcSphere( OtherObj, ArcSphere );
 		}
 	}
 }
