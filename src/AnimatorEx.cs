@@ -34,7 +34,8 @@ public class AnimatorEx : MonoBehaviour
 		if( GameObj )
 		{
 			// Adds the helper on demand, so any object with an Animator can be pulsed.
-			AnimatorEx AnimEx = GameObj.GetComponent<AnimatorEx>() ?? GameObj.AddComponent<AnimatorEx>();
+			AnimatorEx AnimEx = GameObj.GetComponent<AnimatorEx>();
+			if (!AnimEx) AnimEx = GameObj.AddComponent<AnimatorEx>();
 			if( AnimEx )
 			{
 				AnimEx.CycleBool( BoolName );

@@ -1124,7 +1124,8 @@ public class Game : MonoBehaviour
 		{
 			Body.velocity = LootTable.RandomCone(Vector3.up, 15f) * 7f;
 		}
-		Pickup Drop = Obj.GetComponent<Pickup>() ?? Obj.AddComponent<Pickup>();
+		Pickup Drop = Obj.GetComponent<Pickup>();
+		if (!Drop) Drop = Obj.AddComponent<Pickup>();
 		NotifyDropPickup(Drop);
 	}
 

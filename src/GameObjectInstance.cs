@@ -8,7 +8,8 @@ public class GameObjectInstance : MonoBehaviour {
 		GameObject Spawn = (GameObject)GameObject.Instantiate(Original);
 		if (Spawn) {
 			// A copy of an already tagged object keeps its component and is re-tagged here.
-			GameObjectInstance Instance = (Spawn.GetComponent<GameObjectInstance>() ?? Spawn.AddComponent<GameObjectInstance>());
+			GameObjectInstance Instance = Spawn.GetComponent<GameObjectInstance>();
+			if (!Instance) Instance = Spawn.AddComponent<GameObjectInstance>();
 			if (Instance) {
 				// The copy records the template's instance id, so copies of one template share a
 				// RefID and the template itself can be matched by its id.
@@ -21,7 +22,8 @@ public class GameObjectInstance : MonoBehaviour {
 	public static GameObject SpawnInstance (Object Original, Vector3 Position, Quaternion Rotation) {
 		GameObject Spawn = (GameObject)GameObject.Instantiate(Original, Position, Rotation);
 		if (Spawn) {
-			GameObjectInstance Instance = (Spawn.GetComponent<GameObjectInstance>() ?? Spawn.AddComponent<GameObjectInstance>());
+			GameObjectInstance Instance = Spawn.GetComponent<GameObjectInstance>();
+			if (!Instance) Instance = Spawn.AddComponent<GameObjectInstance>();
 			if (Instance) {
 				Instance.RefID = Original.GetInstanceID();
 			}

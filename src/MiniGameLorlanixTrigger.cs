@@ -66,7 +66,7 @@ public class MiniGameLorlanixTrigger : MonoBehaviour
 
 		if (Loot)
 		{
-			Loot.DropLootAt(LootTrans ?? transform);
+			Loot.DropLootAt(LootTrans ? LootTrans : transform);
 		}
 
 		if (!string.IsNullOrEmpty(DialogSoundID))

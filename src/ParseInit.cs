@@ -27,7 +27,8 @@ public class ParseInit : Parse.ParseInitializeBehaviour
 			{
 				ParseOb = new GameObject("__Parse__");
 			}
-			Instance = ParseOb.GetComponent<ParseInit>() ?? ParseOb.AddComponent<ParseInit>();
+			Instance = ParseOb.GetComponent<ParseInit>();
+			if (!Instance) Instance = ParseOb.AddComponent<ParseInit>();
 			
 			DontDestroyOnLoad(ParseOb);
 		}

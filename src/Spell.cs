@@ -353,7 +353,8 @@ public class Spell : MonoBehaviour {
                     if(SpawnedEffect) {
                         SpawnedEffect.transform.position = Trans.position;
 
-		                TimedDestroy DestroyTimer = SpawnedEffect.GetComponent<TimedDestroy>() ?? SpawnedEffect.AddComponent<TimedDestroy>();
+		                TimedDestroy DestroyTimer = SpawnedEffect.GetComponent<TimedDestroy>();
+		                if (!DestroyTimer) DestroyTimer = SpawnedEffect.AddComponent<TimedDestroy>();
                         // The impact effect is destroyed 15 s after spawning, waiting for
                         // particles to finish.
                         DestroyTimer.Delay = 15.0f;

@@ -93,7 +93,8 @@ public class WeaponMortality : WeaponDamageMod
       {
         spawned.transform.position = e.Target.transform.position;
 
-        TimedDestroy td = spawned.GetComponent<TimedDestroy>() ?? spawned.AddComponent<TimedDestroy>();
+        TimedDestroy td = spawned.GetComponent<TimedDestroy>();
+        if (!td) td = spawned.AddComponent<TimedDestroy>();
         td.Delay = EffectDuration;
         td.WaitForParticles = true;
       }

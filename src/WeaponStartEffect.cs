@@ -162,7 +162,8 @@ public class WeaponStartEffect : MonoBehaviour
       if (spawned)
       {
         spawned.transform.position = e.Target.transform.position;
-        TimedDestroy td = spawned.GetComponent<TimedDestroy>() ?? spawned.AddComponent<TimedDestroy>();
+        TimedDestroy td = spawned.GetComponent<TimedDestroy>();
+        if (!td) td = spawned.AddComponent<TimedDestroy>();
         td.Delay = InstantEffectDuration;
         td.WaitForParticles = true;
       }

@@ -82,7 +82,8 @@ public class WormHole : MonoBehaviour
               Spawned.transform.position = transform.position;
 
               // Fire it at the warp destination
-              Projectile Proj = Spawned.GetComponent<Projectile>() ?? Spawned.AddComponent<Projectile>();
+              Projectile Proj = Spawned.GetComponent<Projectile>();
+              if (!Proj) Proj = Spawned.AddComponent<Projectile>();
               // These flight values replace whatever the drop prefab's own Projectile had.
               Proj.Accel = 96.0F;
               Proj.MinSpeed = 16.0F;
