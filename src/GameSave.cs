@@ -1048,7 +1048,7 @@ public class GameSave : MonoBehaviour
 	{
 		if(SpellIndex >= 0 && SpellIndex < Instance.Spells.Length)
 		{
-			Instance.Spells[SpellIndex] = (int)1;
+			Instance.Spells[SpellIndex] = 1;
 		}
 		
 		// During play the save is deferred. Outside play it is written at once.
