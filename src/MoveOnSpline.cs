@@ -104,8 +104,8 @@ public class MoveOnSpline : MonoBehaviour
 		{
 			// Paused, move based off real time.
 			Duration = Time.realtimeSinceStartup - LastRealTime;
-			LastRealTime = Time.realtimeSinceStartup;
 		}
+		LastRealTime = Time.realtimeSinceStartup;
 
 		// Spline values set in the inspector are set up lazily on the first frame that moves.
 		if (Duration != 0.0f && Spline != null && !ReachedEnd && !PauseMovement)

@@ -2,16 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
-public enum NewInfoType
-{
-    Castle,
-    Equip,
-    Item,
-    Enemy,
-    Spell,
-    Journal,
-}
-
 public class NewInfoUI : MonoBehaviour
 {
     public GameObject   InfoIconPrefab;

@@ -257,6 +257,9 @@ public class TutorialEvent : MonoBehaviour
 			Game.Instance.OnPickupDropped -= CheckPickup;
 			Game.Instance.OnSpellUnlocked -= CheckSpellPickup;
 			Game.Instance.OnTutorialCompleted -= TutorialCompletedMessage;
+			Game.Instance.OnTutorialCompleted -= TutorialStartMessage;
+			Game.Instance.OnSpellCast -= CheckSpellCastID;
+			Game.Instance.OnSpellGestureRecognized -= CheckSpellGesture;
 			ForceUseButton(false);
 		}
 	}
@@ -269,6 +272,9 @@ public class TutorialEvent : MonoBehaviour
 			Game.Instance.OnPickupDropped -= CheckPickup;
 			Game.Instance.OnSpellUnlocked -= CheckSpellPickup;
 			Game.Instance.OnTutorialCompleted -= TutorialCompletedMessage;
+			Game.Instance.OnTutorialCompleted -= TutorialStartMessage;
+			Game.Instance.OnSpellCast -= CheckSpellCastID;
+			Game.Instance.OnSpellGestureRecognized -= CheckSpellGesture;
 			ForceUseButton(false);
 		}
 	}
@@ -293,9 +299,7 @@ public class TutorialEvent : MonoBehaviour
 		else if(this.TutorialActivation == ActivateCondition.OnDeath)
 		{
 			SpawnGroup spawnGroup = this.TutorialActivator.GetComponent<SpawnGroup>();
-			// The destructible is taken from the completor, not the activator, so a death trigger
-			// can come from either object.
-			Destructable DestObj = this.TutorialCompletor.GetComponent<Destructable>();
+			Destructable DestObj = this.TutorialActivator.GetComponent<Destructable>();
 			while(!this.TutorialActivated)
 			{
 				if(spawnGroup && spawnGroup.NumKilled >= spawnGroup.NumInGroup)
@@ -333,9 +337,7 @@ public class TutorialEvent : MonoBehaviour
 				StartCoroutine(this.ActivateTutorial());
 				yield break;
 			}
-			// The alive check only runs when more than one enemy was spawned; with exactly one,
-			// the step still waits for a click.
-			if(SNode && SNode.EnemiesSpawned.Count > 1)
+			if(SNode && SNode.EnemiesSpawned.Count > 0)
 			{
 				int EnemiesAlive = 0;
 				foreach(EnemyAI Enemy in SNode.EnemiesSpawned)
@@ -364,7 +366,7 @@ public class TutorialEvent : MonoBehaviour
 							StartCoroutine(this.ActivateTutorial());
 							yield break;
 						}
-						else if(Game.Instance.SelectedEnemy.SpawnNode.gameObject == this.TutorialCompletor.gameObject)
+						else if(Game.Instance.SelectedEnemy.SpawnNode.gameObject == this.TutorialActivator.gameObject)
 						{
 							StartCoroutine(this.ActivateTutorial());
 							yield break;
@@ -720,15 +722,19 @@ public class TutorialEvent : MonoBehaviour
 				else
 				{
 					Enemy = FindClosestAI(this.TutorialCompletor);
-					// FindClosestAI can return null when no enemy is alive, and this dereference
-					// then throws.
-					this.TutorialCompletor = Enemy.gameObject;
+					if(Enemy)
+					{
+						this.TutorialCompletor = Enemy.gameObject;
+					}
 				}
 			}
 			else
 			{
 				Enemy = FindClosestAI(this.TutorialCompletor);
-				this.TutorialCompletor = Enemy.gameObject;
+				if(Enemy)
+				{
+					this.TutorialCompletor = Enemy.gameObject;
+				}
 			}
 		}
 		else if(SNode)
@@ -743,19 +749,28 @@ public class TutorialEvent : MonoBehaviour
 				else
 				{
 					Enemy = FindClosestAI(this.TutorialCompletor);
-					this.TutorialCompletor = Enemy.gameObject;
+					if(Enemy)
+					{
+						this.TutorialCompletor = Enemy.gameObject;
+					}
 				}
 			}
 			else
 			{
 				Enemy = FindClosestAI(this.TutorialCompletor);
-				this.TutorialCompletor = Enemy.gameObject;
+				if(Enemy)
+				{
+					this.TutorialCompletor = Enemy.gameObject;
+				}
 			}
 		}
 		else
 		{
 			Enemy = FindClosestAI(this.TutorialCompletor);	
-			this.TutorialCompletor = Enemy.gameObject;
+			if(Enemy)
+			{
+				this.TutorialCompletor = Enemy.gameObject;
+			}
 		}
 		while(!this.TutorialCompleted)
 		{

@@ -20,6 +20,8 @@ public class TutorialFreeMarketBuy : MonoBehaviour
 	private bool CanBuyInGame;
 	private bool PagesFlipped = false;
 	private bool ItemsBought = false;
+	private int OriginalCountLimit;
+	private int OriginalCost;
 	
 	private void OnEnable()
 	{
@@ -40,9 +42,16 @@ public class TutorialFreeMarketBuy : MonoBehaviour
 	
 	private void OnDisable()
 	{
-		if(ItemToBuyFree)
+		if(FreeBuy && ItemToBuyFree)
 		{
 			ItemToBuyFree.CanBuyInGame = CanBuyInGame;
+		}
+		if(FreeBuy && InvItem && !ItemsBought)
+		{
+			InvItem.ItemCountLimit = OriginalCountLimit;
+			InvItem.CanUnlock = false;
+			InvItem.ItemCost = OriginalCost;
+			InvItem.CanBuyInGame = CanBuyInGame;
 		}
 	}
 	
@@ -70,8 +79,8 @@ public class TutorialFreeMarketBuy : MonoBehaviour
 		// The target is measured from the current count; for example 3 owned and QuantityToBuyFree
 		// 2 waits for 5.
 		CurrentCount = InvItem.ItemCount;
-		var OriginalCountLimit = InvItem.ItemCountLimit;
-		var OriginalCost = InvItem.ItemCost;
+		OriginalCountLimit = InvItem.ItemCountLimit;
+		OriginalCost = InvItem.ItemCost;
 		
 		// A limit of zero means no purchase cap, so the free quantity can always be bought.
 		InvItem.ItemCountLimit = 0; // set to 0 so you can buy infinite amt of item
@@ -81,14 +90,13 @@ public class TutorialFreeMarketBuy : MonoBehaviour
 		// Nothing sets this back afterwards.
 		Game.Instance.ShippingFeePaid = true; // set to true so you aren't charged a shipping fee
 		
-		var Market = Game.Instance.ActiveMenuPageUI.GetComponentInChildren<MarketUI>();
+		var Market = Game.Instance.ActiveMenuPageUI != null ? Game.Instance.ActiveMenuPageUI.GetComponentInChildren<MarketUI>() : null;
 		if(Market) // if this is active update it with new settings
 		{
 			Market.RefreshItems();
 		}
 		
-		// Waits with no timeout; if the item is never bought the changed settings stay until the
-		// object is disabled.
+		// Waits with no timeout; if the item is never bought, OnDisable puts the settings back.
 		while(InvItem.ItemCount < CurrentCount + QuantityToBuyFree)
 			yield return null; // wait until item has been bought
 				

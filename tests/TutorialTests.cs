@@ -313,6 +313,22 @@ public class TutorialTests
 		}
 	}
 
+	// The free potion lesson skipped in the store puts the potion's price back.
+	[Fact]
+	public void FreePotionLessonSkippedInTheStorePutsThePriceBack()
+	{
+		using (Session S = new Session())
+		{
+			ToMapWithStars(S, 0);
+			S.Do("click ButtonStore", "wait 0.5");
+			InventoryItem Potion = Game.Instance.Items.Values.Single(Item => Item.ItemName == "Health Potion");
+			Assert.Equal(0, Potion.ItemCost);
+			S.Do("click SkipTop/Button - SkipTutorial", "wait 0.5");
+			Assert.Equal("", Dialog());
+			Assert.Equal(100, Potion.ItemCost);
+		}
+	}
+
 	// A skipped lesson is not saved and comes back; played, its book step opens the book at the spell and closes by
 	// itself.
 	[Fact]
